@@ -1,0 +1,12 @@
+namespace AsyncImageView.Common
+{
+	public enum RequestState
+	{
+		Pending,
+		Scheduled,
+		Running,
+		Successful,
+		Cancelled,
+		Failed
+	}
+}

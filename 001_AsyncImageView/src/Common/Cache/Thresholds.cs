@@ -1,0 +1,8 @@
+namespace Common.Cache
+{
+	public enum Thresholds {
+		Warning,
+		Critical,
+		Error
+	}
+}

@@ -1,0 +1,7 @@
+namespace Calvalin.Logging
+{
+	public interface ILogOutput
+	{
+		void Write(LogItem logItem);
+	}
+}

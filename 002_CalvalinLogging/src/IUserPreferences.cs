@@ -1,0 +1,9 @@
+namespace Calvalin.Logging
+{
+	internal interface IUserPreferences
+	{
+		string Get(string key);
+		
+		void Set(string key, string value);
+	}
+}

@@ -1,0 +1,6 @@
+namespace Veltenex.Client.Common.Logic.Controllers.Analytics
+{
+    public class UniversalAnalyticsController : BaseAnalyticsController
+    {
+    }
+}

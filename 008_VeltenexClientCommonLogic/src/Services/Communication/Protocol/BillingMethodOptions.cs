@@ -1,0 +1,7 @@
+namespace Veltenex.Client.Common.Logic.Services.Communication.Protocol
+{
+    public class BillingMethodOptions
+    {
+        public string CardNumber { get; set; }
+    }
+}

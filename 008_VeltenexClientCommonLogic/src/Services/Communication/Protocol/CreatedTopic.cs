@@ -1,0 +1,11 @@
+namespace Veltenex.Client.Common.Logic.Services.Communication.Protocol
+{
+	public class CreatedTopic
+	{
+		public int TopicId
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Veltenex.Client.Common.Logic.Services.Communication.Protocol
+{
+	public class StoreList
+	{
+		public List<StoreInfo> Stores
+		{
+			get;
+			set;
+		}
+	}
+}

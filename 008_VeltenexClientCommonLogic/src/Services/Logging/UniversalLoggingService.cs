@@ -1,0 +1,6 @@
+namespace Veltenex.Client.Common.Logic.Services.Logging
+{
+    public class UniversalLoggingService : BaseLoggingService
+    {
+    }
+}
