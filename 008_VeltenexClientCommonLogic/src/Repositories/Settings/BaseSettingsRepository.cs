@@ -12,6 +12,7 @@ using System.Globalization;
 using System.Linq;
 using Veltenex.Client.Common.Logic.Repositories.Settings.Types;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
+using RegionInfo = Veltenex.Client.Common.Logic.Services.Communication.Protocol.RegionInfo;
 
 namespace Veltenex.Client.Common.Logic.Repositories.Settings
 {

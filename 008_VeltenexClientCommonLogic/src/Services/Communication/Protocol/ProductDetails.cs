@@ -233,7 +233,7 @@ namespace Veltenex.Client.Common.Logic.Services.Communication.Protocol {
 			get
 			{
 				var timespan = OnSaleSpan;
-				return timespan == TimeSpan.MaxValue ? OnSaleStatus.NoSale : (timespan.TotalSeconds < 1 ? OnSaleStatus.SaleExpired : OnSaleStatus.SaleActive);
+				return timespan == TimeSpan.MaxValue ? OnSaleStatus.NullOnSale : (timespan.TotalSeconds < 1 ? OnSaleStatus.ExpiredAction : OnSaleStatus.ValidOnSale);
 			}
 		}
 	}

@@ -121,11 +121,11 @@ namespace Veltenex.Client.Common.Logic.Services.Communication.Protocol
 			get {
 				TimeSpan span = OnSaleSpan;
 				if(span == TimeSpan.MaxValue)
-					return OnSaleStatus.UnlimitedTime;
+					return OnSaleStatus.NullOnSale;
 				if(span.TotalSeconds < 1) {
-					return OnSaleStatus.Ending;
+					return OnSaleStatus.ExpiredAction;
 				}
-				return OnSaleStatus.HasTime;
+				return OnSaleStatus.ValidOnSale;
 			}
 		}
 	}
