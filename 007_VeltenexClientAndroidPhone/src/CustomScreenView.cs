@@ -10,14 +10,11 @@ using Android.Widget;
 using Android.Views.Animations;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 using Veltenex.Client.Common.Helpers;
-using Veltenex.Client.Common.Logic.Formatters;
 using Veltenex.Client.Android.Phone.Controls;
-using Veltenex.Client.Android.Phone.Consts;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Logic;
 using Calvalin.Logging;
-using Veltenex.Client.Common.Logic.Services.Log;
 
 namespace Veltenex.Client.Android.Phone
 {

@@ -20,7 +20,7 @@ using Exception = System.Exception;
 
 namespace Veltenex.Client.Android.Phone
 {
-	public class NavigationController: Java.Lang.Object, Android.Support.V4.Widget.DrawerLayout.IDrawerListener
+	public class NavigationController: Java.Lang.Object, global::Android.Support.V4.Widget.DrawerLayout.IDrawerListener
 	{
 		public const int ActionBarHeight = 48;
 		int _homeButtonOffsetOnSidebarOpen;

@@ -45,8 +45,14 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f010000
 			public const int mapType = 2130771968;
 			
+			// aapt resource value: 0x7f010011
+			public const int RatingBarStyle = 2130771985;
+			
 			// aapt resource value: 0x7f01000e
 			public const int ratingBarStyleBig = 2130771982;
+			
+			// aapt resource value: 0x7f010012
+			public const int ratingBarStyleMedium = 2130771986;
 			
 			// aapt resource value: 0x7f01000f
 			public const int ratingButtonStyle = 2130771983;
@@ -75,6 +81,9 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f01000c
 			public const int useViewLifecycle = 2130771980;
 			
+			// aapt resource value: 0x7f010013
+			public const int VeltenexTextView = 2130771987;
+			
 			// aapt resource value: 0x7f01000d
 			public const int zOrderOnTop = 2130771981;
 		}
@@ -87,6 +96,9 @@ namespace Veltenex.Client.Android.Phone {
 			
 			private Color() {
 			}
+			
+			// aapt resource value: 0x7f04000f
+			public const int color_main = 2130968591;
 			
 			// aapt resource value: 0x7f040009
 			public const int common_action_bar_splitter = 2130968585;
@@ -143,14 +155,35 @@ namespace Veltenex.Client.Android.Phone {
 			private Drawable() {
 			}
 			
+			// aapt resource value: 0x7f020082
+			public const int action_bar_home = 2130837634;
+			
 			// aapt resource value: 0x7f020000
 			public const int action_button = 2130837504;
+			
+			// aapt resource value: 0x7f020083
+			public const int action_button_background = 2130837635;
+			
+			// aapt resource value: 0x7f020084
+			public const int Action_Edit = 2130837636;
+			
+			// aapt resource value: 0x7f020085
+			public const int Action_Edit_Dark = 2130837637;
+			
+			// aapt resource value: 0x7f020086
+			public const int action_search = 2130837638;
 			
 			// aapt resource value: 0x7f020001
 			public const int actionbtn = 2130837505;
 			
 			// aapt resource value: 0x7f020002
 			public const int actionbtn_pressed = 2130837506;
+			
+			// aapt resource value: 0x7f020087
+			public const int ActionButtonShareImageStates = 2130837639;
+			
+			// aapt resource value: 0x7f020088
+			public const int actions_selection_sale = 2130837640;
 			
 			// aapt resource value: 0x7f020003
 			public const int address_row = 2130837507;
@@ -164,8 +197,14 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020006
 			public const int animated_splash = 2130837510;
 			
+			// aapt resource value: 0x7f020089
+			public const int app_bar_background = 2130837641;
+			
 			// aapt resource value: 0x7f020007
 			public const int arrow = 2130837511;
+			
+			// aapt resource value: 0x7f02008a
+			public const int arrow_left = 2130837642;
 			
 			// aapt resource value: 0x7f020008
 			public const int arrow_small = 2130837512;
@@ -176,17 +215,32 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f02000a
 			public const int average_rating_bg = 2130837514;
 			
+			// aapt resource value: 0x7f02008b
+			public const int Background__SelectableSquare = 2130837643;
+			
 			// aapt resource value: 0x7f02000b
 			public const int barcode_rect = 2130837515;
 			
+			// aapt resource value: 0x7f02008c
+			public const int basket_item_background = 2130837644;
+			
 			// aapt resource value: 0x7f02000c
 			public const int bg = 2130837516;
+			
+			// aapt resource value: 0x7f02008d
+			public const int bg_add_complete_hint = 2130837645;
 			
 			// aapt resource value: 0x7f02000d
 			public const int biggraystar = 2130837517;
 			
 			// aapt resource value: 0x7f02000e
 			public const int block_bg = 2130837518;
+			
+			// aapt resource value: 0x7f02008e
+			public const int BlueButtonImage = 2130837646;
+			
+			// aapt resource value: 0x7f02008f
+			public const int BlueButtonSmallImage = 2130837647;
 			
 			// aapt resource value: 0x7f02000f
 			public const int btn_accept = 2130837519;
@@ -200,11 +254,17 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020012
 			public const int btn_facebook_pressed = 2130837522;
 			
+			// aapt resource value: 0x7f020090
+			public const int btn_info_normal = 2130837648;
+			
 			// aapt resource value: 0x7f020013
 			public const int btn_menu = 2130837523;
 			
 			// aapt resource value: 0x7f020014
 			public const int btn_more = 2130837524;
+			
+			// aapt resource value: 0x7f020091
+			public const int btn_now_bg = 2130837649;
 			
 			// aapt resource value: 0x7f020015
 			public const int btn_password = 2130837525;
@@ -266,11 +326,32 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020028
 			public const int button_vk = 2130837544;
 			
+			// aapt resource value: 0x7f020092
+			public const int ButtonSearch = 2130837650;
+			
+			// aapt resource value: 0x7f020093
+			public const int buy_button_background = 2130837651;
+			
+			// aapt resource value: 0x7f020094
+			public const int Catalog_Address_BackgroundSelector = 2130837652;
+			
 			// aapt resource value: 0x7f020029
 			public const int catalog_item = 2130837545;
 			
+			// aapt resource value: 0x7f020095
+			public const int CatalogFilterProgress = 2130837653;
+			
+			// aapt resource value: 0x7f020096
+			public const int CatalogFilterProgressBackground = 2130837654;
+			
+			// aapt resource value: 0x7f020097
+			public const int CatalogProductItemSale = 2130837655;
+			
 			// aapt resource value: 0x7f02002a
 			public const int check_mark = 2130837546;
+			
+			// aapt resource value: 0x7f020098
+			public const int Checkbox = 2130837656;
 			
 			// aapt resource value: 0x7f02002b
 			public const int checkmark = 2130837547;
@@ -278,11 +359,26 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f02002c
 			public const int checkmark_checked = 2130837548;
 			
+			// aapt resource value: 0x7f020099
+			public const int choices = 2130837657;
+			
 			// aapt resource value: 0x7f02002d
 			public const int clock = 2130837549;
 			
 			// aapt resource value: 0x7f02002e
 			public const int clock_white = 2130837550;
+			
+			// aapt resource value: 0x7f02009a
+			public const int comment_field_selector = 2130837658;
+			
+			// aapt resource value: 0x7f02009b
+			public const int Common_Controls_TextBox = 2130837659;
+			
+			// aapt resource value: 0x7f02009c
+			public const int Common_DropDown_Row = 2130837660;
+			
+			// aapt resource value: 0x7f02009d
+			public const int Common_ProfileActivity_ListView_AddressItem = 2130837661;
 			
 			// aapt resource value: 0x7f02002f
 			public const int common_signin_btn_icon_dark = 2130837551;
@@ -356,11 +452,17 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020046
 			public const int common_signin_btn_text_pressed_light = 2130837574;
 			
+			// aapt resource value: 0x7f02009e
+			public const int Common_Spinner_TextBox = 2130837662;
+			
 			// aapt resource value: 0x7f020047
 			public const int content_new = 2130837575;
 			
 			// aapt resource value: 0x7f020048
 			public const int ctrl = 2130837576;
+			
+			// aapt resource value: 0x7f02009f
+			public const int DeleteIcon = 2130837663;
 			
 			// aapt resource value: 0x7f020049
 			public const int dialog_bottom_holo_light = 2130837577;
@@ -383,8 +485,38 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f02004f
 			public const int edit2 = 2130837583;
 			
+			// aapt resource value: 0x7f0200a0
+			public const int edit_text_background = 2130837664;
+			
+			// aapt resource value: 0x7f0200a1
+			public const int editText = 2130837665;
+			
+			// aapt resource value: 0x7f0200a2
+			public const int face_icon = 2130837666;
+			
+			// aapt resource value: 0x7f0200a3
+			public const int gray_bubble = 2130837667;
+			
+			// aapt resource value: 0x7f0200a4
+			public const int HeaderLogo = 2130837668;
+			
+			// aapt resource value: 0x7f0200a5
+			public const int ic_action_time = 2130837669;
+			
+			// aapt resource value: 0x7f0200a6
+			public const int ic_barcode = 2130837670;
+			
+			// aapt resource value: 0x7f0200a7
+			public const int ic_btn_close_search = 2130837671;
+			
+			// aapt resource value: 0x7f0200a8
+			public const int ic_view_search = 2130837672;
+			
 			// aapt resource value: 0x7f020050
 			public const int Icon = 2130837584;
+			
+			// aapt resource value: 0x7f0200a9
+			public const int icon_account_1 = 2130837673;
 			
 			// aapt resource value: 0x7f020051
 			public const int icon_clear = 2130837585;
@@ -395,11 +527,92 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020053
 			public const int icon_magnifier = 2130837587;
 			
+			// aapt resource value: 0x7f0200aa
+			public const int icon_phone = 2130837674;
+			
+			// aapt resource value: 0x7f0200ab
+			public const int ImageRightArrow = 2130837675;
+			
+			// aapt resource value: 0x7f0200ac
+			public const int item_count_button_background = 2130837676;
+			
+			// aapt resource value: 0x7f0200ad
+			public const int list_item_bg_normal = 2130837677;
+			
+			// aapt resource value: 0x7f0200ae
+			public const int list_selector_background_search = 2130837678;
+			
+			// aapt resource value: 0x7f0200af
+			public const int ListCellSelector = 2130837679;
+			
 			// aapt resource value: 0x7f020054
 			public const int listitem = 2130837588;
 			
+			// aapt resource value: 0x7f0200b0
+			public const int login_btn_fb_selector = 2130837680;
+			
+			// aapt resource value: 0x7f0200b1
+			public const int login_btn_q_selector = 2130837681;
+			
+			// aapt resource value: 0x7f0200b2
+			public const int login_btn_tw_selector = 2130837682;
+			
+			// aapt resource value: 0x7f0200b3
+			public const int login_btn_vk_selector = 2130837683;
+			
 			// aapt resource value: 0x7f020055
 			public const int logo = 2130837589;
+			
+			// aapt resource value: 0x7f0200b4
+			public const int Mainpage_InformationRow = 2130837684;
+			
+			// aapt resource value: 0x7f0200b5
+			public const int Maps = 2130837685;
+			
+			// aapt resource value: 0x7f0200b6
+			public const int MapViewMarker = 2130837686;
+			
+			// aapt resource value: 0x7f0200b7
+			public const int MapViewSelectMarkerActive = 2130837687;
+			
+			// aapt resource value: 0x7f0200b8
+			public const int menu_clicked2 = 2130837688;
+			
+			// aapt resource value: 0x7f0200b9
+			public const int metro10 = 2130837689;
+			
+			// aapt resource value: 0x7f0200ba
+			public const int metro11 = 2130837690;
+			
+			// aapt resource value: 0x7f0200bb
+			public const int metro12 = 2130837691;
+			
+			// aapt resource value: 0x7f0200bc
+			public const int metro13 = 2130837692;
+			
+			// aapt resource value: 0x7f0200bd
+			public const int metro14 = 2130837693;
+			
+			// aapt resource value: 0x7f0200be
+			public const int metro15 = 2130837694;
+			
+			// aapt resource value: 0x7f0200bf
+			public const int metro16 = 2130837695;
+			
+			// aapt resource value: 0x7f0200c0
+			public const int metro5 = 2130837696;
+			
+			// aapt resource value: 0x7f0200c1
+			public const int metro6 = 2130837697;
+			
+			// aapt resource value: 0x7f0200c2
+			public const int metro7 = 2130837698;
+			
+			// aapt resource value: 0x7f0200c3
+			public const int metro8 = 2130837699;
+			
+			// aapt resource value: 0x7f0200c4
+			public const int metro9 = 2130837700;
 			
 			// aapt resource value: 0x7f020056
 			public const int metro_line0 = 2130837590;
@@ -443,6 +656,9 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020063
 			public const int numberfield = 2130837603;
 			
+			// aapt resource value: 0x7f0200c5
+			public const int phoneCell = 2130837701;
+			
 			// aapt resource value: 0x7f020064
 			public const int phoneicon = 2130837604;
 			
@@ -454,6 +670,12 @@ namespace Veltenex.Client.Android.Phone {
 			
 			// aapt resource value: 0x7f020067
 			public const int pin_circle = 2130837607;
+			
+			// aapt resource value: 0x7f0200c6
+			public const int PopupBackground = 2130837702;
+			
+			// aapt resource value: 0x7f0200c7
+			public const int ProductMoreButtonImage = 2130837703;
 			
 			// aapt resource value: 0x7f020068
 			public const int progressbar = 2130837608;
@@ -482,11 +704,20 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020070
 			public const int row_with_horpadding = 2130837616;
 			
+			// aapt resource value: 0x7f0200c8
+			public const int RowSelector = 2130837704;
+			
+			// aapt resource value: 0x7f0200c9
+			public const int Sandwich = 2130837705;
+			
 			// aapt resource value: 0x7f020071
 			public const int scale = 2130837617;
 			
 			// aapt resource value: 0x7f020072
 			public const int scale_active = 2130837618;
+			
+			// aapt resource value: 0x7f0200ca
+			public const int Search = 2130837706;
 			
 			// aapt resource value: 0x7f020073
 			public const int selector_active = 2130837619;
@@ -509,6 +740,9 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f020079
 			public const int star_yellow_small = 2130837625;
 			
+			// aapt resource value: 0x7f0200cb
+			public const int StoreInfoBubble_v2 = 2130837707;
+			
 			// aapt resource value: 0x7f02007a
 			public const int tab_background = 2130837626;
 			
@@ -521,14 +755,29 @@ namespace Veltenex.Client.Android.Phone {
 			// aapt resource value: 0x7f02007d
 			public const int time = 2130837629;
 			
+			// aapt resource value: 0x7f0200cc
+			public const int time_icon = 2130837708;
+			
+			// aapt resource value: 0x7f0200cd
+			public const int TimerBackground = 2130837709;
+			
+			// aapt resource value: 0x7f0200ce
+			public const int top_shadow = 2130837710;
+			
 			// aapt resource value: 0x7f02007e
 			public const int totalbar = 2130837630;
 			
 			// aapt resource value: 0x7f02007f
 			public const int triangle = 2130837631;
 			
+			// aapt resource value: 0x7f0200cf
+			public const int twitter_icon = 2130837711;
+			
 			// aapt resource value: 0x7f020080
 			public const int upbtn = 2130837632;
+			
+			// aapt resource value: 0x7f0200d0
+			public const int vkont_icon = 2130837712;
 			
 			// aapt resource value: 0x7f020081
 			public const int whitebar = 2130837633;
@@ -710,6 +959,9 @@ namespace Veltenex.Client.Android.Phone {
 			
 			// aapt resource value: 0x7f070005
 			public const int Theme_Veltenex_Splash = 2131165189;
+			
+			// aapt resource value: 0x7f070011
+			public const int ToggleButton = 2131165201;
 		}
 		
 		public class Styleable {

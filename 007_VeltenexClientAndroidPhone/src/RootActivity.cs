@@ -75,6 +75,7 @@ namespace Veltenex.Client.Android.Phone
 			IsRunning = true;
 
 			int productId = Intent.GetIntExtra(NotifyKey, 0);
+			Intent.RemoveExtra(NotifyKey);
 
 			if (productId != 0) {
 				var view = new ProductInfoView("Товар дня", productId);

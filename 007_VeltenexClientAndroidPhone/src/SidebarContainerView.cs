@@ -12,7 +12,6 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Veltenex.Client.Android.Helpers;
-using Veltenex.Client.Android.Helpers.Controls;
 using Veltenex.Client.Android.Phone.Controls;
 using Veltenex.Client.Android.Phone.Screens.Auth;
 using Veltenex.Client.Android.Phone.Screens;
@@ -272,7 +271,7 @@ namespace Veltenex.Client.Android.Phone
             switch (itemIndex)
             {
                 case 0:
-                    if (VeltenexApplication.Logic.AuthStatus == Common.Logic.Repositories.Settings.Types.AuthorizationType.LoggedIn)
+                    if (VeltenexApplication.Logic.AuthStatus == Common.Logic.Repositories.Settings.Types.AuthorizationType.User)
                     {
                         HandleLogoutClick();
                     }
@@ -319,7 +318,7 @@ namespace Veltenex.Client.Android.Phone
 
         void HandleSettingsClick()
         {
-            _nextView = new SettingsView(isCitySelectByUser: true);
+            _nextView = new SettingsView(settingsMode: true);
             _nextView.Navigate();
         }
 
@@ -519,7 +518,7 @@ namespace Veltenex.Client.Android.Phone
 
         void UpdateUserInfo()
         {
-            var isAuthorized = VeltenexApplication.Logic.AuthStatus == Common.Logic.Repositories.Settings.Types.AuthorizationType.LoggedIn;
+            var isAuthorized = VeltenexApplication.Logic.AuthStatus == Common.Logic.Repositories.Settings.Types.AuthorizationType.User;
             MainMenu[0] = !isAuthorized ? LoginTitle : LogoutTitle;
 
             _userInfo.Visibility = !isAuthorized ? ViewStates.Gone : ViewStates.Visible;

@@ -161,7 +161,7 @@ namespace Veltenex.Client.Android.Phone.Screens
         private void StartLoadProducts()
         {
             var region = VeltenexApplication.Logic.UserRegion;
-            var ordering = new ProductsOrdering(ProductsOrderingType.Rating, ProductsOrderingDirection.Desc);
+            var ordering = new ProductsOrdering(ProductsOrderingType.Rating, ProductsOrderingDirection.DESC);
             // Requests up to 90 products sorted by rating, highest first, with the number already
             // loaded as the offset; with a total of 200, requests start at 0, 90 and 180.
             _requestHandle = VeltenexApplication.Logic.CommunicationController.GetActionProducts

@@ -366,7 +366,7 @@ namespace Veltenex.Client.Android.Phone.Screens
                 else
                     AlertHelper.ShowAlert("Товар уже был добавлен к сравнению, перейти на экран сравнения товаров?",
                         () => VeltenexApplication.NavigationController.SwitchToScreen<ProductsCompareView>(true),
-                        yesText: "Да", noText: "Нет");
+                        okButtonTitle: "Да", cancelButtonTitle: "Нет");
                 return;
             }
 
@@ -387,7 +387,7 @@ namespace Veltenex.Client.Android.Phone.Screens
                 else
                     AlertHelper.ShowAlert("Товар уже был добавлен к сравнению, перейти на экран сравнения товаров?",
                         () => VeltenexApplication.NavigationController.SwitchToScreen<ProductsCompareView>(true),
-                        yesText: "Да", noText: "Нет");
+                        okButtonTitle: "Да", cancelButtonTitle: "Нет");
                 return;
             }
 
@@ -399,7 +399,7 @@ namespace Veltenex.Client.Android.Phone.Screens
             else
                 AlertHelper.ShowAlert("Товар добавлен к сравнению, перейти на экран сравнения товаров?",
                     () => VeltenexApplication.NavigationController.SwitchToScreen<ProductsCompareView>(true),
-                    yesText: "Да", noText: "Нет");
+                    okButtonTitle: "Да", cancelButtonTitle: "Нет");
         }
 
         #endregion

@@ -15,8 +15,6 @@ using Android.Gms.Maps.Model;
 using Android.Text;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
-using Veltenex.Client.Common.Logic.Services.Log;
-using Veltenex.Client.Common.Logic.Formatters;
 
 namespace Veltenex.Client.Android.Phone.Screens
 {

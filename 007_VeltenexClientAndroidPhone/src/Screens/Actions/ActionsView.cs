@@ -25,7 +25,6 @@ using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Logic;
 using Veltenex.Client.Android.Phone.Controls;
 using Veltenex.Client.Android.Phone.Screens.Catalog;
-using Veltenex.Client.Android.Phone.Screens.Common;
 using Veltenex.Client.Android.Phone.Screens.Search;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
@@ -436,7 +435,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
 
             if (response.Error != null)
             {
-                AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage, completedAction: null);
+                AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage, onOk: null);
             }
             else
             {

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Phone.Controls;
-using Veltenex.Client.Android.Phone.Helpers;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 

@@ -13,7 +13,6 @@ using Android.Views.InputMethods;
 
 using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Phone.Controls;
-using Veltenex.Client.Android.Phone.Helpers;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 

@@ -728,7 +728,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                 // Courier delivery sends the zone and the full address. The contact fields are
                 // combined with the street parts that SelectDeliveryView supplied. Pickup sends
                 // only the store and the contact data.
-                if (_selectedShippingMethod == DeliveryType.Delivery)
+                if (_selectedShippingMethod == DeliveryType.Courier)
                 {
                     requestParams.Shipping.Options = new ShippingMethodOptions { ZoneId = _zoneId };
                     requestParams.ShippingAddress = new LooseAddress
@@ -742,7 +742,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                         FlatNumber = _detailedAddress.FlatNumber,
                     };
                 }
-                else if (_selectedShippingMethod == DeliveryType.Pickup)
+                else if (_selectedShippingMethod == DeliveryType.StorePickup)
                 {
                     requestParams.Shipping.Options = new ShippingMethodOptions { StoreId = _selectedStoreId };
                     requestParams.ShippingAddress = new LooseAddress
@@ -959,10 +959,10 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 
             switch (_paymentMethod)
             {
-                case BillingType.Terminal:
+                case BillingType.CashOnDelivery:
                     paymentMethodText = BillingToCourier;
                     break;
-                case BillingType.Cash:
+                case BillingType.Store:
                     paymentMethodText = BillingCash;
                     break;
                 case BillingType.GiftCard:
@@ -1042,9 +1042,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             // That keeps the wait indicator showing during the follow-up requests.
             this.Post(() => this.StartWait(false));
 
-            if (_shippingMethods.Contains(DeliveryType.Pickup.ToString()))
+            if (_shippingMethods.Contains(DeliveryType.StorePickup.ToString()))
             {
-                requestParams.Shipping.Method = DeliveryType.Pickup.ToString();
+                requestParams.Shipping.Method = DeliveryType.StorePickup.ToString();
 
                 this._requestHandle = VeltenexApplication.Logic.CommunicationController.PlaceOrder(requestParams, HandleGetStores);
             }
@@ -1097,9 +1097,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             foreach (var product in this._products)
                 requestParams.Items.Add(new OrderItem() { ProductId = product.Id, Qty = product.CountInBasket });
             requestParams.Shipping = new ShippingInfo();
-            if (_shippingMethods.Contains(DeliveryType.Delivery.ToString()))
+            if (_shippingMethods.Contains(DeliveryType.Courier.ToString()))
             {
-                requestParams.Shipping.Method = DeliveryType.Delivery.ToString();
+                requestParams.Shipping.Method = DeliveryType.Courier.ToString();
                 this._requestHandle = VeltenexApplication.Logic.CommunicationController.PlaceOrder(requestParams, HandleGetZones);
             }
             else
@@ -1183,7 +1183,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             foreach (var product in this._products)
                 requestParams.Items.Add(new OrderItem() { ProductId = product.Id, Qty = product.CountInBasket });
             requestParams.Shipping = new ShippingInfo {Method = _selectedShippingMethod.ToString()};
-            if (_selectedShippingMethod == DeliveryType.Delivery)
+            if (_selectedShippingMethod == DeliveryType.Courier)
             {
                 requestParams.Shipping.Options = new ShippingMethodOptions
                     {
@@ -1192,7 +1192,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 
                 requestParams.ShippingAddress = _detailedAddress;
             }
-            else if (_selectedShippingMethod == DeliveryType.Pickup)
+            else if (_selectedShippingMethod == DeliveryType.StorePickup)
             {
                 requestParams.Shipping.Options = new ShippingMethodOptions
                     {
@@ -1246,9 +1246,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             _billingMethods = response.Result.Billing.Methods;
 
             string deliveryButtonText = string.Empty;
-            if (_selectedShippingMethod == DeliveryType.Delivery)
+            if (_selectedShippingMethod == DeliveryType.Courier)
                 deliveryButtonText = SippingMethodCoirier;
-            else if (_selectedShippingMethod == DeliveryType.Pickup)
+            else if (_selectedShippingMethod == DeliveryType.StorePickup)
                 deliveryButtonText = SippingMethodPickup;
             // A missing cost counts as 0.
             _shippingCost = response.Result.ShippingCost ?? 0;

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using Android.Text.Util;
-using AsyncImageView.Droid;
 using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Logic;
 using Veltenex.Client.Android.Phone.Controls;

@@ -53,13 +53,13 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_cardPaymentButton.Click += OnCardPaymentClicked;
 			ContentView.AddViewWithMarginsInDp(_cardPaymentButton, -1, 42, 28, 7);
 
-			_cashPaymentButton.Enabled = paymentMethods.HasFlag (BillingType.Cash) || paymentMethods.HasFlag(BillingType.Online);
-			_cardPaymentButton.Enabled = paymentMethods.HasFlag (BillingType.Card);
+			_cashPaymentButton.Enabled = paymentMethods.HasFlag (BillingType.Store) || paymentMethods.HasFlag(BillingType.CashOnDelivery);
+			_cardPaymentButton.Enabled = paymentMethods.HasFlag (BillingType.GiftCard);
 		}
 
 		void OnCashPaymentClicked(object sender, EventArgs e)
 		{
-			PaymentMethod = _paymentMethods.HasFlag(BillingType.Cash) ?  BillingType.Cash : BillingType.Online; 
+			PaymentMethod = _paymentMethods.HasFlag(BillingType.Store) ?  BillingType.Store : BillingType.CashOnDelivery; 
 			OnAccept();
 		}
 
@@ -89,7 +89,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			CardNumber = _cardField.Text;
 			if (!String.IsNullOrWhiteSpace (_cardField.Text))
 			{
-				PaymentMethod = BillingType.Card;
+				PaymentMethod = BillingType.GiftCard;
 				OnAccept ();
 			}
 			else

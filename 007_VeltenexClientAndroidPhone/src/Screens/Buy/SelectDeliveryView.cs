@@ -70,14 +70,14 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_pickupTabButton.Typeface = FontsHelper.RobotoMedium;
 			_pickupTabButton.SetTextSize(ComplexUnitType.Sp, 12);
 			_pickupTabButton.LayoutParameters = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, GravityFlags.Center);
-			_pickupTabButton.Click += (sender, e) => DeliveryType = DeliveryType.SelfDelivery;
+			_pickupTabButton.Click += (sender, e) => DeliveryType = DeliveryType.StorePickup;
 			layout1.AddView(_pickupTabButton);
 
 			_deliveryTabButton = new TextView(Context, null, Resource.Attribute.VeltenexTextView) { Text = DeliveryTabTitle };
 			_deliveryTabButton.Typeface = FontsHelper.RobotoMedium;
 			_deliveryTabButton.SetTextSize(ComplexUnitType.Sp, 12); 
 			_deliveryTabButton.LayoutParameters = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, GravityFlags.Center);
-			_deliveryTabButton.Click += (sender, e) => DeliveryType = DeliveryType.ClientAddress;
+			_deliveryTabButton.Click += (sender, e) => DeliveryType = DeliveryType.Courier;
 			layout2.AddView(_deliveryTabButton);
 
 			var pickupInfoView = new LinearLayout(Context);
@@ -211,8 +211,8 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_addressList.Adapter = this;
 
 			if (!_storesIds.Any())
-				deliveryTypes ^= DeliveryType.SelfDelivery;
-			if (!deliveryTypes.HasFlag(DeliveryType.SelfDelivery) || !deliveryTypes.HasFlag(DeliveryType.ClientAddress))
+				deliveryTypes ^= DeliveryType.StorePickup;
+			if (!deliveryTypes.HasFlag(DeliveryType.StorePickup) || !deliveryTypes.HasFlag(DeliveryType.Courier))
 			{
 				_tabsLayout.Visibility = ViewStates.Gone;
 			}
@@ -257,16 +257,16 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			{
 				if (_addressList.Visibility == ViewStates.Gone)
 				{
-					return DeliveryType.SelfDelivery;	
+					return DeliveryType.StorePickup;	
 				}
-				return DeliveryType.ClientAddress;
+				return DeliveryType.Courier;
 			}
 			set
 			{
-				_deliveryTabButton.Selected = value == DeliveryType.ClientAddress;
-				_pickupTabButton.Selected = value == DeliveryType.SelfDelivery;
+				_deliveryTabButton.Selected = value == DeliveryType.Courier;
+				_pickupTabButton.Selected = value == DeliveryType.StorePickup;
 
-				if (value == DeliveryType.SelfDelivery)
+				if (value == DeliveryType.StorePickup)
 				{
 					_addressList.Visibility = ViewStates.Gone;
 					_storeList.Visibility = ViewStates.Visible;
@@ -555,7 +555,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 					}
 					else
 					{
-						DeliveryType = DeliveryType.ClientAddress;
+						DeliveryType = DeliveryType.Courier;
 						_tabsLayout.Visibility = ViewStates.Gone;
 					}
 				});
@@ -574,7 +574,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 		/// </summary>
 		protected void OnAcceptButtonClick()
 		{
-			if (DeliveryType == DeliveryType.ClientAddress)
+			if (DeliveryType == DeliveryType.Courier)
 			{
 				LooseAddress address = DeliveryDetailAddress;
 				DeliveryAddress = FormatHelper.FormatAddress(address.City, address.Street, address.HouseNumber, address.FlatNumber);

@@ -155,7 +155,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 							return;
 					}
 				}
-				AlertHelper.ShowAlert(message, null, AlertHelper.DefaultButtonText, AlertHelper.GeneralErrorTitle);
+				AlertHelper.ShowAlert(message, null, AlertHelper.DefaultButtonTitle, AlertHelper.ErrorTitle);
 			}
 			else 
 			{

@@ -17,7 +17,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Veltenex.Client.Android.Helpers;
-using Veltenex.Client.Android.Logic.Controllers;
 using Veltenex.Client.Android.Phone.Screens.Search;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;

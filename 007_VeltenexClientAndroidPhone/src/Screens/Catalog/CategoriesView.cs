@@ -201,7 +201,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				_categoriesHandle = VeltenexApplication.Logic.CommunicationController.GetCategoriesTree((Int32)VeltenexApplication.Logic.UserRegionId, _category.Id, 2, HandleCategoriesLoaded);
 			}
 			if(_popularHandle == null) {
-				_popularHandle = VeltenexApplication.Logic.CommunicationController.GetCategoryProducts((Int32)VeltenexApplication.Logic.UserRegionId, _category.Id, null, null, new ProductsOrdering(ProductsOrderingType.Popularity, ProductsOrderingDirection.Descending), null, HandlePopularLoaded);
+				_popularHandle = VeltenexApplication.Logic.CommunicationController.GetCategoryProducts((Int32)VeltenexApplication.Logic.UserRegionId, _category.Id, null, null, new ProductsOrdering(ProductsOrderingType.Popular, ProductsOrderingDirection.DESC), null, HandlePopularLoaded);
 			}
 		}
 

@@ -563,8 +563,8 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
             VeltenexApplication.Logic.AnalyticsController.TrackProductInfoScreen(
                 VeltenexApplication.Logic.UserId,
-                productName: null,
-                productGroupName: null);
+                product: null,
+                action: null);
 
             _nextView = null;
 

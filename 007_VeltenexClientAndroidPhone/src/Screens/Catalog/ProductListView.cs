@@ -10,7 +10,6 @@ using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Phone.Controls;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
-using Veltenex.Client.Android.Phone.Controls.Dialogs;
 
 namespace Veltenex.Client.Android.Phone.Screens.Catalog
 {
@@ -265,8 +264,8 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 	            _requestHandle = VeltenexApplication.Logic.CommunicationController.GetCategoryProducts(
 	                VeltenexApplication.Logic.UserRegionId.Value,
 	                _categoryId, 
-	                limit: Limit, startIndex: startIndex, 
-	                ordering:new ProductsOrdering(ProductsOrderingType.OnlinePrice), 
+	                limit: Limit, offset: startIndex, 
+	                order:new ProductsOrdering(ProductsOrderingType.Price, ProductsOrderingDirection.ASC), filters: null,
 	                callback: HandleProductsLoaded);
 	        }
 
@@ -303,7 +302,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                 _requestHandle = VeltenexApplication.Logic.CommunicationController.SearchProducts(
                     VeltenexApplication.Logic.UserRegionId.Value, 
                     _searchText, 
-                    new ProductsOrdering(ProductsOrderingType.OnlinePrice), Limit, startIndex, HandleProductsLoaded);
+                    new ProductsOrdering(ProductsOrderingType.Price, ProductsOrderingDirection.ASC), Limit, startIndex, HandleProductsLoaded);
             }
 
             private void HandleProductsLoaded(Response<FoundProducts> response, object state)

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Logic;
-using Veltenex.Client.Android.Phone.Views;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 
 namespace Veltenex.Client.Android.Phone.Screens.Catalog

@@ -20,7 +20,6 @@ using Android.Views;
 using Android.Widget;
 using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Phone.Controls;
-using Veltenex.Client.Common.Logic.Services.Communication.Helpers;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 
 namespace Veltenex.Client.Android.Phone.Screens.Catalog

@@ -131,7 +131,7 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 				                                var asyncHandle =
 					                                VeltenexApplication.Logic.CommunicationController.TestRequest(
 						                                TestRequestParameter,
-						                                _ => { progressAlertView.Dismiss(); });
+						                                (r, s) => { progressAlertView.Dismiss(); });
 
 				                                // Ask for cancelling on main UI thread
 				                                progressAlertView.DismissEvent += (s, ev) => { asyncHandle.Abort(); };

@@ -7,7 +7,6 @@ using Android.Text;
 using Android.Views;
 using Android.Text.Method;
 
-using Veltenex.Client.Common.Logic.Logging;
 using Veltenex.Client.Android.Helpers;
 
 namespace Veltenex.Client.Android.Phone.Screens.DebugScreens

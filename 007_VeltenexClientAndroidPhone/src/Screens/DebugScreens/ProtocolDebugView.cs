@@ -170,7 +170,7 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 			                       {
 				                       _originalAuthorizationType = VeltenexApplication.Logic.SettingsRepository.AuthorizationType;
 				                       VeltenexApplication.Logic.SettingsRepository.AuthorizationType = _authSwitcher.Checked
-					                                                                                       ? AuthorizationType.VeltenexAccount
+					                                                                                       ? AuthorizationType.User
 					                                                                                       : AuthorizationType.Device;
 			                       });
 		}
@@ -180,7 +180,7 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 			UiHelper.RunOnUiThread(() =>
 			                       {
 				                       _authSwitcher.Checked = VeltenexApplication.Logic.SettingsRepository.AuthorizationType
-				                                               == AuthorizationType.VeltenexAccount;
+				                                               == AuthorizationType.User;
 				                       VeltenexApplication.Logic.SettingsRepository.AuthorizationType = _originalAuthorizationType;
 			                       });
 		}

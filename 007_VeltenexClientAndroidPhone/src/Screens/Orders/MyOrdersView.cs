@@ -15,7 +15,6 @@ using Android.Views;
 using Android.Widget;
 
 using Veltenex.Client.Android.Helpers;
-using Veltenex.Client.Android.Logic.Helpers;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 using Veltenex.Client.Android.Phone.Controls;
