@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Web;
 
 namespace Calvalin.Logging
 {
@@ -60,29 +61,34 @@ namespace Calvalin.Logging
 		{
 			return string.Format(
 				"{{" + 
-					"Tag:\"{0}\", " +
-					"Text:\"{1}\", " +
-					"Level:\"{2}\", " +
-					"AppName:\"{3}\", " +
-					"AppVersion:\"{4}\", " +
-					"SourceId:\"{5}\", " +
-					"DeviceModel:\"{6}\", " +
-					"OSName:\"{7}\", " +
-					"OSVersion:\"{8}\", " +
-					"SourceTypeName:\"{9}\", " +
-					"MethodName:\"{10}\"" +
+					"\"Tag\":{0}, " +
+					"\"Text\":{1}, " +
+					"\"Level\":{2}, " +
+					"\"AppName\":{3}, " +
+					"\"AppVersion\":{4}, " +
+					"\"SourceId\":{5}, " +
+					"\"DeviceModel\":{6}, " +
+					"\"OSName\":{7}, " +
+					"\"OSVersion\":{8}, " +
+					"\"SourceTypeName\":{9}, " +
+					"\"MethodName\":{10}" +
 				"}}",
-				Tag,
-				Text,
-				Level,
-				AppName,
-				AppVersion,
-				SourceId,
-				DeviceModel,
-				OSName,
-				OSVersion,
-				SourceTypeName,
-				MethodName);
+				Quote(Tag),
+				Quote(Text),
+				Quote(Level.ToString()),
+				Quote(AppName),
+				Quote(AppVersion),
+				Quote(SourceId),
+				Quote(DeviceModel),
+				Quote(OSName),
+				Quote(OSVersion),
+				Quote(SourceTypeName),
+				Quote(MethodName));
+		}
+		
+		private static string Quote(string value)
+		{
+			return HttpUtility.JavaScriptStringEncode(value ?? string.Empty, true);
 		}
 		
 		public override string ToString()

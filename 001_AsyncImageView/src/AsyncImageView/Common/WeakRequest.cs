@@ -151,7 +151,6 @@ namespace AsyncImageView.Common
 			{
 				temp (this, e);
 			}
-			Unsubscribe ();
 		}
 
 		protected virtual void OnFailure (ImageDownloadingFailureEventArgs e)

@@ -52,7 +52,7 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
             for (var i = 0; i < values.Length; i++)
             {
                 var parameterName = parameters[i].Name;
-                parameterName = Char.ToUpper(parameterName[0]) + parameterName.Substring(1);
+                parameterName = Char.ToUpperInvariant(parameterName[0]) + parameterName.Substring(1);
                 @params.Add(parameterName, values[i]);
             }
 
@@ -69,16 +69,6 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
 
             if (_settingsRepository.SessionKey == null && needSessionKey)
             {
-                if (!_automaticallyRetrievingSessionKey)
-                {
-                    _automaticallyRetrievingSessionKey = true;
-                    GetSessionForDevice(_deviceRepository.DeviceId, (r, s) =>
-                                                                        {
-                                                                            _settingsRepository.SessionKey = r.Result.SessionKey;
-                                                                            _automaticallyRetrievingSessionKey = false;
-                                                                        });
-                }
-
                 var handle = new WaitRequestAsyncHandle(
                     (h) => _waitedRequests.Remove(h),
                     () =>
@@ -90,16 +80,6 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
                 {
                     _waitedRequests.Add(handle);
                 }
-                return handle;
-            }
-
-            return ExecuteRequest(request, callback, state);
-        }
-
-        public IRequestAsyncHandle SendRequest<T>(RequestCallback<T> callback, object state, bool needSessionKey, ProtocolMethod method, string parameters)
-        {
-            if (_settingsRepository.SessionKey == null && needSessionKey)
-            {
                 if (!_automaticallyRetrievingSessionKey)
                 {
                     _automaticallyRetrievingSessionKey = true;
@@ -110,6 +90,16 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
                                                                         });
                 }
 
+                return handle;
+            }
+
+            return ExecuteRequest(request, callback, state);
+        }
+
+        public IRequestAsyncHandle SendRequest<T>(RequestCallback<T> callback, object state, bool needSessionKey, ProtocolMethod method, string parameters)
+        {
+            if (_settingsRepository.SessionKey == null && needSessionKey)
+            {
                 var handle = new WaitRequestAsyncHandle(
                     (h) => _waitedRequests.Remove(h),
                     () =>
@@ -120,6 +110,16 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
                 {
                     _waitedRequests.Add(handle);
                 }
+                if (!_automaticallyRetrievingSessionKey)
+                {
+                    _automaticallyRetrievingSessionKey = true;
+                    GetSessionForDevice(_deviceRepository.DeviceId, (r, s) =>
+                                                                        {
+                                                                            _settingsRepository.SessionKey = r.Result.SessionKey;
+                                                                            _automaticallyRetrievingSessionKey = false;
+                                                                        });
+                }
+
                 return handle;
             }
 

@@ -35,6 +35,11 @@ namespace Veltenex.Client.Common.Logic.Services.Logging
 
         public void Write(LogItem logItem)
         {
+            lock (this)
+            {
+                _log += System.DateTime.Now.ToString(LogDateTimeFormat) + logItem + System.Environment.NewLine;
+                OnLogUpdated(_log);
+            }
         }
 
         protected virtual void OnLogUpdated(string log)
@@ -56,7 +61,8 @@ namespace Veltenex.Client.Common.Logic.Services.Logging
                 DeviceId = _deviceRepository.DeviceId,
                 LogLevel = LogLevel.All,
                 LogOutput = new MultipleLogOutput(outputs.ToArray()),
-                OSName = _deviceRepository.DeviceModel,
+                DeviceModel = _deviceRepository.DeviceModel,
+                OSName = _deviceRepository.SystemName,
                 OSVersion = _deviceRepository.SystemName + ' ' + _deviceRepository.SystemVersion,
             };
         }

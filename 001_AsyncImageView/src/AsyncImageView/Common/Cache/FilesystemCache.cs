@@ -118,7 +118,7 @@ namespace AsyncImageView.Common.Cache
 				try
 				{
 					//loading database from disk
-					if (File.Exists(DatabaseName))
+					if (File.Exists(_databaseFileName))
 					{
 						using (var stream = File.OpenRead(_databaseFileName))
 						{
@@ -137,7 +137,7 @@ namespace AsyncImageView.Common.Cache
 				catch (Exception)
 				{
 					File.Delete(_databaseFileName);
-					Directory.Delete(_databaseFolderName);
+					Directory.Delete(_databaseFolderName, true);
 					Directory.CreateDirectory(_databaseFolderName);
 					_dictionary = new Dictionary<string, StoredFileDetails>();
 				}
@@ -222,7 +222,7 @@ namespace AsyncImageView.Common.Cache
 			}
 			var strm = File.OpenWrite(filename);
 			var wrapper = new EventableStreamWrapper(strm);
-			dict.Add(image, wrapper);
+			lock (dict) dict.Add(image, wrapper);
 			wrapper.BytesWritten += HandleBytesWritten;
 			wrapper.Closing += HandleStreamClosed;
 			return wrapper;
@@ -232,8 +232,7 @@ namespace AsyncImageView.Common.Cache
 		{
 			var streamwrapper = sender as EventableStreamWrapper;
 			_processingStreamsTotalSize -= streamwrapper.Length;
-			var image = dict.First(x => x.Value == streamwrapper).Key;
-			dict.Remove(image);
+			lock (dict) dict.Remove(dict.First(x => x.Value == streamwrapper).Key);
 		}
 
 		public EventableStreamWrapper CreateStreamForReading(StoredFileDetails image)
@@ -340,16 +339,15 @@ namespace AsyncImageView.Common.Cache
 			{
 				if (!_workingThread.HasJobs)
 				{
-					var cloned = new Dictionary<string, StoredFileDetails>(Dictionary);
 					_workingThread.Schedule(() =>
 					{
 						DbWrittingLock.WaitOne();
 						try
 						{
 							string xdoc = null;
-							xdoc = JsonConvert.SerializeObject(cloned);
+							lock (_lock) xdoc = JsonConvert.SerializeObject(Dictionary);
 							var data = Encoding.UTF8.GetBytes(xdoc);
-							var stream = new IsolatedStorageFileStream(DatabaseName, FileMode.Create, FileAccess.Write, FileShare.None);
+							var stream = new FileStream(_databaseFileName, FileMode.Create, FileAccess.Write, FileShare.None);
 
 							stream.BeginWrite(data, 0, data.Length, EndWriteDatabaseToDisk, stream);
 						}
