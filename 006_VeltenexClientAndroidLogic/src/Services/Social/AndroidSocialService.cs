@@ -52,7 +52,7 @@ namespace Veltenex.Client.Android.Logic.Services.Social
                     return _facebookService;
                 case SocialNetwork.Twitter:
                     return _twitterService;
-                case SocialNetwork.VKontakte:
+                case SocialNetwork.Vkontakte:
                     return _vkontakteService;
                 default:
                     return null;
@@ -67,7 +67,7 @@ namespace Veltenex.Client.Android.Logic.Services.Social
                     return _fbAccount;
                 case SocialNetwork.Twitter:
                     return _twitterAccount;
-                case SocialNetwork.VKontakte:
+                case SocialNetwork.Vkontakte:
                     return _vkAccount;
                 default:
                     return null;
@@ -84,7 +84,7 @@ namespace Veltenex.Client.Android.Logic.Services.Social
                 case SocialNetwork.Twitter:
                     _twitterAccount = account;
                     break;
-                case SocialNetwork.VKontakte:
+                case SocialNetwork.Vkontakte:
                     _vkAccount = account;
                     break;
             }
