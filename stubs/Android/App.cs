@@ -151,6 +151,7 @@ namespace Android.App
 		public abstract IBinder OnBind(Intent intent);
 		public virtual void OnDestroy() { }
 		public void StopSelf() { Device.StopService(new Intent(this, GetType())); }
+		public void StopSelf(int startId) { StopSelf(); }
 	}
 
 	public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }

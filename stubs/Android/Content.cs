@@ -182,6 +182,7 @@ namespace Android.Content
 		public Intent PutExtra(string name, bool value) { extras[name] = value; return this; }
 		public Intent PutExtra(string name, double value) { extras[name] = value; return this; }
 		public bool HasExtra(string name) { return extras.ContainsKey(name); }
+		public void RemoveExtra(string name) { extras.Remove(name); }
 
 		T Extra<T>(string name, T defaultValue) { return extras.TryGetValue(name, out var v) && v is T t ? t : defaultValue; }
 		public virtual int GetIntExtra(string name, int defaultValue) { return Extra(name, defaultValue); }

@@ -15,8 +15,8 @@ namespace Java.Lang
 		public Object(IntPtr handle, JniHandleOwnership transfer) { SetHandle(handle, transfer); }
 
 		public IntPtr Handle { get; private set; }
-		public virtual IntPtr ThresholdClass => IntPtr.Zero;
-		public virtual Type ThresholdType => GetType();
+		protected virtual IntPtr ThresholdClass => IntPtr.Zero;
+		protected virtual Type ThresholdType => GetType();
 
 		protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
 		{
@@ -34,6 +34,14 @@ namespace Java.Lang
 	}
 
 	public partial interface ICharSequence : IJavaObject { }
+
+	public sealed partial class Long : Object
+	{
+		readonly long value;
+		public Long(long value) { this.value = value; }
+		public long LongValue() { return value; }
+		public override string ToString() { return value.ToString(); }
+	}
 
 	public partial class Throwable : System.Exception, IJavaObject
 	{
@@ -54,7 +62,6 @@ namespace Java.Interop
 {
 	public static partial class TypeManager
 	{
-		static readonly Dictionary<string, Type> Mappings = new Dictionary<string, Type>();
 		public static void RegisterPackages(string[] packages, Converter<string, Type>[] lookups) { }
 		public static string LookupTypeMapping(string[] mappings, string javaType) { return null; }
 	}
@@ -108,7 +115,7 @@ namespace Android.Runtime
 			object o = JNIEnv.Lookup((IntPtr)value);
 			if (o is string s) return "\"" + s + "\"";
 			if (o is System.Collections.IDictionary d) return "{" + string.Join(", ", d.Keys.Cast<object>().Select(k => k + "=" + d[k])) + "}";
-			return o == null ? "null" : o.GetType().Name;
+			return o == null ? "null" : o is Java.Lang.Long ? o.ToString() : o.GetType().Name;
 		}
 	}
 
