@@ -170,9 +170,10 @@ namespace Veltenex.Stubs.Shop
 						return;
 				}
 			}
-			catch (IOException) { }
-			catch (SocketException) { }
-			catch (ObjectDisposedException) { }
+			catch (Exception)
+			{
+				// The client went away or sent something that is not HTTP: drop the connection.
+			}
 			finally
 			{
 				lock (_clients)
@@ -333,6 +334,11 @@ namespace Veltenex.Stubs.Shop
 			catch (Exception e) when (e is JsonException || e is ArgumentException || e is FormatException || e is InvalidCastException)
 			{
 				response.Error = ProtocolError.ProtocolViolation.ToString();
+			}
+			catch (Exception e)
+			{
+				response.Error = ProtocolError.UnknownError.ToString();
+				Print(e.ToString());
 			}
 			Print("[api] " + (request != null ? request.Method : "?") + " -> " + (response.Error ?? "ok"));
 			return response;
