@@ -49,7 +49,7 @@ namespace Veltenex.Client.Android.Helpers
 			}
 		}
 
-		public static AlertInfo ShowDialog(string message, string title, View view, string okButtonTitle, Action onOk, string cancelButtonTitle, Action onCancel = null, bool dismissOnTouchOut = false, int priority = PriorityDefault)
+		public static AlertInfo ShowDialog(string message, string title, View view, string okButtonTitle = null, Action onOk = null, string cancelButtonTitle = null, Action onCancel = null, bool dismissOnTouchOut = false, int priority = PriorityDefault)
 		{
 			AlertInfo alert = new AlertInfo
 			{

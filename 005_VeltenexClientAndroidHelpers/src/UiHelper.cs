@@ -16,6 +16,7 @@ namespace Veltenex.Client.Android.Helpers
 	public static class UiHelper
 	{
 		private const GravityFlags UnspecifiedGravity = (GravityFlags)(-1);
+		public const GravityFlags CenterLeftRight = GravityFlags.CenterHorizontal;
 
 		private static Handler _uiHandler = new Handler(Looper.MainLooper);
 
@@ -80,7 +81,7 @@ namespace Veltenex.Client.Android.Helpers
 			}
 		}
 
-		public static int DpToPixels(int dp)
+		public static int DpToPixels(this int dp)
 		{
 			return (int) DpToPixels((float) dp);
 		}
@@ -210,7 +211,7 @@ namespace Veltenex.Client.Android.Helpers
 			layout.AddView(child, lp);
 		}
 
-		public static void AddViewInDpWithWeight(this LinearLayout layout, View child, int width, int height, float weight)
+		public static void AddViewInDpWithWeight(this LinearLayout layout, View child, int width, int height, float weight = 1)
 		{
 			if (width > 0)
 			{
