@@ -162,6 +162,7 @@ namespace Android.Content
 	{
 		public const string ActionDial = "android.intent.action.DIAL";
 		public const string ActionView = "android.intent.action.VIEW";
+		public const string ActionMain = "android.intent.action.MAIN";
 		readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
 		public Intent() { }
@@ -276,6 +277,7 @@ namespace Android.OS
 		internal readonly Dictionary<string, string> Values = new Dictionary<string, string>();
 		public string GetString(string key) { return Values.TryGetValue(key, out var v) ? v : null; }
 		public void PutString(string key, string value) { Values[key] = value; }
+		public ICollection<string> KeySet() { return Values.Keys; }
 	}
 
 	public partial interface IBinder : IJavaObject { }

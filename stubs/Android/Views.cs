@@ -64,6 +64,7 @@ namespace Android.Views
 	public abstract partial class Window : Java.Lang.Object
 	{
 		public abstract View CurrentFocus { get; }
+		public virtual View DecorView => null;
 		public virtual void ClearFlags(WindowManagerFlags flags) { }
 		public virtual void AddFlags(WindowManagerFlags flags) { }
 		public virtual void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
@@ -79,6 +80,7 @@ namespace Android.Views
 		sealed class WindowToken : Java.Lang.Object, Android.OS.IBinder { }
 
 		public override View CurrentFocus => Focus;
+		public override View DecorView => Content;
 
 		public void SetContent(View view)
 		{
@@ -198,12 +200,15 @@ namespace Android.Views
 
 		public virtual bool DispatchTouchEvent(MotionEvent e)
 		{
-			if (Touch != null && Enabled) {
-				var args = new TouchEventArgs(true, e);
-				Touch(this, args);
-				if (args.Handled) return true;
-			}
-			return OnTouchEvent(e);
+			return HandleTouch(e) || OnTouchEvent(e);
+		}
+
+		internal bool HandleTouch(MotionEvent e)
+		{
+			if (Touch == null || !Enabled) return false;
+			var args = new TouchEventArgs(true, e);
+			Touch(this, args);
+			return args.Handled;
 		}
 
 		public virtual bool OnTouchEvent(MotionEvent e)
@@ -398,11 +403,22 @@ namespace Android.Views
 		public override bool DispatchTouchEvent(MotionEvent e)
 		{
 			if (!OnInterceptTouchEvent(e)) {
-				var child = children.LastOrDefault(c => c.Visibility == ViewStates.Visible && IsChildShown(c) && Contains(c, TouchTarget));
-				if (child != null && child.DispatchTouchEvent(e)) return true;
+				for (int i = children.Count - 1; i >= 0; i--) {
+					var child = children[i];
+					if (child.Visibility != ViewStates.Visible || !IsChildShown(child)) continue;
+					if (Contains(child, TouchTarget)) {
+						if (child.DispatchTouchEvent(e)) return true;
+						break;
+					}
+					// a child drawn over the target's branch takes the touch when its Touch handler keeps it
+					if (ChildrenOverlap && child.HandleTouch(e)) return true;
+				}
 			}
 			return base.DispatchTouchEvent(e);
 		}
+
+		/// <summary>Whether children are drawn over each other (a frame), so an upper one sees a touch first.</summary>
+		protected virtual bool ChildrenOverlap => false;
 
 		internal static bool Contains(View ancestor, View view)
 		{

@@ -317,6 +317,7 @@ namespace Android.Widget
 		public virtual Drawable Foreground { get; set; }
 		public virtual void SetForegroundGravity(GravityFlags foregroundGravity) { }
 		protected override void OnLayout(bool changed, int left, int top, int right, int bottom) { }
+		protected override bool ChildrenOverlap => true;
 
 		public new partial class LayoutParams : MarginLayoutParams
 		{
