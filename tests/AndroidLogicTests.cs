@@ -28,13 +28,19 @@ using Location = Veltenex.Client.Common.Logic.Services.Communication.Protocol.Lo
 namespace Veltenex.Tests
 {
 	[Collection("Android")]
-	public class AndroidLogicTests
+	public class AndroidLogicTests : IDisposable
 	{
 		private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
 		public AndroidLogicTests()
 		{
 			Device.DataDir = Path.Combine(Path.GetTempPath(), "android-logic-" + Guid.NewGuid().ToString("N"));
+		}
+
+		public void Dispose()
+		{
+			if (Directory.Exists(Device.DataDir))
+				Directory.Delete(Device.DataDir, true);
 		}
 
 		private static ApplicationLogic StartLogic(string serverUrl = null)

@@ -40,8 +40,16 @@ namespace Veltenex.Client.Android.Logic.Services.Communication
                         restHandle.Abort();
                     }
                 });
+            var answered = false;
             restHandle = _client.ExecuteAsync(restRequest, restResponse =>
                 {
+                    // RestSharp calls again, with an error, when the callback throws
+                    if (answered)
+                    {
+                        return;
+                    }
+                    answered = true;
+
                     var response = ReadResponse<T>(restResponse);
                     var result = ProcessResponse(response, retryCount);
                     if (handle.Aborted || restResponse.ResponseStatus == ResponseStatus.Aborted)
