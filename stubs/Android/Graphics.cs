@@ -147,7 +147,7 @@ namespace Android.Graphics.Drawables
 	}
 
 	/// <summary>A drawable resource by id; there is no file behind it.</summary>
-	public sealed partial class ResourceDrawable : Drawable
+	public sealed partial class ResourceDrawable : BitmapDrawable
 	{
 		public ResourceDrawable(int id) { Id = id; }
 		public int Id { get; }

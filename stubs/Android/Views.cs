@@ -345,19 +345,22 @@ namespace Android.Views
 
 		public virtual void AddView(View child) { AddView(child, -1); }
 		public virtual void AddView(View child, int index) { AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams()); }
-		public virtual void AddView(View child, int width, int height) { AddView(child, -1, new LayoutParams(width, height)); }
+		public virtual void AddView(View child, int width, int height) { var p = GenerateDefaultLayoutParams(); p.Width = width; p.Height = height; AddView(child, -1, p); }
 		public virtual void AddView(View child, LayoutParams @params) { AddView(child, -1, @params); }
 
 		public virtual void AddView(View child, int index, LayoutParams @params)
 		{
 			if (child.Parent != null) throw new InvalidOperationException("The specified child already has a parent. You must call RemoveView() on the child's parent first.");
-			child.LayoutParameters = @params;
+			child.LayoutParameters = @params == null || CheckLayoutParams(@params) ? @params : GenerateLayoutParams(@params);
 			child.Parent = this;
 			if (index < 0 || index > children.Count) children.Add(child); else children.Insert(index, child);
 			if (AttachedWindow != null) child.DispatchAttached(AttachedWindow);
 		}
 
 		protected virtual LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
+		// each layout keeps its children's parameters in its own LayoutParams type, converting others on AddView
+		protected virtual bool CheckLayoutParams(LayoutParams p) { return true; }
+		protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) { return p; }
 
 		public virtual void RemoveView(View view)
 		{
@@ -449,7 +452,10 @@ namespace Android.Views
 		public partial class MarginLayoutParams : LayoutParams
 		{
 			public MarginLayoutParams(int width, int height) : base(width, height) { }
-			public MarginLayoutParams(LayoutParams source) : base(source) { }
+			public MarginLayoutParams(LayoutParams source) : base(source)
+			{
+				if (source is MarginLayoutParams m) SetMargins(m.LeftMargin, m.TopMargin, m.RightMargin, m.BottomMargin);
+			}
 			public int LeftMargin { get; set; }
 			public int TopMargin { get; set; }
 			public int RightMargin { get; set; }

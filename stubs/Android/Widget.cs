@@ -279,6 +279,9 @@ namespace Android.Widget
 		public virtual void SetVerticalGravity(GravityFlags gravity) { }
 		public virtual float WeightSum { get; set; }
 		public virtual bool BaselineAligned { get; set; }
+		protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) { return p is LayoutParams; }
+		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) { return new LayoutParams(p); }
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return Orientation == Orientation.Vertical ? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent) : new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
 
 		public new partial class LayoutParams : MarginLayoutParams
 		{
@@ -300,11 +303,15 @@ namespace Android.Widget
 	public partial class TableRow : LinearLayout
 	{
 		public TableRow(Context context) : base(context) { }
+		protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) { return p is LayoutParams; }
+		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) { return new LayoutParams(p); }
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
 
 		public new partial class LayoutParams : LinearLayout.LayoutParams
 		{
 			public LayoutParams() : base(MatchParent, WrapContent) { }
 			public LayoutParams(int width, int height) : base(width, height) { }
+			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public int Span { get; set; } = 1;
 			public int Column { get; set; } = -1;
 		}
@@ -318,11 +325,15 @@ namespace Android.Widget
 		public virtual void SetForegroundGravity(GravityFlags foregroundGravity) { }
 		protected override void OnLayout(bool changed, int left, int top, int right, int bottom) { }
 		protected override bool ChildrenOverlap => true;
+		protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) { return p is LayoutParams; }
+		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) { return new LayoutParams(p); }
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent); }
 
 		public new partial class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
+			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public GravityFlags Gravity { get; set; } = (GravityFlags)(-1);
 		}
 	}
@@ -348,12 +359,16 @@ namespace Android.Widget
 	public partial class RelativeLayout : ViewGroup
 	{
 		public RelativeLayout(Context context) : base(context) { }
+		protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) { return p is LayoutParams; }
+		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) { return new LayoutParams(p); }
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
 		public virtual void SetGravity(GravityFlags gravity) { }
 
 		public new partial class LayoutParams : MarginLayoutParams
 		{
 			readonly Dictionary<LayoutRules, int> rules = new Dictionary<LayoutRules, int>();
 			public LayoutParams(int width, int height) : base(width, height) { }
+			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public virtual bool AlignWithParent { get; set; }
 			public virtual void AddRule(LayoutRules verb) { rules[verb] = -1; }
 			public virtual void AddRule(LayoutRules verb, int anchor) { rules[verb] = anchor; }
@@ -484,6 +499,9 @@ namespace Android.Widget
 		/// <summary>The position of a row shown by this view, or -1 when the view is not one of its rows.</summary>
 		public virtual int GetPositionForView(View view) { return -1; }
 
+		/// <summary>Whether a tap on the row is an item click (not for unselectable headers or disabled items).</summary>
+		public virtual bool IsSelectableRow(View row) { return GetPositionForView(row) >= 0; }
+
 		public override bool OnTouchEvent(MotionEvent e)
 		{
 			var row = Enumerable.Range(0, ChildCount).Select(GetChildAt).FirstOrDefault(c => Contains(c, TouchTarget));
@@ -495,7 +513,7 @@ namespace Android.Widget
 		protected virtual void OnRowTapped(View row)
 		{
 			int position = GetPositionForView(row);
-			if (position >= 0) PerformItemClick(row, position, position);
+			if (IsSelectableRow(row)) PerformItemClick(row, position, position);
 		}
 
 		public partial class ItemClickEventArgs : EventArgs
@@ -601,6 +619,14 @@ namespace Android.Widget
 		}
 
 		public override int GetPositionForView(View view) { return Rows.IndexOf(view); }
+		protected readonly HashSet<View> Unselectable = new HashSet<View>();
+
+		public override bool IsSelectableRow(View row)
+		{
+			int position = Rows.IndexOf(row) - Headers.Count;
+			if (position < -Headers.Count || Unselectable.Contains(row)) return false;
+			return position < 0 || adapter == null || position >= adapter.Count || adapter.IsEnabled(position);
+		}
 
 		public virtual void SetItemChecked(int position, bool value)
 		{
@@ -636,9 +662,9 @@ namespace Android.Widget
 		public int HeaderViewsCount => Headers.Count;
 		public int FooterViewsCount => Footers.Count;
 
-		public virtual void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { Headers.Add(v); PostRefresh(); }
+		public virtual void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { Headers.Add(v); if (!isSelectable) Unselectable.Add(v); PostRefresh(); }
 		public virtual void AddHeaderView(View v) { AddHeaderView(v, null, true); }
-		public virtual void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { Footers.Add(v); PostRefresh(); }
+		public virtual void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { Footers.Add(v); if (!isSelectable) Unselectable.Add(v); PostRefresh(); }
 		public virtual void AddFooterView(View v) { AddFooterView(v, null, true); }
 		public virtual bool RemoveFooterView(View v) { var removed = Footers.Remove(v); PostRefresh(); return removed; }
 		public virtual bool RemoveHeaderView(View v) { var removed = Headers.Remove(v); PostRefresh(); return removed; }
@@ -721,6 +747,8 @@ namespace Android.Widget
 			}
 			return list;
 		}
+
+		public override bool IsSelectableRow(View row) { return positions.ContainsKey(row) || base.IsSelectableRow(row); }
 
 		protected override void OnRowTapped(View row)
 		{

@@ -34,6 +34,7 @@ namespace Launcher
 		readonly Stack<Activity> activities = new Stack<Activity>();
 		readonly List<object> numbered = new List<object>();
 		readonly Assembly app;
+		static readonly Dictionary<int, string> DrawableNames = new Dictionary<int, string>();
 
 		/// <summary>Exceptions thrown by the app on the UI thread (the phone would have shown a crash).</summary>
 		public readonly List<Exception> Errors = new List<Exception>();
@@ -51,6 +52,9 @@ namespace Launcher
 			Device.VersionName = this.app.GetName().Version?.ToString(3) ?? "1.0";
 			Device.ActivityStarter = Follow;
 			HttpWatch.Start();
+			// names of drawable ids (the app's generated Resource.Drawable), to tell image buttons apart
+			foreach (var field in this.app.GetTypes().Where(t => t.Name == "Drawable" && t.DeclaringType?.Name == "Resource").SelectMany(t => t.GetFields()))
+				if (field.GetValue(null) is int id) DrawableNames.TryAdd(id, field.Name);
 			if (serverUrl != null)
 				Application.Context.GetSharedPreferences(SettingsName, FileCreationMode.Private).Edit().PutString(ServerUrlKey, serverUrl).Commit();
 		}
@@ -189,7 +193,8 @@ namespace Launcher
 			if (windows.Count > 0) sb.AppendLine("== screen ==");
 			if (Activity == null) sb.AppendLine("(no activity: the app has finished)");
 			else Render(Activity.Window.DecorView, sb, 0);
-			foreach (var e in Errors) sb.AppendLine("error: " + e.GetType().Name + ": " + e.Message);
+			foreach (var e in Errors)
+				sb.AppendLine("error: " + e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", (e.StackTrace ?? "").Split('\n').Take(4)));
 			Errors.Clear();
 			return sb.ToString();
 		}
@@ -204,7 +209,7 @@ namespace Launcher
 		{
 			if (view == null || view.Visibility != ViewStates.Visible) return;
 			var pad = new string(' ', depth * 2);
-			bool row = view.Parent is AdapterView;
+			bool row = view.Parent is AdapterView list && list.IsSelectableRow(view);
 			if (view is MapView map) {
 				sb.AppendLine(pad + "map" + (map.Map.CameraPosition != null ? " at " + map.Map.CameraPosition.Target : ""));
 				foreach (var marker in map.Map.Markers)
@@ -281,7 +286,8 @@ namespace Launcher
 			if (view is ICheckable c) text = (c.Checked ? "[x] " : "[ ] ") + text;
 			if (view is RatingBar rb) text = $"rating {rb.Rating}/{rb.NumStars}";
 			else if (view is ProgressBar pb) text = pb.Indeterminate ? "(busy)" : $"progress {pb.Progress}/{pb.Max}";
-			if (view is ImageView && view.HasClickHandler) text = "(image button)";
+			if (view is ImageView image && view.HasClickHandler)
+				text = "(image " + ((image.Drawable ?? view.Background) is Android.Graphics.Drawables.ResourceDrawable r && DrawableNames.TryGetValue(r.Id, out var name) ? name : "button") + ")";
 			if (view is Android.Webkit.WebView web) text = "web page " + (web.Url ?? "(html)");
 			if (string.IsNullOrEmpty(text)) return IsInteractive(view) ? "(button)" : null;
 			if (!view.Enabled) state.Add("disabled");
