@@ -45,6 +45,8 @@ namespace Launcher
 		{
 			this.app = app ?? FindApp();
 			Device.DataDir = Path.GetFullPath(dataDir);
+			// the app's ApplicationData folder, as on the phone: files/.config in its data folder
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Device.DataDir, "files", ".config")).FullName);
 			Directory.CreateDirectory(Device.DataDir);
 			Device.UiThreadId = Environment.CurrentManagedThreadId;
 			Device.PackageName = this.app.GetName().Name;
@@ -248,7 +250,13 @@ namespace Launcher
 
 		static bool IsInteractive(View view)
 		{
-			return view.Enabled && (view.HasClickHandler || view is EditText || view is CompoundButton || view is ICheckable || (view is RatingBar r && !r.IsIndicator));
+			return view.Enabled && (view.HasClickHandler || view is EditText || view is CompoundButton || view is ICheckable || (view is RatingBar r && !r.IsIndicator) || HandlesTouch(view));
+		}
+
+		// a plain view of the app that reads touches itself (a slider, say): it takes drags
+		static bool HandlesTouch(View view)
+		{
+			return !(view is ViewGroup) && view.GetType().GetMethod("OnTouchEvent").DeclaringType.Assembly != typeof(View).Assembly;
 		}
 
 		static string Summary(View view)
@@ -286,6 +294,9 @@ namespace Launcher
 			if (view is ICheckable c) text = (c.Checked ? "[x] " : "[ ] ") + text;
 			if (view is RatingBar rb) text = $"rating {rb.Rating}/{rb.NumStars}";
 			else if (view is ProgressBar pb) text = pb.Indeterminate ? "(busy)" : $"progress {pb.Progress}/{pb.Max}";
+			if (view is ImageView picture && picture.Drawable is Android.Graphics.Drawables.BitmapDrawable bitmap && !(bitmap is Android.Graphics.Drawables.ResourceDrawable) && bitmap.Bitmap != null)
+				text = $"image {bitmap.Bitmap.Width}x{bitmap.Bitmap.Height}";
+			if (HandlesTouch(view)) text = "(drag area)";
 			if (view is ImageView image && view.HasClickHandler)
 				text = "(image " + ((image.Drawable ?? view.Background) is Android.Graphics.Drawables.ResourceDrawable r && DrawableNames.TryGetValue(r.Id, out var name) ? name : "button") + ")";
 			if (view is Android.Webkit.WebView web) text = "web page " + (web.Url ?? "(html)");
@@ -355,6 +366,26 @@ namespace Launcher
 			Tap(n);
 			Run(() => field.Text = text);
 			if (field is EditText edit) Run(() => edit.SetSelection(text.Length));
+			Pump();
+		}
+
+		/// <summary>Drags a finger across view n, from one place to another given as parts (0 to 1) of its width.</summary>
+		public void Drag(int n, float from, float to)
+		{
+			if (!(Target(n) is View view)) throw new ArgumentException("view " + n + " takes no drag");
+			long now = Android.Views.Animations.AnimationUtils.CurrentAnimationTimeMillis();
+			MotionEvent At(MotionEventActions action, float part, long time)
+			{
+				var e = new MotionEvent(action, now, time);
+				e.OffsetLocation(part * view.Width - e.GetX(), 0);
+				return e;
+			}
+			View.TouchTarget = view;
+			try {
+				Run(() => view.DispatchTouchEvent(At(MotionEventActions.Down, from, now)));
+				Run(() => view.DispatchTouchEvent(At(MotionEventActions.Move, (from + to) / 2, now + 50)));
+				Run(() => view.DispatchTouchEvent(At(MotionEventActions.Up, to, now + 100)));
+			} finally { View.TouchTarget = null; }
 			Pump();
 		}
 

@@ -14,6 +14,7 @@ namespace Launcher
   tap N | tap ""text""      tap view N, or the first numbered view showing the text
   type N text             type the text into field N (a rating bar takes a number)
   enter N                 press the keyboard's action key in field N
+  drag N FROM TO          drag a finger across view N, FROM and TO as parts (0 to 1) of its width
   back                    the back key
   wait                    wait until requests and posted work are done
   location LAT LON        a location fix
@@ -53,6 +54,10 @@ namespace Launcher
 							break;
 						case "type": host.Type(int.Parse(parts[1]), parts.Length > 2 ? parts[2] : ""); break;
 						case "enter": host.Enter(int.Parse(parts[1])); break;
+						case "drag":
+							var d = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+							host.Drag(int.Parse(d[1]), float.Parse(d[2], CultureInfo.InvariantCulture), float.Parse(d[3], CultureInfo.InvariantCulture));
+							break;
 						case "back": host.Back(); break;
 						case "wait": host.Wait(); break;
 						case "location":

@@ -257,7 +257,10 @@ namespace Veltenex.Stubs.Shop
 					return Json(Dispatch(json));
 			}
 			else if (ownHost && path.StartsWith("/img/"))
+			{
+				Print("[img] " + verb + " " + path);
 				return new Reply { ContentType = "image/png", Body = _placeholderPng };
+			}
 			else if (ownHost && path.StartsWith("/social/"))
 				return SocialPage(path.Substring("/social/".Length).Split('?')[0]);
 			else if (ownHost && path.StartsWith("/blank.html"))
