@@ -1,18 +1,34 @@
 using System;
+using System.Globalization;
 using System.IO;
-using Launcher;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
 using Veltenex.Stubs.Shop;
 using Xunit;
 
 namespace Veltenex.Tests
 {
-	/// <summary>The app as a user meets it: the replacement server in-process and the phone (the launcher's Host) on a fresh data folder.</summary>
+	/// <summary>The app as a user meets it: the replacement server in-process and the phone (the launcher's Host) on a fresh data folder.
+	/// Each start loads the app into its own AssemblyLoadContext, so its static state begins anew, as in a new process;
+	/// Host is therefore the launcher's Launcher.Host seen through dynamic.</summary>
 	public sealed class AppHarness : IDisposable
 	{
+		sealed class AppProcess : AssemblyLoadContext
+		{
+			protected override Assembly Load(AssemblyName name)
+			{
+				var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+				return File.Exists(path) && !name.Name.StartsWith("System.") ? LoadFromAssemblyPath(path) : null;
+			}
+		}
+
+		readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+		IDisposable _reflectionContext;
 		public readonly ShopServer Server;
 		public readonly StringWriter ServerLog = new StringWriter();
 		public readonly string DataDir = Path.Combine(Path.GetTempPath(), "veltenex-test-" + Guid.NewGuid().ToString("N"));
-		public Host Host { get; private set; }
+		public dynamic Host { get; private set; }
 
 		public AppHarness()
 		{
@@ -24,7 +40,13 @@ namespace Veltenex.Tests
 		/// <summary>Starts (or, after Stop, starts again) the app with the same data folder and waits until it settles.</summary>
 		public string Start()
 		{
-			Host = new Host(DataDir, Server.Url);
+			var process = new AppProcess();
+			_reflectionContext?.Dispose();
+			// types named in saved data (BinaryFormatter) resolve in this start's context
+			_reflectionContext = process.EnterContextualReflection();
+			var host = process.LoadFromAssemblyName(new AssemblyName("Launcher")).GetType("Launcher.Host");
+			var app = process.LoadFromAssemblyName(new AssemblyName("VeltenexClientAndroidPhone"));
+			Host = Activator.CreateInstance(host, DataDir, Server.Url, app);
 			Host.Start();
 			return Wait();
 		}
@@ -33,8 +55,8 @@ namespace Veltenex.Tests
 		public string Wait()
 		{
 			Host.Wait();
-			Assert.Empty(Host.Errors);
-			return Host.Screen();
+			Assert.Equal(0, (int)Host.Errors.Count);
+			return (string)Host.Screen();
 		}
 
 		/// <summary>Taps the first numbered view showing the text and returns the screen once the app has settled.</summary>
@@ -55,7 +77,10 @@ namespace Veltenex.Tests
 		public void Dispose()
 		{
 			Host?.Stop();
+			_reflectionContext?.Dispose();
 			Server.Stop();
+			Thread.CurrentThread.CurrentCulture = _culture;
+			Thread.CurrentThread.CurrentUICulture = _culture;
 			try { Directory.Delete(DataDir, true); } catch (IOException) { }
 		}
 	}
