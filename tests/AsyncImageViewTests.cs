@@ -10,6 +10,8 @@ using Xunit;
 
 namespace Veltenex.Tests
 {
+	// in the Android collection: it sets XDG_CONFIG_HOME (the ApplicationData folder), as the launcher does for each start
+	[Collection("Android")]
 	public class AsyncImageViewTests
 	{
 		static readonly byte[] Image = Enumerable.Range(0, 40000).Select(i => (byte)i).ToArray();
