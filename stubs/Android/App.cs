@@ -247,7 +247,11 @@ namespace Android.App
 		public virtual void SetContentView(View view) { window.SetContent(view); }
 		public virtual void SetTitle(string title) { Title = title; }
 		public virtual void SetCancelable(bool flag) { Cancelable = flag; }
-		public virtual void SetCanceledOnTouchOutside(bool cancel) { }
+		public virtual void SetCanceledOnTouchOutside(bool cancel) { CanceledOnTouchOutside = cancel; }
+		internal bool CanceledOnTouchOutside;
+
+		/// <summary>A touch outside the dialog: it is modal, and cancels when so set.</summary>
+		public void TouchOutside() { if (CanceledOnTouchOutside) Cancel(); }
 
 		public virtual void Show()
 		{

@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android (the Android platform), not the real thing: graphics, drawables, text, util and
 // webkit. Nothing is drawn: bitmaps keep their size, drawables keep what the code reads back, Html.FromHtml
-// gives the plain text, WebView tells its client that a page started and finished loading.
+// gives the plain text, WebView fetches http pages and follows redirects, telling its client of each URL.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -371,7 +371,7 @@ namespace Android.Webkit
 		public virtual bool ShouldOverrideUrlLoading(WebView view, string url) { return false; }
 	}
 
-	/// <summary>Shows no page: keeps the URL or HTML, and tells its client the page started and finished.</summary>
+	/// <summary>Shows no page: keeps the URL or HTML; an http page is fetched, and its client hears it start and finish.</summary>
 	public partial class WebView : ViewGroup
 	{
 		WebViewClient client = new WebViewClient();
@@ -381,10 +381,29 @@ namespace Android.Webkit
 		public string Data { get; private set; }
 		public virtual void SetWebViewClient(WebViewClient client) { this.client = client ?? new WebViewClient(); }
 
+		static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false });
+
 		public virtual void LoadUrl(string url)
 		{
 			Url = url;
-			Android.OS.Looper.Enqueue(() => { client.OnPageStarted(this, url, null); client.OnPageFinished(this, url); }, 0);
+			Android.OS.Looper.Enqueue(() => Load(url, false), 0);
+		}
+
+		/// <summary>Fetches an http(s) page as a browser would and follows its redirects; the client hears of each URL on the way.</summary>
+		void Load(string url, bool redirected)
+		{
+			if (redirected && client.ShouldOverrideUrlLoading(this, url)) return;
+			Url = url;
+			client.OnPageStarted(this, url, null);
+			if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || !uri.Scheme.StartsWith("http")) { client.OnPageFinished(this, url); return; }
+			Http.GetAsync(uri).ContinueWith(t => {
+				var location = t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion ? t.Result.Headers.Location : null;
+				Android.OS.Looper.Enqueue(() => {
+					if (Url != url) return;
+					if (location != null) Load(new Uri(uri, location).AbsoluteUri, true);
+					else client.OnPageFinished(this, url);
+				}, 0);
+			});
 		}
 
 		public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)

@@ -826,6 +826,9 @@ namespace Android.Widget
 
 		public virtual void Update(int width, int height) { Width = width; Height = height; }
 
+		/// <summary>A touch outside the popup: it is modal, and closes when outside touches or focus are allowed.</summary>
+		public void TouchOutside() { if (OutsideTouchable || Focusable) Dismiss(); }
+
 		public virtual void Dismiss()
 		{
 			if (!IsShowing) return;

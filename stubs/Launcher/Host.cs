@@ -216,6 +216,7 @@ namespace Launcher
 				sb.AppendLine(pad + "map" + (map.Map.CameraPosition != null ? " at " + map.Map.CameraPosition.Target : ""));
 				foreach (var marker in map.Map.Markers)
 					sb.AppendLine($"{pad}  [{Number(marker)}] marker \"{marker.Title}\" at {marker.Position}" + (marker.InfoWindowShown ? " (info shown)" : ""));
+				for (int i = 0; i < map.ChildCount; i++) Render(map.GetChildAt(i), sb, depth + 1);
 				return;
 			}
 			if (view is ViewGroup group && !(view is Android.Webkit.WebView)) {
@@ -325,6 +326,15 @@ namespace Launcher
 			} else {
 				var view = (View)target;
 				var root = view.RootView;
+				// windows are modal: a touch below the top one only tells that one it was touched outside
+				object top;
+				lock (Device.Windows) top = Device.Windows.LastOrDefault();
+				var topRoot = top is Dialog d ? d.ContentView : (top as PopupWindow)?.ContentView;
+				if (top != null && topRoot != root) {
+					Run(() => { if (top is Dialog dialog) dialog.TouchOutside(); else ((PopupWindow)top).TouchOutside(); });
+					Pump();
+					return;
+				}
 				View.TouchTarget = view;
 				long now = Android.Views.Animations.AnimationUtils.CurrentAnimationTimeMillis();
 				try {
