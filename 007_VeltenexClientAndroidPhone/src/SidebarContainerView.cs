@@ -15,6 +15,7 @@ using Veltenex.Client.Android.Helpers;
 using Veltenex.Client.Android.Phone.Controls;
 using Veltenex.Client.Android.Phone.Screens.Auth;
 using Veltenex.Client.Android.Phone.Screens;
+using Veltenex.Client.Android.Phone.Screens.DebugScreens;
 using Veltenex.Client.Common.Logic;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
@@ -157,7 +158,7 @@ namespace Veltenex.Client.Android.Phone
 
             _dataSetObservable = new DataSetObservable();
 
-            MainMenu = MainMenu ?? new List<string> { LoginTitle, SettingsTitle };
+            MainMenu = MainMenu ?? new List<string> { LoginTitle, SettingsTitle, "AnalyticsDebug", "CommunicationDebug", "LoggingDebug", "ProtocolDebug" };
 
             _drawerLayout = new DrawerLayout(context);
             _drawerLayout.SetScrimColor(0x7F000000);
@@ -283,6 +284,10 @@ namespace Veltenex.Client.Android.Phone
                 case 1:
                     HandleSettingsClick();
                     break;
+                case 2: AnalyticsDebugView.Instance.Navigate(); break;
+                case 3: CommunicationDebugView.Instance.Navigate(); break;
+                case 4: LoggingDebugView.Instance.Navigate(); break;
+                case 5: ProtocolDebugView.Instance.Navigate(); break;
             }
         }
 
