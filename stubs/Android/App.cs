@@ -425,6 +425,7 @@ namespace Android.Locations
 		sealed class Alert { public double Lat, Lon; public float Radius; public PendingIntent Intent; public bool Inside; }
 		static readonly List<Alert> Alerts = new List<Alert>();
 		static readonly List<KeyValuePair<string, ILocationListener>> Listeners = new List<KeyValuePair<string, ILocationListener>>();
+		static readonly HashSet<ILocationListener> Single = new HashSet<ILocationListener>();
 		static Location last;
 
 		/// <summary>Providers the device has switched on.</summary>
@@ -439,7 +440,11 @@ namespace Android.Locations
 			lock (Listeners) Listeners.Add(new KeyValuePair<string, ILocationListener>(provider, listener));
 		}
 
-		public void RequestSingleUpdate(string provider, ILocationListener listener, Looper looper) { RequestLocationUpdates(provider, 0, 0, listener); }
+		public void RequestSingleUpdate(string provider, ILocationListener listener, Looper looper)
+		{
+			lock (Listeners) Single.Add(listener);
+			RequestLocationUpdates(provider, 0, 0, listener);
+		}
 		public void RemoveUpdates(ILocationListener listener) { lock (Listeners) Listeners.RemoveAll(l => l.Value == listener); }
 
 		public void AddProximityAlert(double latitude, double longitude, float radius, long expiration, PendingIntent intent)
@@ -454,7 +459,10 @@ namespace Android.Locations
 		{
 			var fix = last = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude, Accuracy = 10 };
 			List<KeyValuePair<string, ILocationListener>> listeners;
-			lock (Listeners) listeners = Listeners.ToList();
+			lock (Listeners) {
+				listeners = Listeners.ToList();
+				Listeners.RemoveAll(l => Single.Remove(l.Value));
+			}
 			foreach (var l in listeners) Looper.Enqueue(() => l.Value.OnLocationChanged(fix), 0);
 			List<Alert> alerts;
 			lock (Alerts) alerts = Alerts.ToList();

@@ -158,7 +158,7 @@ namespace Veltenex.Stubs.Shop
 					Id = s.Id, Name = s.Name, Address = s.Address, Location = s.Location, IsPostamat = s.IsPostamat,
 					Metro = s.Metro == null ? null : new MetroInfo {
 						Station = s.Metro.Station,
-						Line = new MetroLineInfo { Id = s.Metro.Line.Id, Name = s.Metro.Line.Name, Img = ImageUrl(s.Metro.Line.Img, "s") }
+						Line = new MetroLineInfo { Id = s.Metro.Line.Id, Name = s.Metro.Line.Name, Img = s.Metro.Line.Img }
 					}
 				}).ToList()
 			};

@@ -61,7 +61,9 @@ namespace Veltenex.Client.Android.Logic.Services.LocationService
 
         public override bool CheckRegionMonitorAvailable(bool showAlertOnNotAvailable)
         {
-            return _locationManager.IsProviderEnabled(LocationManager.NetworkProvider);
+            // Android has no permission prompt to show here: the caller that wants the user told goes on,
+            // and StartRegionMonitor's failure brings up its message
+            return showAlertOnNotAvailable || _locationManager.IsProviderEnabled(LocationManager.NetworkProvider);
         }
 
         public override void StartRegionMonitor(IEnumerable<StoreInfo> stores, Action<bool> resultCallback)
