@@ -126,6 +126,7 @@ namespace Veltenex.Stubs.Shop
 				try { client = listener.AcceptTcpClient(); }
 				catch (SocketException) { return; }
 				catch (ObjectDisposedException) { return; }
+				catch (InvalidOperationException) { return; } // stopped before it listened
 				lock (_clients)
 					_clients.Add(client);
 				new Thread(() => Serve(client)) { IsBackground = true }.Start();
