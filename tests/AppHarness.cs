@@ -30,9 +30,10 @@ namespace Veltenex.Tests
 		public readonly string DataDir = Path.Combine(Path.GetTempPath(), "veltenex-test-" + Guid.NewGuid().ToString("N"));
 		public dynamic Host { get; private set; }
 
-		public AppHarness()
+		/// <param name="seedPath">the server's data file, when a test needs data other than the shipped seed</param>
+		public AppHarness(string seedPath = null)
 		{
-			Server = new ShopServer { Log = TextWriter.Synchronized(ServerLog) };
+			Server = new ShopServer(seedPath: seedPath) { Log = TextWriter.Synchronized(ServerLog) };
 			Server.Start();
 			Start();
 		}

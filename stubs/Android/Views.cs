@@ -173,6 +173,8 @@ namespace Android.Views
 		/// <summary>True when the view reacts to a tap (a click listener, a check or a text field).</summary>
 		public bool HasClickHandler => click != null || clickListener != null || DefaultClick != null;
 		internal Action DefaultClick;
+		/// <summary>True when the view has its own touch handler.</summary>
+		public bool HasTouchHandler => Touch != null;
 
 		public event EventHandler Click { add { click += value; Clickable = true; } remove { click -= value; } }
 		public event EventHandler<LongClickEventArgs> LongClick;
