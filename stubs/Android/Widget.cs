@@ -252,6 +252,7 @@ namespace Android.Widget
 		public virtual float StepSize { get; set; } = 0.5f;
 		public virtual bool IsIndicator { get; set; }
 		public virtual float Rating { get => rating; set => SetRating(value, false); }
+		public bool HasChangeListener => RatingBarChange != null;
 
 		/// <summary>What a touch on the stars does (the host types a number into the bar).</summary>
 		public void SetRating(float value, bool fromUser)
