@@ -37,7 +37,14 @@ namespace Veltenex.Client.Android.Logic.Services.Communication
                 {
                     if (restHandle != null)
                     {
-                        restHandle.Abort();
+                        try
+                        {
+                            restHandle.Abort();
+                        }
+                        catch (NullReferenceException)
+                        {
+                            // .NET's HttpWebRequest throws when aborted before it has started; the callback drops the answer
+                        }
                     }
                 });
             var answered = false;
