@@ -63,7 +63,11 @@ namespace Veltenex.Tests
 		/// <summary>Taps the first numbered view showing the text and returns the screen once the app has settled.</summary>
 		public string Tap(string text)
 		{
-			Host.Tap(text);
+			// on a busy machine a reply may come after the quiet spell Wait allows: the view is waited for a few times more
+			for (int i = 0; ; i++) {
+				try { Host.Tap(text); break; }
+				catch (ArgumentException) when (i < 10) { Host.Wait(); }
+			}
 			return Wait();
 		}
 

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -20,9 +22,12 @@ namespace Veltenex.Tests
 			_output = output;
 		}
 
-		// the screen as the test reads it: ru-RU digit groups with plain spaces; kept for the test's output
-		string Screen(string screen)
+		// the screen as the test reads it once the app shows no wait indicator (a slow reply may come after the quiet
+		// spell Wait allows): ru-RU digit groups with plain spaces; kept for the test's output
+		string Screen(AppHarness app, string screen)
 		{
+			for (int i = 0; i < 10 && (screen.Contains("(busy)") || screen.Contains("progress 0/100")); i++)
+				screen = app.Wait();
 			_output.WriteLine(screen);
 			return screen.Replace('\u00A0', ' ');
 		}
@@ -40,7 +45,7 @@ namespace Veltenex.Tests
 		string Back(AppHarness app)
 		{
 			app.Host.Back();
-			return Screen(app.Wait());
+			return Screen(app, app.Wait());
 		}
 
 		static string Line(string screen, string text)
@@ -57,30 +62,30 @@ namespace Veltenex.Tests
 		string OpenCategory(AppHarness app, string category, string subcategory)
 		{
 			app.Host.Tap(1);
-			app.Tap("Каталог");
-			app.Tap(category);
-			return Screen(app.Tap(subcategory));
+			Screen(app, app.Tap("Каталог"));
+			Screen(app, app.Tap(category));
+			return Screen(app, app.Tap(subcategory));
 		}
 
 		[Fact]
 		public void J4_SalesShowCardsOpenProductsAndSaveTheProductOfTheDay()
 		{
 			using (var app = new AppHarness()) {
-				var screen = Screen(app.ChooseCity());
+				var screen = Screen(app, app.ChooseCity());
 				var day = Line(screen, "Товар дня");
 				Assert.Matches(@"Товар дня \| \d\d:\d\d:\d\d \|.*\d Р в рознице \| -\d+ %", day);
 				Assert.Matches(@"Новинки \| image 16x16 \| \S+", Line(screen, "Новинки"));
 				Assert.Matches(@"Набор товаров \| \d\d:\d\d:\d\d \| image 16x16 \| Новогодний набор \| Подарки к Новому году", Line(screen, "Набор товаров"));
 
 				var name = day.Split(" | ")[3];
-				var product = Screen(app.Tap("Товар дня"));
+				var product = Screen(app, app.Tap("Товар дня"));
 				Assert.Contains("Товар дня", product);
 				Assert.Contains(name, product);
 				var saved = (string)JObject.Parse(File.ReadAllText(Path.Combine(app.DataDir, "shared_prefs", "veltenex.settings.json")))["ProductOfTheDay"];
 				Assert.Contains(name.Substring(name.IndexOf(' ') + 1), Encoding.UTF8.GetString(Convert.FromBase64String(saved.Substring(2))));
 
 				var newName = Line(Back(app), "Новинки").Split(" | ")[2];
-				product = Screen(app.Tap("Новинки"));
+				product = Screen(app, app.Tap("Новинки"));
 				Assert.Contains(newName, product);
 				Assert.Contains("Купить", product);
 			}
@@ -95,7 +100,7 @@ namespace Veltenex.Tests
 				foreach (var p in s["Products"]) ((JObject)p).Remove("New");
 			});
 			using (var app = new AppHarness(seed)) {
-				var screen = Screen(app.ChooseCity());
+				var screen = Screen(app, app.ChooseCity());
 				Assert.Contains("Сожалеем, в вашем городе нет акций", screen);
 				Assert.DoesNotContain("Товар дня", screen);
 			}
@@ -106,13 +111,13 @@ namespace Veltenex.Tests
 		{
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
-				var screen = Screen(app.Tap("Набор товаров"));
+				var screen = Screen(app, app.Tap("Набор товаров"));
 				Assert.Matches(@"\d+ (день|дня|дней) и \d+ (час|часа|часов)", screen);
 				Assert.Equal(5, Count(screen, "image 16x16 |"));
 				Assert.Contains("Vega Смартфон Vega One 128 ГБ | 29 990 \uF888 | 34 990 Р | -14%", screen);
 				Assert.Contains("Портативная колонка Boom 10 | 3 990", screen);
 
-				screen = Screen(app.Tap("Смартфон Vega One 128"));
+				screen = Screen(app, app.Tap("Смартфон Vega One 128"));
 				Assert.Contains("Новогодний набор", screen);
 				Assert.Contains("Vega Смартфон Vega One 128 ГБ", screen);
 			}
@@ -127,10 +132,10 @@ namespace Veltenex.Tests
 			});
 			using (var app = new AppHarness(seed)) {
 				app.ChooseCity();
-				var screen = Screen(app.Tap("Набор товаров"));
+				var screen = Screen(app, app.Tap("Набор товаров"));
 				Assert.Contains("Время проведения акции истекло", screen);
 
-				screen = Screen(app.Tap("Робот-пылесос"));
+				screen = Screen(app, app.Tap("Робот-пылесос"));
 				Assert.Contains("00:00:00", screen);
 				Assert.Contains("Купить (disabled)", screen);
 			}
@@ -142,23 +147,23 @@ namespace Veltenex.Tests
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
 				app.Host.Tap(1);
-				var screen = Screen(app.Tap("Каталог"));
+				var screen = Screen(app, app.Tap("Каталог"));
 				foreach (var name in new[] { "ТВ, аудио, видео", "Компьютеры", "Бытовая техника", "Телефоны" })
 					Assert.Contains(name, screen);
 
-				screen = Screen(app.Tap("Компьютеры"));
+				screen = Screen(app, app.Tap("Компьютеры"));
 				Assert.Contains("Популярное", screen);
 				Assert.Matches(@"Периферия\s+\[\d+\] Мыши\s+\[\d+\] Клавиатуры\s+\[\d+\] Другое\s+\[\d+\] Ноутбуки\s+\[\d+\] Планшеты", screen);
 				Assert.Contains("image 16x16 | 54 990", screen);
 
 				app.Host.Tap(int.Parse(Regex.Match(screen, @"\[(\d+)\] image 16x16 \| 54 990").Groups[1].Value));
-				screen = Screen(app.Wait());
+				screen = Screen(app, app.Wait());
 				Assert.Contains("О товаре", screen);
 				Assert.Contains("Ноутбук Terra Book 14", screen);
 
 				Back(app);
 				Back(app);
-				screen = Screen(app.Tap("Телефоны"));
+				screen = Screen(app, app.Tap("Телефоны"));
 				Assert.Matches(@"Аксессуары для телефонов\s+\[\d+\] Чехлы\s+\[\d+\] Зарядные устройства\s+\[\d+\] Другое\s+\[\d+\] Смартфоны", screen);
 			}
 		}
@@ -173,15 +178,15 @@ namespace Veltenex.Tests
 				Assert.Matches(@"Terra Book 14 \| 54 990[\s\S]*Vega Air 13 \| 64 990[\s\S]*Terra Book 16 Pro \| 89 990 \uF888 \|[^\n]*-10%", screen);
 
 				app.Host.Drag(3, 1f, 0.8f);
-				screen = Screen(app.Wait());
+				screen = Screen(app, app.Wait());
 				Assert.Contains("Vega Air 13", screen);
 				Assert.DoesNotContain("Terra Book 16 Pro", screen);
 				app.Host.Drag(3, 0f, 0.65f);
-				screen = Screen(app.Wait());
+				screen = Screen(app, app.Wait());
 				Assert.DoesNotContain("Terra Book 14", screen);
 				Assert.Contains("Vega Air 13", screen);
 
-				screen = Screen(app.Tap("Vega Air 13"));
+				screen = Screen(app, app.Tap("Vega Air 13"));
 				Assert.Contains("О товаре", screen);
 				Assert.Contains("64 990", screen);
 			}
@@ -210,15 +215,15 @@ namespace Veltenex.Tests
 				app.Tap("Каталог");
 				app.Tap("Компьютеры");
 				var requests = Count(app.ServerLog.ToString(), "GetCategoryProducts");
-				var screen = Screen(app.Tap("Мыши"));
+				var screen = Screen(app, app.Tap("Мыши"));
 				Assert.Equal(42, Count(screen, "image 16x16 |"));
 				Assert.Equal(requests + 2, Count(app.ServerLog.ToString(), "GetCategoryProducts"));
 				Assert.Contains("Мышь N40 | 1 400", screen);
 
 				Back(app);
-				screen = Screen(app.Tap("Клавиатуры"));
+				screen = Screen(app, app.Tap("Клавиатуры"));
 				Assert.Contains("Не найдено ни одного товара", screen);
-				screen = Screen(app.Tap("Назад"));
+				screen = Screen(app, app.Tap("Назад"));
 				Assert.Contains("Мыши", screen);
 				Assert.DoesNotContain("Не найдено", screen);
 			}
@@ -230,7 +235,7 @@ namespace Veltenex.Tests
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
 				OpenCategory(app, "ТВ, аудио, видео", "LED-телевизоры");
-				var screen = Screen(app.Tap("55LX800"));
+				var screen = Screen(app, app.Tap("55LX800"));
 				Assert.Matches(@"О товаре[\s\S]*image 16x16\s+Lumina LED-телевизор 55LX800 55"" 4K[\s\S]*44 990 \uF888\s+52 990 Р\s+\[\d+\] Купить\n", screen);
 				Assert.Contains("Lumina LED-телевизор 55LX800 55\" 4K — диагональ: 55\"", screen);
 				Assert.Contains("Диагональ: 55\" /  / Разрешение: 3840x2160", screen);
@@ -239,10 +244,10 @@ namespace Veltenex.Tests
 				Assert.Matches(@"Наличие в магазинах:\s+\[\d+\] Постамат ЭлектроДом[^\n]*\n\s*\[\d+\] ЭлектроДом на Таганке[^\n]*\n\s*\[\d+\] ЭлектроДом на Тверской", screen);
 
 				app.Host.Location(55.74, 37.66);
-				screen = Screen(app.Wait());
+				screen = Screen(app, app.Wait());
 				Assert.Matches(@"Наличие в магазинах:\s+\[\d+\] ЭлектроДом на Таганке[^\n]*\| \d+ м\n\s*\[\d+\] ЭлектроДом на Тверской[^\n]*\| 4 км\n\s*\[\d+\] Постамат ЭлектроДом[^\n]*\| \d+ км", screen);
 
-				screen = Screen(app.Tap("50UA700"));
+				screen = Screen(app, app.Tap("50UA700"));
 				Assert.Contains("34 990", screen);
 				Assert.DoesNotContain("Отзывы", screen);
 			}
@@ -256,19 +261,19 @@ namespace Veltenex.Tests
 				OpenCategory(app, "ТВ, аудио, видео", "LED-телевизоры");
 				app.Tap("55LX800");
 
-				var screen = Screen(app.Tap("Все"));
+				var screen = Screen(app, app.Tap("Все"));
 				Assert.Matches(@"Характеристики\s+Экран:\s+Диагональ: 55"" / Разрешение: 3840x2160 / HDR: HDR10, HLG\s+Звук:", screen);
 				var product = Back(app);
 
 				app.Host.Tap(int.Parse(Regex.Match(product, @"Похожие товары:\s+\[(\d+)\] Все").Groups[1].Value));
-				screen = Screen(app.Wait());
+				screen = Screen(app, app.Wait());
 				Assert.Contains("Похожие товары:", screen);
 				Assert.Equal(2, Count(screen, "image 16x16 |"));
 				Assert.Contains("OLED-телевизор 55OA900 55\" | 99 990", screen);
 				Back(app);
 
 				app.Host.Tap(int.Parse(Regex.Match(product, @"Отзывы\s+\[(\d+)\] Все").Groups[1].Value));
-				screen = Screen(app.Wait());
+				screen = Screen(app, app.Wait());
 				Assert.Matches(@"Ваш отзыв[\s\S]*Итоговая оценка: 4,5[\s\S]*Всего отзывов: 2[\s\S]*rating 4/5\s+Мария\s+20.11.2026\s+Хороший телевизор[\s\S]*rating 5/5\s+Сергей\s+02.11.2026", screen);
 			}
 		}
@@ -279,46 +284,69 @@ namespace Veltenex.Tests
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
 				OpenCategory(app, "Компьютеры", "Ноутбуки");
-				var screen = Screen(app.Tap("Vega Air 13"));
+				var screen = Screen(app, app.Tap("Vega Air 13"));
 				Assert.Contains("Ваш отзыв", screen);
 
 				app.Host.Tap(int.Parse(Regex.Match(screen, @"Ваш отзыв\s+\[(\d+)\] rating").Groups[1].Value));
-				screen = Screen(app.Wait());
+				screen = Screen(app, app.Wait());
 				Assert.Contains("== dialog ==\n  Оставить отзыв", screen);
-				screen = Screen(app.Tap("ОК"));
+				screen = Screen(app, app.Tap("ОК"));
 				Assert.Contains("hint: Имя, error: Указано некорректное значение отображаемого имени", screen);
 
 				app.Host.Type(2, "Олег");
 				app.Host.Type(3, "oleg@");
 				app.Host.Type(4, "Тихий и лёгкий.");
 				app.Host.Type(1, "4");
-				screen = Screen(app.Tap("ОК"));
+				screen = Screen(app, app.Tap("ОК"));
 				Assert.Contains("error: Указан некорректный Email", screen);
 
 				app.Host.Type(3, "oleg@example.com");
-				screen = Screen(app.Tap("ОК"));
+				screen = Screen(app, app.Tap("ОК"));
 				Assert.Contains("Большое спасибо за Ваше внимание. Ваш отзыв будет рассмотрен в ближайшее время.", screen);
 				Assert.DoesNotContain("Оставить отзыв", screen);
 
 				app.Tap("Закрыть");
 				Back(app);
-				screen = Screen(app.Tap("Vega Air 13"));
+				screen = Screen(app, app.Tap("Vega Air 13"));
 				Assert.Matches(@"Всего отзывов: 1[\s\S]*rating 4/5\s+Олег\s+[\d.]+\s+Тихий и лёгкий.", screen);
 			}
+		}
+
+		// What the lists (CanBuy filter), the product page ("Купить") and the countdowns rest on.
+		[Fact]
+		public void CanBuyNeedsPriceStockAndAnOpenSale()
+		{
+			var stock = new List<ProductStockLevel> { new ProductStockLevel { StoreId = 1, Qty = 2 } };
+			var open = new ProductSaleInterval { To = DateTime.Now.AddHours(1) };
+			var ended = new ProductSaleInterval { To = DateTime.Now.AddSeconds(-1) };
+
+			Assert.Equal(OnSaleStatus.NullOnSale, new ProductInfo { OnlinePrice = 10, InStock = true }.OnSaleStatus);
+			Assert.True(new ProductInfo { OnlinePrice = 10, InStock = true }.CanBuy);
+			Assert.True(new ProductInfo { OnlinePrice = 10, InStock = true, OnSale = open }.CanBuy);
+			Assert.Equal(OnSaleStatus.ValidOnSale, new ProductInfo { OnSale = open }.OnSaleStatus);
+			Assert.False(new ProductInfo { OnlinePrice = 10, InStock = true, OnSale = ended }.CanBuy);
+			Assert.Equal(OnSaleStatus.ExpiredAction, new ProductInfo { OnSale = ended }.OnSaleStatus);
+			Assert.False(new ProductInfo { OnlinePrice = 10, InStock = false }.CanBuy);
+			Assert.False(new ProductInfo { InStock = true }.CanBuy);
+
+			Assert.True(new ProductDetails { OnlinePrice = 10, StockLevels = stock }.CanBuy);
+			Assert.False(new ProductDetails { OnlinePrice = 10, StockLevels = new List<ProductStockLevel>() }.CanBuy);
+			Assert.False(new ProductDetails { OnlinePrice = 10, StockLevels = stock, OnSale = ended }.CanBuy);
+			Assert.Equal(OnSaleStatus.ExpiredAction, new ProductDetails { OnSale = ended }.OnSaleStatus);
 		}
 
 		[Fact]
 		public void N9_ImagesDownloadOnceAndComeFromTheDiskCacheOnTheNextStart()
 		{
 			using (var app = new AppHarness()) {
-				var screen = Screen(app.ChooseCity());
+				var screen = Screen(app, app.ChooseCity());
 				Assert.Equal(3, Count(screen, "image 16x16"));
 				var downloads = Count(app.ServerLog.ToString(), "[img] GET /img/");
 				Assert.Equal(3, downloads);
 				Assert.True(File.Exists(Path.Combine(app.DataDir, "files", ".config", "FilesCache.db")));
 
 				app.Host.Stop();
-				screen = Screen(app.Start());
+				screen = Screen(app, app.Start());
 				Assert.Equal(3, Count(screen, "image 16x16"));
 				Assert.Equal(downloads, Count(app.ServerLog.ToString(), "[img] GET /img/"));
 			}

@@ -251,7 +251,7 @@ namespace Launcher
 
 		static bool IsInteractive(View view)
 		{
-			return view.Enabled && (view.HasClickHandler || view is EditText || view is CompoundButton || view is ICheckable || (view is RatingBar r && !r.IsIndicator) || HandlesTouch(view));
+			return view.Enabled && (view.HasClickHandler || view is EditText || view is CompoundButton || view is ICheckable || (view is RatingBar r && !r.IsIndicator && (r.HasChangeListener || r.HasTouchHandler)) || HandlesTouch(view));
 		}
 
 		// a plain view of the app that reads touches itself (a slider, say): it takes drags
