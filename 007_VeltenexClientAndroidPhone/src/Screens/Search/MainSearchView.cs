@@ -380,7 +380,6 @@ namespace Veltenex.Client.Android.Phone.Screens.Search
 					{
 					case MainSearchView.NextScreen.ProductList:
 						_nextView = new ProductListView(_searchField.Text, _searchField.Text);
-							_nextView.Navigate();
 						break;
 					}
 				}
