@@ -107,6 +107,21 @@ namespace Veltenex.Tests
 		}
 
 		[Fact]
+		public void J4_ALoadErrorSaysSoAndStopsWaiting()
+		{
+			using (var app = new AppHarness()) {
+				app.ChooseCity();
+				app.Host.Tap(1);
+				app.Tap("Каталог");
+				app.Server.Stop();
+				app.Host.Tap(1);
+				var screen = Screen(app, app.Tap("Акции"));
+				Assert.Contains("Не удалось загрузить список акций", screen);
+				Assert.DoesNotContain("(busy)", screen);
+			}
+		}
+
+		[Fact]
 		public void J5_ProductSetShowsItsProductsCountdownAndOpensOne()
 		{
 			using (var app = new AppHarness()) {

@@ -436,6 +436,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
             if (response.Error != null)
             {
                 AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage, onOk: null);
+                Post(StopWait);
             }
             else
             {
