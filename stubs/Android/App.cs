@@ -82,14 +82,10 @@ namespace Android.App
 		public bool MainLauncher { get; set; }
 		public string Label { get; set; }
 		public string Icon { get; set; }
-		public string Theme { get; set; }
 		public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
 		public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
 		public Android.Content.PM.LaunchMode LaunchMode { get; set; }
 	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed partial class ApplicationAttribute : Attribute { public string Label { get; set; } public string Icon { get; set; } }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed partial class ServiceAttribute : Attribute { public bool Exported { get; set; } }
@@ -167,7 +163,6 @@ namespace Android.App
 
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, "activity", intent); }
 		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, "service", intent); }
-		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, "broadcast", intent); }
 
 		public void Send()
 		{
@@ -187,22 +182,15 @@ namespace Android.App
 		public PendingIntent ContentIntent { get; set; }
 		public NotificationFlags Flags { get; set; }
 
-		public void SetLatestEventInfo(Context context, string contentTitle, string contentText, PendingIntent contentIntent)
-		{
-			Title = contentTitle; Text = contentText; ContentIntent = contentIntent;
-		}
-
 		public partial class Builder : Java.Lang.Object
 		{
 			readonly Notification n = new Notification();
 			public Builder(Context context) { }
 			public Builder SetContentTitle(string title) { n.Title = title; return this; }
 			public Builder SetContentText(string text) { n.Text = text; return this; }
-			public Builder SetTicker(string text) { n.TickerText = text; return this; }
 			public Builder SetSmallIcon(int icon) { n.Icon = icon; return this; }
 			public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
 			public Builder SetAutoCancel(bool autoCancel) { if (autoCancel) n.Flags |= NotificationFlags.AutoCancel; return this; }
-			public Builder SetWhen(long when) { return this; }
 			public Notification Build() { return n; }
 		}
 	}
@@ -213,7 +201,6 @@ namespace Android.App
 	{
 		public void Notify(int id, Notification notification) { lock (Device.Notifications) Device.Notifications[id] = notification; }
 		public void Cancel(int id) { lock (Device.Notifications) Device.Notifications.Remove(id); }
-		public void CancelAll() { lock (Device.Notifications) Device.Notifications.Clear(); }
 	}
 
 	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
@@ -271,8 +258,6 @@ namespace Android.App
 			DismissEvent?.Invoke(this, EventArgs.Empty);
 		}
 
-		public virtual void Hide() { Dismiss(); }
-
 		/// <summary>What the back key does on a shown dialog.</summary>
 		public virtual void Cancel()
 		{
@@ -302,7 +287,6 @@ namespace Android.App
 		public virtual void SetIcon(int iconId) { }
 		public virtual void SetView(View view) { customView = view; }
 		public virtual void SetButton(string text, EventHandler<DialogClickEventArgs> handler) { SetButton((int)DialogButtonType.Positive, text, handler); }
-		public virtual void SetButton2(string text, EventHandler<DialogClickEventArgs> handler) { SetButton((int)DialogButtonType.Negative, text, handler); }
 
 		public virtual void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
 		{
@@ -340,15 +324,7 @@ namespace Android.App
 			public virtual Builder SetView(View view) { dialog.SetView(view); return this; }
 			public virtual Builder SetIcon(int iconId) { return this; }
 			public virtual Builder SetCancelable(bool cancelable) { dialog.SetCancelable(cancelable); return this; }
-			public virtual Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Positive, text, handler); return this; }
-			public virtual Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Negative, text, handler); return this; }
-			public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Neutral, text, handler); return this; }
 			public virtual Builder SetAdapter(IListAdapter adapter, EventHandler<DialogClickEventArgs> handler) { dialog.Adapter = adapter; dialog.AdapterClick = handler; return this; }
-
-			public virtual Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
-			{
-				return SetAdapter(new ArrayAdapter<string>(dialog.Context, 0, items), handler);
-			}
 
 			public virtual AlertDialog Create() { return dialog; }
 			public virtual AlertDialog Show() { dialog.Show(); return dialog; }
@@ -419,7 +395,6 @@ namespace Android.Locations
 	{
 		public const string GpsProvider = "gps";
 		public const string NetworkProvider = "network";
-		public const string PassiveProvider = "passive";
 		public const string KeyProximityEntering = "entering";
 
 		sealed class Alert { public double Lat, Lon; public float Radius; public PendingIntent Intent; public bool Inside; }
@@ -433,7 +408,6 @@ namespace Android.Locations
 
 		public bool IsProviderEnabled(string provider) { return EnabledProviders.Contains(provider); }
 		public IList<string> GetProviders(bool enabledOnly) { return EnabledProviders.ToList(); }
-		public Location GetLastKnownLocation(string provider) { return last; }
 
 		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
 		{
@@ -445,7 +419,6 @@ namespace Android.Locations
 			lock (Listeners) Single.Add(listener);
 			RequestLocationUpdates(provider, 0, 0, listener);
 		}
-		public void RemoveUpdates(ILocationListener listener) { lock (Listeners) Listeners.RemoveAll(l => l.Value == listener); }
 
 		public void AddProximityAlert(double latitude, double longitude, float radius, long expiration, PendingIntent intent)
 		{

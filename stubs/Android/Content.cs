@@ -161,7 +161,6 @@ namespace Android.Content
 	public partial class Intent : Java.Lang.Object
 	{
 		public const string ActionDial = "android.intent.action.DIAL";
-		public const string ActionView = "android.intent.action.VIEW";
 		public const string ActionMain = "android.intent.action.MAIN";
 		readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
@@ -182,15 +181,11 @@ namespace Android.Content
 		public Intent PutExtra(string name, long value) { extras[name] = value; return this; }
 		public Intent PutExtra(string name, bool value) { extras[name] = value; return this; }
 		public Intent PutExtra(string name, double value) { extras[name] = value; return this; }
-		public bool HasExtra(string name) { return extras.ContainsKey(name); }
 		public void RemoveExtra(string name) { extras.Remove(name); }
 
 		T Extra<T>(string name, T defaultValue) { return extras.TryGetValue(name, out var v) && v is T t ? t : defaultValue; }
 		public virtual int GetIntExtra(string name, int defaultValue) { return Extra(name, defaultValue); }
-		public virtual long GetLongExtra(string name, long defaultValue) { return Extra(name, defaultValue); }
 		public virtual bool GetBooleanExtra(string name, bool defaultValue) { return Extra(name, defaultValue); }
-		public virtual double GetDoubleExtra(string name, double defaultValue) { return Extra(name, defaultValue); }
-		public virtual string GetStringExtra(string name) { return Extra<string>(name, null); }
 
 		public override string ToString()
 		{
@@ -261,7 +256,6 @@ namespace Android.OS
 	public partial class Build : Java.Lang.Object
 	{
 		public static string Model => "Stand-in phone";
-		public static string Manufacturer => "Stand-in";
 
 		public partial class VERSION : Java.Lang.Object
 		{
@@ -281,7 +275,6 @@ namespace Android.OS
 	}
 
 	public partial interface IBinder : IJavaObject { }
-	sealed class Binder : Java.Lang.Object, IBinder { }
 
 	/// <summary>The one UI thread's queue: work posted from any thread runs, in order of due time, when the host pumps it.</summary>
 	public partial class Looper : Java.Lang.Object
@@ -292,7 +285,6 @@ namespace Android.OS
 		static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
 
 		public static Looper MainLooper { get; } = new Looper();
-		public static Looper MyLooper() { return MainLooper; }
 
 		internal static long Now => Clock.ElapsedMilliseconds;
 
@@ -308,12 +300,6 @@ namespace Android.OS
 		internal static void Remove(Action action)
 		{
 			lock (Queue) Queue.RemoveAll(i => i.Action == action);
-		}
-
-		/// <summary>Milliseconds until the next queued item is due (0 if one is due now), or -1 if the queue is empty.</summary>
-		public static long NextDue()
-		{
-			lock (Queue) return Queue.Count == 0 ? -1 : Math.Max(0, Queue.Min(i => i.Due) - Now);
 		}
 
 		/// <summary>Runs everything that is due now, in order; returns how many items ran.</summary>
@@ -390,7 +376,6 @@ namespace Android.Database
 		protected readonly List<Java.Lang.Object> Observers = new List<Java.Lang.Object>();
 		public virtual void RegisterObserver(Java.Lang.Object observer) { if (observer != null && !Observers.Contains(observer)) Observers.Add(observer); }
 		public virtual void UnregisterObserver(Java.Lang.Object observer) { Observers.Remove(observer); }
-		public virtual void UnregisterAll() { Observers.Clear(); }
 	}
 
 	public partial class DataSetObservable : Observable

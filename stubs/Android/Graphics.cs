@@ -24,8 +24,6 @@ namespace Android
 		public sealed partial class Attribute
 		{
 			public const int StatePressed = 16842919;
-			public const int StateSelected = 16842913;
-			public const int StateChecked = 16842912;
 		}
 	}
 }
@@ -43,12 +41,9 @@ namespace Android.Graphics
 		public byte B { get; set; }
 		public int ToArgb() { return (A << 24) | (R << 16) | (G << 8) | B; }
 		public static Color Argb(int alpha, int red, int green, int blue) { return new Color(red, green, blue, alpha); }
-		public static Color Rgb(int red, int green, int blue) { return new Color(red, green, blue); }
 		public static Color Black => new Color(0, 0, 0);
 		public static Color White => new Color(255, 255, 255);
 		public static Color Transparent => new Color(0, 0, 0, 0);
-		public static Color Gray => new Color(136, 136, 136);
-		public static Color Red => new Color(255, 0, 0);
 		public static implicit operator int(Color c) { return c.ToArgb(); }
 	}
 
@@ -58,20 +53,13 @@ namespace Android.Graphics
 		public int Height { get; private set; }
 		public bool IsRecycled { get; private set; }
 		public static Bitmap CreateBitmap(int width, int height, Config config) { return new Bitmap { Width = width, Height = height }; }
-		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) { return new Bitmap { Width = dstWidth, Height = dstHeight }; }
 		public void EraseColor(int color) { }
 		public void SetPixel(int x, int y, Color color) { }
 		public void Recycle() { IsRecycled = true; }
-		public bool Compress(CompressFormat format, int quality, Stream stream) { return true; }
 
 		public sealed partial class Config : Java.Lang.Object
 		{
 			public static readonly Config Argb8888 = new Config(), Rgb565 = new Config();
-		}
-
-		public sealed partial class CompressFormat : Java.Lang.Object
-		{
-			public static readonly CompressFormat Png = new CompressFormat(), Jpeg = new CompressFormat();
 		}
 	}
 
@@ -90,16 +78,12 @@ namespace Android.Graphics
 			else if (b.Length > 10 && b[0] == 'G' && b[1] == 'I') { w = b[6] | (b[7] << 8); h = b[8] | (b[9] << 8); }
 			return Bitmap.CreateBitmap(w, h, Bitmap.Config.Argb8888);
 		}
-
-		public static Bitmap DecodeByteArray(byte[] data, int offset, int length) { return DecodeStream(new MemoryStream(data, offset, length)); }
-		public static Bitmap DecodeFile(string pathName) { return File.Exists(pathName) ? DecodeStream(File.OpenRead(pathName)) : null; }
 	}
 
 	public partial class Paint : Java.Lang.Object
 	{
 		public virtual Color Color { get; set; }
 		public virtual void SetStyle(Style style) { }
-		public virtual float StrokeWidth { get; set; }
 		public virtual bool AntiAlias { get; set; }
 
 		public sealed partial class Style : Java.Lang.Object
@@ -131,7 +115,6 @@ namespace Android.Graphics
 	{
 		public string Name { get; private set; }
 		public static readonly Typeface Default = new Typeface { Name = "default" };
-		public static readonly Typeface DefaultBold = new Typeface { Name = "default-bold" };
 		public static Typeface CreateFromAsset(AssetManager mgr, string path) { return new Typeface { Name = path }; }
 	}
 }
@@ -162,7 +145,6 @@ namespace Android.Graphics.Drawables
 		public BitmapDrawable(Resources res, Bitmap bitmap) { Bitmap = bitmap; }
 		public Bitmap Bitmap { get; }
 		public Shader.TileMode TileModeX { get; set; }
-		public Shader.TileMode TileModeY { get; set; }
 		public override int IntrinsicWidth => Bitmap?.Width ?? -1;
 		public override int IntrinsicHeight => Bitmap?.Height ?? -1;
 	}
@@ -220,14 +202,6 @@ namespace Android.Util
 	}
 
 	public partial interface IAttributeSet : IJavaObject { }
-
-	public static partial class TypedValue
-	{
-		public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
-		{
-			return unit == ComplexUnitType.Dip ? value * metrics.Density : unit == ComplexUnitType.Sp ? value * metrics.ScaledDensity : value;
-		}
-	}
 }
 
 namespace Android.Text
@@ -330,7 +304,6 @@ namespace Android.Text.Style
 	public abstract partial class CharacterStyle : Java.Lang.Object { }
 	public partial class ImageSpan : CharacterStyle { public ImageSpan(Drawable d, SpanAlign verticalAlignment) { } }
 	public partial class StrikethroughSpan : CharacterStyle { public StrikethroughSpan() { } }
-	public partial class ForegroundColorSpan : CharacterStyle { public ForegroundColorSpan(Color color) { } }
 }
 
 namespace Android.Text.Util

@@ -39,7 +39,6 @@ namespace Java.Lang
 	{
 		readonly long value;
 		public Long(long value) { this.value = value; }
-		public long LongValue() { return value; }
 		public override string ToString() { return value.ToString(); }
 	}
 

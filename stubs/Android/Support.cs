@@ -29,7 +29,6 @@ namespace Android.Support.V4.Widget
 
 		public virtual void SetDrawerListener(IDrawerListener listener) { this.listener = listener; }
 		public virtual void SetScrimColor(int color) { }
-		public virtual void SetDrawerShadow(int resId, int gravity) { }
 		public virtual bool IsDrawerOpen(Android.Views.View drawer) { return open.Contains(drawer); }
 
 		public virtual void OpenDrawer(Android.Views.View drawer)
@@ -128,7 +127,6 @@ namespace Android.Support.V4.View
 		}
 
 		public virtual int CurrentItem { get => current; set => SetCurrentItem(value, false); }
-		public virtual int OffscreenPageLimit { get; set; } = 1;
 		public virtual void SetOnPageChangeListener(IOnPageChangeListener listener) { this.listener = listener; }
 
 		public virtual void SetCurrentItem(int item, bool smoothScroll)
@@ -204,7 +202,6 @@ namespace Android.Gms.Maps
 	public static partial class CameraUpdateFactory
 	{
 		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) { return new CameraUpdate { Target = latLng, Zoom = zoom }; }
-		public static CameraUpdate NewLatLng(LatLng latLng) { return new CameraUpdate { Target = latLng, Zoom = -1 }; }
 	}
 
 	public sealed partial class GoogleMapOptions : Java.Lang.Object
@@ -225,7 +222,6 @@ namespace Android.Gms.Maps
 
 		public CameraPosition CameraPosition { get; internal set; }
 		public IList<Marker> Markers => MarkerList.ToList();
-		public bool MyLocationEnabled { get; set; }
 
 		public Marker AddMarker(MarkerOptions options)
 		{
@@ -233,8 +229,6 @@ namespace Android.Gms.Maps
 			MarkerList.Add(marker);
 			return marker;
 		}
-
-		public void MoveCamera(CameraUpdate update) { AnimateCamera(update); }
 
 		public void AnimateCamera(CameraUpdate update)
 		{
@@ -250,9 +244,6 @@ namespace Android.Gms.Maps
 			MarkerClick?.Invoke(this, args);
 			if (!args.Handled) marker.InfoWindowShown = true;
 		}
-
-		public void ClickInfoWindow(Marker marker) { InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs(marker)); }
-		public void ClickMap(LatLng point) { MapClick?.Invoke(this, new MapClickEventArgs(point)); }
 
 		public partial class MapClickEventArgs : EventArgs
 		{
@@ -311,7 +302,6 @@ namespace Android.Gms.Maps.Model
 	public static partial class BitmapDescriptorFactory
 	{
 		public static BitmapDescriptor FromResource(int resourceId) { return new BitmapDescriptor(); }
-		public static BitmapDescriptor DefaultMarker() { return new BitmapDescriptor(); }
 	}
 
 	public sealed partial class MarkerOptions : Java.Lang.Object
@@ -319,7 +309,6 @@ namespace Android.Gms.Maps.Model
 		internal LatLng Position; internal string Title, Snippet;
 		public MarkerOptions SetPosition(LatLng position) { Position = position; return this; }
 		public MarkerOptions SetTitle(string title) { Title = title; return this; }
-		public MarkerOptions SetSnippet(string snippet) { Snippet = snippet; return this; }
 		public MarkerOptions InvokeIcon(BitmapDescriptor icon) { return this; }
 		public MarkerOptions Anchor(float u, float v) { return this; }
 	}
@@ -332,8 +321,6 @@ namespace Android.Gms.Maps.Model
 		public string Title { get; set; }
 		public string Snippet { get; set; }
 		public bool InfoWindowShown { get; internal set; }
-		public void ShowInfoWindow() { InfoWindowShown = true; }
-		public void HideInfoWindow() { InfoWindowShown = false; }
 		public void Remove() { map.MarkerList.Remove(this); }
 	}
 }

@@ -29,7 +29,6 @@ namespace Android.Views
 	public enum ScrollbarStyles { InsideOverlay = 0, InsideInset = 0x1000000, OutsideOverlay = 0x2000000, OutsideInset = 0x3000000 }
 	public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4 }
 	[Flags] public enum WindowManagerFlags { NotFocusable = 8, AltFocusableIm = 0x20000, KeepScreenOn = 128, Fullscreen = 1024 }
-	[Flags] public enum SoftInput { StateHidden = 2, AdjustResize = 16, AdjustPan = 32 }
 
 	public partial interface IViewParent : IJavaObject
 	{
@@ -67,8 +66,6 @@ namespace Android.Views
 		public virtual View DecorView => null;
 		public virtual void ClearFlags(WindowManagerFlags flags) { }
 		public virtual void AddFlags(WindowManagerFlags flags) { }
-		public virtual void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
-		public virtual void SetSoftInputMode(SoftInput mode) { }
 	}
 
 	/// <summary>The window of an activity or a dialog: one content view, the focused view, a token.</summary>
@@ -108,18 +105,14 @@ namespace Android.Views
 		public float RawX { get; private set; } = 1;
 		public float RawY { get; private set; } = 1;
 		public float GetX() { return RawX; }
-		public float GetY() { return RawY; }
 		public void OffsetLocation(float deltaX, float deltaY) { RawX += deltaX; RawY += deltaY; }
 	}
-
-	public partial interface IOnClickListener : IJavaObject { void OnClick(View v); }
 
 	public partial class View : Java.Lang.Object
 	{
 		ViewStates visibility;
 		int scrollX, scrollY;
 		EventHandler click;
-		IOnClickListener clickListener;
 
 		/// <summary>The view the host is tapping; touch dispatch goes down the path to it.</summary>
 		public static View TouchTarget;
@@ -140,11 +133,8 @@ namespace Android.Views
 		public virtual bool Focusable { get; set; }
 		public virtual bool FocusableInTouchMode { get; set; }
 		public virtual bool Selected { get; set; }
-		public virtual bool Pressed { get; set; }
 		public virtual bool VerticalFadingEdgeEnabled { get; set; }
-		public virtual bool HorizontalFadingEdgeEnabled { get; set; }
 		public virtual bool VerticalScrollBarEnabled { get; set; }
-		public virtual bool HorizontalScrollBarEnabled { get; set; }
 		public virtual ScrollbarStyles ScrollBarStyle { get; set; }
 		public virtual Drawable Background { get; set; }
 		public virtual float Alpha { get; set; } = 1;
@@ -155,8 +145,6 @@ namespace Android.Views
 		public virtual int Bottom => Top + Height;
 		public virtual int Width => LayoutParameters != null && LayoutParameters.Width > 0 ? LayoutParameters.Width : Display.WidthPixels;
 		public virtual int Height => LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : Display.HeightPixels;
-		public virtual int MeasuredWidth => Width;
-		public virtual int MeasuredHeight => Height;
 		public int PaddingLeft { get; private set; }
 		public int PaddingTop { get; private set; }
 		public int PaddingRight { get; private set; }
@@ -166,38 +154,24 @@ namespace Android.Views
 		public virtual Android.OS.IBinder WindowToken => AttachedWindow?.Token;
 		public View RootView => Parent is View p ? p.RootView : this;
 		public bool IsFocused => AttachedWindow != null && AttachedWindow.Focus == this;
-		public bool IsShown => Visibility == ViewStates.Visible && (Parent == null || (Parent as View).IsShown);
 		internal PhoneWindow AttachedWindow;
-		public bool IsAttachedToWindow => AttachedWindow != null;
 
 		/// <summary>True when the view reacts to a tap (a click listener, a check or a text field).</summary>
-		public bool HasClickHandler => click != null || clickListener != null || DefaultClick != null;
+		public bool HasClickHandler => click != null || DefaultClick != null;
 		internal Action DefaultClick;
 		/// <summary>True when the view has its own touch handler.</summary>
 		public bool HasTouchHandler => Touch != null;
 
 		public event EventHandler Click { add { click += value; Clickable = true; } remove { click -= value; } }
-		public event EventHandler<LongClickEventArgs> LongClick;
 		public event EventHandler<TouchEventArgs> Touch;
 		public event EventHandler<FocusChangeEventArgs> FocusChange;
-
-		public void SetOnClickListener(IOnClickListener listener) { clickListener = listener; Clickable = true; }
 
 		public virtual bool PerformClick()
 		{
 			if (click != null) click(this, EventArgs.Empty);
-			else if (clickListener != null) clickListener.OnClick(this);
 			else if (DefaultClick != null) DefaultClick();
 			else return false;
 			return true;
-		}
-
-		public virtual bool PerformLongClick()
-		{
-			if (LongClick == null) return false;
-			var args = new LongClickEventArgs(true);
-			LongClick(this, args);
-			return args.Handled;
 		}
 
 		public virtual bool DispatchTouchEvent(MotionEvent e)
@@ -277,8 +251,6 @@ namespace Android.Views
 			if (oldX != x || oldY != y) OnScrollChanged(x, y, oldX, oldY);
 		}
 
-		public virtual void ScrollBy(int x, int y) { ScrollTo(scrollX + x, scrollY + y); }
-
 		public virtual void StartAnimation(Animation animation)
 		{
 			Animation = animation;
@@ -295,14 +267,12 @@ namespace Android.Views
 		public virtual void BringToFront() { (Parent as ViewGroup)?.MoveToFront(this); }
 		public virtual void Invalidate() { }
 		public virtual void PostInvalidate() { }
-		public virtual void RequestLayout() { }
 		public virtual void SetBackgroundColor(Color color) { Background = new ColorDrawable(color); }
 		public virtual void SetBackgroundDrawable(Drawable d) { Background = d; }
 		public virtual void SetBackgroundResource(int resid) { Background = new ResourceDrawable(resid); }
 		public virtual void SetMinimumHeight(int minHeight) { }
 		public virtual void SetMinimumWidth(int minWidth) { }
 		public virtual void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
-		public virtual void Measure(int widthMeasureSpec, int heightMeasureSpec) { }
 		public void Layout(int l, int t, int r, int b) { OnLayout(true, l, t, r, b); }
 		protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
 
@@ -311,12 +281,6 @@ namespace Android.Views
 			public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
 			public bool Handled { get; set; }
 			public MotionEvent Event { get; }
-		}
-
-		public partial class LongClickEventArgs : EventArgs
-		{
-			public LongClickEventArgs(bool handled) { Handled = handled; }
-			public bool Handled { get; set; }
 		}
 
 		public partial class FocusChangeEventArgs : EventArgs
@@ -338,7 +302,6 @@ namespace Android.Views
 		public virtual View GetChildAt(int index) { return index >= 0 && index < children.Count ? children[index] : null; }
 		public virtual int IndexOfChild(View child) { return children.IndexOf(child); }
 		public virtual void SetClipToPadding(bool clipToPadding) { }
-		public virtual void SetClipChildren(bool clipChildren) { }
 		public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
 		public virtual bool OnInterceptTouchEvent(MotionEvent ev) { return false; }
 
@@ -370,8 +333,6 @@ namespace Android.Views
 			if (view.AttachedWindow != null) view.DispatchDetached();
 			view.Parent = null;
 		}
-
-		public virtual void RemoveViewAt(int index) { RemoveView(GetChildAt(index)); }
 
 		public virtual void RemoveAllViews()
 		{
@@ -484,22 +445,15 @@ namespace Android.Views.Animations
 		public virtual long StartOffset { get; set; }
 		public virtual long StartTime { get; set; } = -1;
 		public virtual bool HasEnded { get; private set; }
-		public virtual bool HasStarted { get; private set; }
-		public virtual bool FillAfter { get; set; }
-		public virtual bool FillBefore { get; set; }
 		public virtual ContentZorder ZAdjustment { get; set; }
-		public virtual int RepeatCount { get; set; }
-		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-		public event EventHandler<AnimationRepeatEventArgs> AnimationRepeat;
 
 		internal void Start(View view)
 		{
 			StartTime = AnimationUtils.CurrentAnimationTimeMillis();
-			HasStarted = true; HasEnded = false;
+			HasEnded = false;
 			Looper.Enqueue(() => {
 				if (HasEnded) return;
-				AnimationStart?.Invoke(this, new AnimationStartEventArgs());
 				HasEnded = true;
 				AnimationEnd?.Invoke(this, new AnimationEndEventArgs());
 			}, 0);
@@ -517,9 +471,7 @@ namespace Android.Views.Animations
 
 		protected virtual void ApplyTransformation(float interpolatedTime, Transformation t) { }
 
-		public partial class AnimationStartEventArgs : EventArgs { }
 		public partial class AnimationEndEventArgs : EventArgs { }
-		public partial class AnimationRepeatEventArgs : EventArgs { }
 	}
 
 	public partial class AlphaAnimation : Animation

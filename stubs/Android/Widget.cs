@@ -93,7 +93,6 @@ namespace Android.Widget
 			return args.Handled;
 		}
 
-		public virtual void SetText(string text, BufferType type) { Text = text; }
 		public virtual void Append(string text) { Text = this.text + text; }
 		public virtual void SetTextColor(Color color) { }
 		public virtual void SetTextSize(ComplexUnitType unit, float size) { TextSize = size; }
@@ -101,19 +100,14 @@ namespace Android.Widget
 		public virtual void SetSingleLine(bool singleLine) { }
 		public virtual void SetLines(int lines) { }
 		public virtual void SetMaxLines(int maxlines) { }
-		public virtual void SetMinLines(int minlines) { }
 		public virtual void SetHeight(int pixels) { }
 		public virtual void SetWidth(int pixels) { }
 		public virtual void SetMinHeight(int minHeight) { }
-		public virtual void SetMaxWidth(int maxpixels) { }
 		public virtual void SetShadowLayer(float radius, float dx, float dy, Color color) { }
 		public virtual void SetFilters(IInputFilter[] filters) { }
 		public virtual void SetScroller(Scroller s) { }
-		public virtual void SetHintTextColor(Color color) { }
 		public virtual void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
 		public virtual void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
-		public virtual void SetIncludeFontPadding(bool includepad) { }
-		public virtual void SetLineSpacing(float add, float mult) { }
 
 		public partial class EditorActionEventArgs : EventArgs
 		{
@@ -122,8 +116,6 @@ namespace Android.Widget
 			public ImeAction ActionId { get; }
 			public KeyEvent Event { get; }
 		}
-
-		public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
 	}
 
 	public partial class Button : TextView
@@ -166,9 +158,6 @@ namespace Android.Widget
 		}
 	}
 
-	public partial class CheckBox : CompoundButton { public CheckBox(Context context) : base(context) { } }
-	public partial class RadioButton : CompoundButton { public RadioButton(Context context) : base(context) { } public override void Toggle() { if (!Checked) Checked = true; } }
-
 	public partial class ToggleButton : CompoundButton
 	{
 		public ToggleButton(Context context) : base(context) { }
@@ -193,7 +182,6 @@ namespace Android.Widget
 		public EditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { Focusable = FocusableInTouchMode = true; }
 		public virtual void SetSelection(int index) { Select(index, index); }
 		public virtual void SetSelection(int start, int stop) { Select(start, stop); }
-		public virtual void SelectAll() { Select(0, Text.Length); }
 
 		public override bool OnTouchEvent(MotionEvent e)
 		{
@@ -202,8 +190,6 @@ namespace Android.Widget
 		}
 	}
 
-	public partial class AutoCompleteTextView : EditText { public AutoCompleteTextView(Context context) : base(context) { } }
-
 	public partial class ImageView : View
 	{
 		public ImageView(Context context) : base(context) { }
@@ -211,9 +197,7 @@ namespace Android.Widget
 		public virtual Drawable Drawable { get; private set; }
 		public virtual void SetImageBitmap(Bitmap bm) { Drawable = bm == null ? null : new BitmapDrawable(bm); }
 		public virtual void SetImageResource(int resId) { Drawable = resId == 0 ? null : new ResourceDrawable(resId); }
-		public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; }
 		public virtual void SetScaleType(ScaleType scaleType) { }
-		public virtual void SetAdjustViewBounds(bool adjustViewBounds) { }
 
 		public sealed partial class ScaleType : Java.Lang.Object
 		{
@@ -239,7 +223,6 @@ namespace Android.Widget
 		protected AbsSeekBar(Context context) : base(context) { }
 		protected AbsSeekBar(Context context, IAttributeSet attrs, int defStyle) : base(context) { }
 		public virtual Drawable Thumb { get; set; }
-		public virtual int ThumbOffset { get; set; }
 	}
 
 	public partial class RatingBar : AbsSeekBar
@@ -278,8 +261,6 @@ namespace Android.Widget
 		public virtual void SetGravity(GravityFlags gravity) { }
 		public virtual void SetHorizontalGravity(GravityFlags gravity) { }
 		public virtual void SetVerticalGravity(GravityFlags gravity) { }
-		public virtual float WeightSum { get; set; }
-		public virtual bool BaselineAligned { get; set; }
 		protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) { return p is LayoutParams; }
 		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) { return new LayoutParams(p); }
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return Orientation == Orientation.Vertical ? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent) : new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent); }
@@ -297,8 +278,6 @@ namespace Android.Widget
 	public partial class TableLayout : LinearLayout
 	{
 		public TableLayout(Context context) : base(context) { Orientation = Orientation.Vertical; }
-		public virtual void SetColumnStretchable(int columnIndex, bool isStretchable) { }
-		public virtual void SetColumnShrinkable(int columnIndex, bool isShrinkable) { }
 	}
 
 	public partial class TableRow : LinearLayout
@@ -314,7 +293,6 @@ namespace Android.Widget
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public int Span { get; set; } = 1;
-			public int Column { get; set; } = -1;
 		}
 	}
 
@@ -343,12 +321,8 @@ namespace Android.Widget
 	{
 		public ScrollView(Context context) : base(context) { }
 		public virtual bool FillViewport { get; set; }
-		public virtual bool SmoothScrollingEnabled { get; set; }
 		public void SmoothScrollTo(int x, int y) { ScrollTo(x, y); }
-		public virtual bool FullScroll(FocusSearchDirection direction) { return true; }
 	}
-
-	public enum FocusSearchDirection { Up = 33, Down = 130 }
 
 	public partial class HorizontalScrollView : FrameLayout
 	{
@@ -400,11 +374,6 @@ namespace Android.Widget
 		bool IsEnabled(int position);
 	}
 
-	public partial interface ISpinnerAdapter : IAdapter
-	{
-		View GetDropDownView(int position, View convertView, ViewGroup parent);
-	}
-
 	public partial interface IExpandableListAdapter : IJavaObject
 	{
 		int GroupCount { get; }
@@ -427,7 +396,7 @@ namespace Android.Widget
 		void UnregisterDataSetObserver(DataSetObserver observer);
 	}
 
-	public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+	public abstract partial class BaseAdapter : Java.Lang.Object, IListAdapter
 	{
 		readonly DataSetObservable observable = new DataSetObservable();
 		public abstract int Count { get; }
@@ -440,28 +409,15 @@ namespace Android.Widget
 		public virtual int GetItemViewType(int position) { return 0; }
 		public virtual bool AreAllItemsEnabled() { return true; }
 		public virtual bool IsEnabled(int position) { return true; }
-		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) { return GetView(position, convertView, parent); }
 		public virtual void RegisterDataSetObserver(DataSetObserver observer) { observable.RegisterObserver(observer); }
 		public virtual void UnregisterDataSetObserver(DataSetObserver observer) { observable.UnregisterObserver(observer); }
 		public virtual void NotifyDataSetChanged() { observable.NotifyChanged(); }
-		public virtual void NotifyDataSetInvalidated() { observable.NotifyInvalidated(); }
 	}
 
 	public abstract partial class BaseAdapter<T> : BaseAdapter
 	{
 		public abstract T this[int position] { get; }
 		public override Java.Lang.Object GetItem(int position) { return null; }
-	}
-
-	public partial class ArrayAdapter<T> : BaseAdapter<T>
-	{
-		readonly Context context;
-		readonly List<T> items;
-		public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) { this.context = context; items = objects.ToList(); }
-		public override int Count => items.Count;
-		public override T this[int position] => items[position];
-		public override long GetItemId(int position) { return position; }
-		public override View GetView(int position, View convertView, ViewGroup parent) { return new TextView(context) { Text = items[position]?.ToString() }; }
 	}
 
 	// ---- adapter views ----
@@ -472,9 +428,7 @@ namespace Android.Widget
 		protected AdapterView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public event EventHandler<ItemClickEventArgs> ItemClick;
-		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
-		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
 
 		public virtual int SelectedItemPosition { get; protected set; } = -1;
 
@@ -489,12 +443,6 @@ namespace Android.Widget
 		{
 			SelectedItemPosition = position;
 			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, position));
-		}
-
-		public virtual void RaiseItemSelected(View view, int position, long id)
-		{
-			SelectedItemPosition = position;
-			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
 		}
 
 		/// <summary>The position of a row shown by this view, or -1 when the view is not one of its rows.</summary>
@@ -526,18 +474,10 @@ namespace Android.Widget
 			public long Id { get; }
 		}
 
-		public partial class ItemLongClickEventArgs : ItemClickEventArgs
-		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { Handled = handled; }
-			public bool Handled { get; set; }
-		}
-
 		public partial class ItemSelectedEventArgs : ItemClickEventArgs
 		{
 			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
 		}
-
-		public partial class NothingSelectedEventArgs : EventArgs { }
 	}
 
 	public abstract partial class AdapterView<T> : AdapterView where T : IAdapter
@@ -570,10 +510,6 @@ namespace Android.Widget
 		public virtual Color CacheColorHint { get; set; }
 		public virtual Drawable Selector { get; set; }
 		public virtual int CheckedItemPosition { get; private set; } = -1;
-		public virtual bool FastScrollEnabled { get; set; }
-		public virtual bool SmoothScrollbarEnabled { get; set; }
-		public virtual bool StackFromBottom { get; set; }
-		public int FirstVisiblePosition => 0;
 
 		public override IListAdapter Adapter
 		{
@@ -652,7 +588,6 @@ namespace Android.Widget
 		public override void SetSelection(int position) { SelectedItemPosition = position; }
 		public virtual void SmoothScrollBy(int distance, int duration) { }
 		public virtual void SmoothScrollToPosition(int position) { }
-		public virtual void SetSelector(int resID) { }
 	}
 
 	public partial class ListView : AbsListView
@@ -660,17 +595,12 @@ namespace Android.Widget
 		public ListView(Context context) : base(context) { }
 		public virtual Drawable Divider { get; set; }
 		public virtual int DividerHeight { get; set; }
-		public int HeaderViewsCount => Headers.Count;
-		public int FooterViewsCount => Footers.Count;
 
 		public virtual void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { Headers.Add(v); if (!isSelectable) Unselectable.Add(v); PostRefresh(); }
 		public virtual void AddHeaderView(View v) { AddHeaderView(v, null, true); }
 		public virtual void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { Footers.Add(v); if (!isSelectable) Unselectable.Add(v); PostRefresh(); }
 		public virtual void AddFooterView(View v) { AddFooterView(v, null, true); }
-		public virtual bool RemoveFooterView(View v) { var removed = Footers.Remove(v); PostRefresh(); return removed; }
-		public virtual bool RemoveHeaderView(View v) { var removed = Headers.Remove(v); PostRefresh(); return removed; }
 		public virtual void SetHeaderDividersEnabled(bool headerDividersEnabled) { }
-		public virtual void SetFooterDividersEnabled(bool footerDividersEnabled) { }
 	}
 
 	public partial class GridView : AbsListView
@@ -679,12 +609,7 @@ namespace Android.Widget
 		public virtual int NumColumns { get; set; }
 		public virtual void SetColumnWidth(int columnWidth) { }
 		public virtual void SetGravity(GravityFlags gravity) { }
-		public virtual void SetHorizontalSpacing(int spacing) { }
-		public virtual void SetVerticalSpacing(int spacing) { }
-		public virtual void SetStretchMode(StretchMode mode) { }
 	}
-
-	public enum StretchMode { NoStretch = 0, StretchSpacing = 1, StretchColumnWidth = 2 }
 
 	public partial class ExpandableListView : ListView
 	{
@@ -709,8 +634,6 @@ namespace Android.Widget
 		}
 
 		public virtual void SetGroupIndicator(Drawable groupIndicator) { }
-		public virtual void SetChildIndicator(Drawable childIndicator) { }
-		public virtual bool IsGroupExpanded(int groupPosition) { return expanded.Contains(groupPosition); }
 
 		public virtual bool ExpandGroup(int groupPosition)
 		{
@@ -810,7 +733,6 @@ namespace Android.Widget
 		public virtual bool IsShowing { get; private set; }
 		public virtual int Width { get; set; }
 		public virtual int Height { get; set; }
-		public virtual int AnimationStyle { get; set; }
 		public virtual void SetBackgroundDrawable(Drawable background) { }
 
 		public virtual void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) { Show(); }
