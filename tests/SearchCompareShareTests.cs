@@ -61,7 +61,8 @@ namespace Veltenex.Tests
 				var screen = OpenSearch(app);
 				Assert.Contains("Поиск", screen);
 				Assert.DoesNotContain("Вы искали", screen);
-				Assert.Contains("Поиск", Search(app, "   "));
+				Assert.Contains("edit \"\"", Search(app, "   "));
+				Assert.DoesNotContain("SearchProducts", app.ServerLog.ToString());
 
 				screen = Search(app, "  колонка ");
 				Assert.Contains("\nколонка\n", screen);
@@ -153,42 +154,42 @@ namespace Veltenex.Tests
 			}
 		}
 
-		/// <summary>From the start: the Pulsar and Sonar speakers (sound and power specifications, Sonar also a case), ending on the alert for the second.</summary>
-		static string CompareTwo(AppHarness app)
-		{
-			OpenSearch(app);
-			Assert.Contains("Товар добавлен к сравнению.", AddToCompare(app, "колонка", "Pulsar"));
-			app.Tap("Закрыть");
-			app.Tap("ProductMoreButtonImage");
-			Assert.Contains("Товар уже был добавлен к сравнению.", app.Tap("Добавить к сравнению"));
-			app.Tap("Закрыть");
-			Back(app);
-			app.Tap("Sonar");
-			app.Tap("ProductMoreButtonImage");
-			return app.Tap("Добавить к сравнению");
-		}
-
 		[Fact]
 		public void J16_AddingToComparisonAlertsAndCountsInTheSidebar()
 		{
 			using (var app = new AppHarness()) {
-				Assert.Contains("Товар добавлен к сравнению, перейти на экран сравнения товаров?", CompareTwo(app));
+				OpenSearch(app);
+				AddToCompare(app, "колонка", "Pulsar");
+				app.Tap("Закрыть");
+				app.Tap("ProductMoreButtonImage");
+				Assert.Contains("Товар уже был добавлен к сравнению.", app.Tap("Добавить к сравнению"));
+				app.Tap("Закрыть");
+				Back(app);
+				app.Tap("Sonar");
+				app.Tap("ProductMoreButtonImage");
+				Assert.Contains("Товар добавлен к сравнению, перейти на экран сравнения товаров?", app.Tap("Добавить к сравнению"));
+				app.Tap("Нет");
+				app.Tap("ProductMoreButtonImage");
+				Assert.Contains("Товар уже был добавлен к сравнению, перейти на экран сравнения товаров?", app.Tap("Добавить к сравнению"));
 				Assert.Contains("Сравнение товаров", app.Tap("Да"));
 				Assert.Contains("] Сравнение товаров | 2", app.Tap("action_bar_home"));
 			}
 		}
 
-		/// <summary>The two speakers, then a TV with two reviews (screen, sound and general specifications), and the comparison.</summary>
+		/// <summary>From the start: the Pulsar and Sonar speakers (sound and power specifications, Sonar also a case), a TV with two reviews (screen, sound and general ones), and the comparison.</summary>
 		static string CompareThree(AppHarness app)
 		{
-			CompareTwo(app);
+			OpenSearch(app);
+			AddToCompare(app, "колонка", "Pulsar");
+			app.Tap("Закрыть");
+			Back(app);
+			app.Tap("Sonar");
+			app.Tap("ProductMoreButtonImage");
+			app.Tap("Добавить к сравнению");
 			app.Tap("Нет");
 			Back(app);
 			Back(app);
 			AddToCompare(app, "55LX800", "Lumina");
-			app.Tap("Нет");
-			app.Tap("ProductMoreButtonImage");
-			Assert.Contains("Товар уже был добавлен к сравнению, перейти на экран сравнения товаров?", app.Tap("Добавить к сравнению"));
 			return app.Tap("Да");
 		}
 
