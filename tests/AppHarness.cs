@@ -74,7 +74,15 @@ namespace Veltenex.Tests
 		/// <summary>Chooses the first city on the first-run screen and confirms it.</summary>
 		public string ChooseCity(string city = "Москва")
 		{
-			Tap("Выберите город");
+			// a list opened before the regions came stays empty: it is closed and opened again
+			for (int i = 0; i < 5; i++) {
+				var screen = Tap("Выберите город");
+				if (screen.Contains(city))
+					break;
+				if (screen.Contains("== popup =="))
+					Host.Back();
+				Wait();
+			}
 			Tap(city);
 			return Tap("Да, это так");
 		}

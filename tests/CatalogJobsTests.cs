@@ -53,6 +53,20 @@ namespace Veltenex.Tests
 			return screen.Split('\n').First(l => l.Contains(text));
 		}
 
+		// the first view of the type in the activity's view tree (the app's types live in the harness's own load context)
+		static dynamic Find(dynamic view, string typeName)
+		{
+			if (view.GetType().Name == typeName)
+				return view;
+			var count = view.GetType().GetProperty("ChildCount")?.GetValue(view) ?? 0;
+			for (int i = 0; i < count; i++) {
+				var found = Find(view.GetChildAt(i), typeName);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
 		static int Count(string text, string part)
 		{
 			return Regex.Matches(text, Regex.Escape(part)).Count;
@@ -253,6 +267,9 @@ namespace Veltenex.Tests
 				var screen = Screen(app, app.Tap("55LX800"));
 				Assert.Matches(@"О товаре[\s\S]*image 16x16\s+Lumina LED-телевизор 55LX800 55"" 4K[\s\S]*44 990 \uF888\s+52 990 Р\s+\[\d+\] Купить\n", screen);
 				Assert.Contains("Lumina LED-телевизор 55LX800 55\" 4K — диагональ: 55\"", screen);
+				var indicator = Find(app.Host.Activity.Window.DecorView, "LinePageIndicator");
+				Assert.Equal(2, (int)indicator.ChildCount);
+				Assert.Equal(2, (int)Find(app.Host.Activity.Window.DecorView, "ViewPager").Adapter.Count);
 				Assert.Contains("Диагональ: 55\" /  / Разрешение: 3840x2160", screen);
 				Assert.Matches(@"Итоговая оценка: 4,5[\s\S]*Всего отзывов: 2[\s\S]*Мария[\s\S]*Сергей", screen);
 				Assert.Matches(@"Аксессуары:[\s\S]*Кабель HDMI 2.1, 2 м \| 590[\s\S]*Похожие товары:[\s\S]*50UA700", screen);
