@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Threading;
@@ -19,7 +20,8 @@ namespace Veltenex.Tests
 			protected override Assembly Load(AssemblyName name)
 			{
 				var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-				return File.Exists(path) && !name.Name.StartsWith("System.") ? LoadFromAssemblyPath(path) : null;
+				// a package beside the tests loads anew too (BinaryFormatter keeps the types it resolved)
+				return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
 			}
 		}
 
@@ -35,11 +37,14 @@ namespace Veltenex.Tests
 		{
 			Server = new ShopServer(seedPath: seedPath) { Log = TextWriter.Synchronized(ServerLog) };
 			Server.Start();
+			// the process's HTTP proxy (the launcher's http_proxy): the addresses the code names reach this server
+			WebRequest.DefaultWebProxy = new WebProxy(Server.Url, true);
 			Start();
 		}
 
 		/// <summary>Starts (or, after Stop, starts again) the app with the same data folder and waits until it settles.</summary>
-		public string Start()
+		/// <param name="setServer">false: the app keeps the server address it has stored (as a start without --server)</param>
+		public string Start(bool setServer = true)
 		{
 			var process = new AppProcess();
 			_reflectionContext?.Dispose();
@@ -47,7 +52,7 @@ namespace Veltenex.Tests
 			_reflectionContext = process.EnterContextualReflection();
 			var host = process.LoadFromAssemblyName(new AssemblyName("Launcher")).GetType("Launcher.Host");
 			var app = process.LoadFromAssemblyName(new AssemblyName("VeltenexClientAndroidPhone"));
-			Host = Activator.CreateInstance(host, DataDir, Server.Url, app);
+			Host = Activator.CreateInstance(host, DataDir, setServer ? Server.Url : null, app);
 			Host.Start();
 			return Wait();
 		}

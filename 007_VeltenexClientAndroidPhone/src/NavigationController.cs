@@ -448,6 +448,7 @@ namespace Veltenex.Client.Android.Phone
 			{
 				_contentView.AddView(_navigationStack.Peek());
 				_contentView.RemoveView (_sidebarContainerView);
+				UpdateActionBar ();
 			}
 		}
 

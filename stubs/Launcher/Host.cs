@@ -138,7 +138,15 @@ namespace Launcher
 
 		void Run(Action action)
 		{
-			try { action(); } catch (Exception e) { Errors.Add(e); }
+			try { action(); } catch (Exception e) { Crash(e); }
+		}
+
+		// an exception the app left unhandled on the UI thread: as on the phone, the runtime hands it to the app's
+		// AppDomain.UnhandledException handlers (the host then goes on, to show it)
+		void Crash(Exception e)
+		{
+			Errors.Add(e);
+			System.Runtime.ExceptionServices.ExceptionHandling.RaiseAppDomainUnhandledExceptionEvent(e);
 		}
 
 		/// <summary>Runs the UI work that is due now (and what it posts), as the main looper would.</summary>
@@ -146,7 +154,7 @@ namespace Launcher
 		{
 			while (true) {
 				int ran;
-				try { ran = Looper.RunPending(); } catch (Exception e) { Errors.Add(e); continue; }
+				try { ran = Looper.RunPending(); } catch (Exception e) { Crash(e); continue; }
 				if (ran == 0) break;
 			}
 			var top = Activity;
@@ -160,7 +168,7 @@ namespace Launcher
 			long lastWork = 0;
 			while (clock.ElapsedMilliseconds < timeoutMillis) {
 				int ran;
-				try { ran = Looper.RunPending(); } catch (Exception e) { Errors.Add(e); ran = 1; }
+				try { ran = Looper.RunPending(); } catch (Exception e) { Crash(e); ran = 1; }
 				if (ran > 0 || HttpWatch.InFlight > 0) lastWork = clock.ElapsedMilliseconds;
 				else if (clock.ElapsedMilliseconds - lastWork >= quietMillis) break;
 				Looper.WaitForWork(50);
@@ -461,6 +469,28 @@ namespace Launcher
 		public string JavaCalls()
 		{
 			lock (JNIEnv.Calls) return string.Concat(JNIEnv.Calls.Select(c => c + "\n"));
+		}
+
+		/// <summary>The analytics hits among those calls: each event or view with the custom dimensions and metrics set
+		/// before it (a tracker sends them with the next hit only).</summary>
+		public string Analytics()
+		{
+			var sb = new StringBuilder();
+			var custom = new List<string>();
+			lock (JNIEnv.Calls)
+				foreach (var call in JNIEnv.Calls) {
+					var m = System.Text.RegularExpressions.Regex.Match(call, @"^Tracker\.(\w+)\((.*)\)$");
+					var args = System.Text.RegularExpressions.Regex.Matches(m.Groups[2].Value, "\"[^\"]*\"|[^, ]+").Select(a => a.Value).ToList();
+					switch (m.Groups[1].Value) {
+						case "setCustomDimension": case "setCustomMetric": custom.Add(args[0] + "=" + args[1]); continue;
+						case "sendEvent": sb.Append($"event: category {args[0]}, action {args[1]}, label {args[2]}"); break;
+						case "sendView": sb.Append($"view: screen {args[0]}"); break;
+						default: continue;
+					}
+					sb.AppendLine(custom.Count == 0 ? "" : "; custom " + string.Join(", ", custom));
+					custom.Clear();
+				}
+			return sb.ToString();
 		}
 
 		/// <summary>Android stops the app: the state is saved in the data folder for the next Start.</summary>

@@ -22,7 +22,7 @@ namespace Launcher
   notifications           list posted notifications
   open-notification N     open notification N
   dialed                  the intents the app started (dialled numbers, links, activities, services)
-  analytics               the calls the app made into Java (analytics hits)
+  analytics               the analytics hits the app sent (events and views, with custom dimensions)
   stop                    Android stops the app: state is saved for the next start
   quit                    leave
   help                    this text";
@@ -68,7 +68,7 @@ namespace Launcher
 						case "notifications": Console.Write(host.Notifications()); continue;
 						case "open-notification": host.OpenNotification(int.Parse(parts[1])); break;
 						case "dialed": Console.Write(host.Intents()); continue;
-						case "analytics": Console.Write(host.JavaCalls()); continue;
+						case "analytics": Console.Write(host.Analytics()); continue;
 						case "stop": host.Stop(); Console.WriteLine("(stopped; the next start restores the state)"); return 0;
 						default: Console.WriteLine("unknown command; type help"); continue;
 					}
