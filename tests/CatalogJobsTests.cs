@@ -32,7 +32,7 @@ namespace Veltenex.Tests
 			return screen.Replace('\u00A0', ' ');
 		}
 
-		/// <summary>A copy of the server's seed, changed by the test; the file lies in the harness's data folder.</summary>
+		/// <summary>A copy of the server's seed, changed by the test, in a temporary file.</summary>
 		static string Seed(Action<JObject> change)
 		{
 			var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
