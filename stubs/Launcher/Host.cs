@@ -169,7 +169,7 @@ namespace Launcher
 			while (clock.ElapsedMilliseconds < timeoutMillis) {
 				int ran;
 				try { ran = Looper.RunPending(); } catch (Exception e) { Crash(e); ran = 1; }
-				if (ran > 0 || HttpWatch.InFlight > 0) lastWork = clock.ElapsedMilliseconds;
+				if (ran > 0 || HttpWatch.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0) lastWork = clock.ElapsedMilliseconds;
 				else if (clock.ElapsedMilliseconds - lastWork >= quietMillis) break;
 				Looper.WaitForWork(50);
 			}
