@@ -61,7 +61,7 @@ namespace Veltenex.Tests
 		public string Wait()
 		{
 			Host.Wait();
-			Assert.Equal(0, (int)Host.Errors.Count);
+			Assert.True((int)Host.Errors.Count == 0, string.Join("\n", (System.Collections.Generic.IEnumerable<Exception>)Host.Errors));
 			return (string)Host.Screen();
 		}
 
