@@ -282,7 +282,7 @@ namespace Launcher
 				for (int i = 0; i < g.ChildCount; i++) if (g.IsChildShown(g.GetChildAt(i))) Collect(g.GetChildAt(i), texts);
 			} else if (!IsInteractive(view)) {
 				var d = Describe(view);
-				if (d != null && !d.StartsWith("(")) texts.Add(d);
+				if (d != null && (!d.StartsWith("(") || view is TextView t && !string.IsNullOrEmpty(t.Text) && d.StartsWith(t.Text))) texts.Add(d);
 			}
 		}
 

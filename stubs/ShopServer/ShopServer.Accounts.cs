@@ -220,7 +220,7 @@ namespace Veltenex.Stubs.Shop
 				Email = error((needContact || !string.IsNullOrEmpty(a.Email)) && !IsEmail(a.Email), "Некорректный адрес электронной почты"),
 				City = error(needStreet && string.IsNullOrWhiteSpace(a.City), "Не введено название города"),
 				Street = error(needStreet && string.IsNullOrWhiteSpace(a.Street), "Не введено название улицы"),
-				HouseNumber = error(needStreet && string.IsNullOrWhiteSpace(a.HouseNumber), "Не введен номер дома")
+				HouseNumber = error(needStreet && string.IsNullOrWhiteSpace(a.HouseNumber), "Не введен номер дома") ?? error(needStreet && !Regex.IsMatch(a.HouseNumber, @"^\s*\d"), "Номер дома начинается с цифры")
 			};
 		}
 

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Veltenex.Tests
+{
+	// J19–J26: basket, checkout with pickup or delivery, payment, fast buy, my orders, order details and repeat, run by the launcher's Host against the in-process server.
+	[Collection("Android")]
+	public class OrderJobsTests
+	{
+		/// <summary>The numbers of the numbered lines of the screen that show the text.</summary>
+		static List<int> Nums(string screen, string text)
+		{
+			return screen.Split('\n').Select(l => l.TrimStart()).Where(l => l.StartsWith("[") && l.Contains(text))
+				.Select(l => int.Parse(l.Substring(1, l.IndexOf(']') - 1))).ToList();
+		}
+
+		static string Type(AppHarness app, string screen, string field, string text)
+		{
+			app.Host.Type(Nums(screen, field)[0], text);
+			return app.Wait();
+		}
+
+		/// <summary>Sets the quantity dialog of the basket line numbered <paramref name="line"/> (0 = first) to the count.</summary>
+		static string SetCount(AppHarness app, string screen, int line, string count)
+		{
+			app.Host.Tap(Nums(screen, "] x")[line]);
+			screen = Type(app, app.Wait(), "edit \"", count);
+			return app.Tap("OK");
+		}
+
+		/// <summary>J19 twice: the product of the day once, then its similar product; "Да" opens the basket.</summary>
+		static string TwoProducts(AppHarness app)
+		{
+			app.ChooseCity();
+			app.Tap("Товар дня");
+			app.Tap("Купить");
+			var screen = app.Tap("Добавить в корзину");
+			Assert.Contains("Товар добавлен в корзину, перейти к корзине?", screen);
+			app.Tap("Нет");
+			app.Tap("Boom 10");
+			app.Tap("Купить");
+			app.Tap("Добавить в корзину");
+			return app.Tap("Да");
+		}
+
+		static string Contact(AppHarness app, string screen, string name = "Иван Петров")
+		{
+			screen = Type(app, screen, "edit \"", "9123456789");
+			screen = Type(app, screen, "hint: Имя и Фамилия", name);
+			return Type(app, screen, "hint: Электронная почта", "ivan@example.com");
+		}
+
+		[Fact]
+		public void J19_J20_BasketCountsLinesKeepsQuantitiesAndSurvivesARestart()
+		{
+			using (var app = new AppHarness()) {
+				var screen = TwoProducts(app);
+				Assert.Contains("Корзина", screen);
+				Assert.Matches(@"2 товара на сумму .*10.980", screen);
+				screen = SetCount(app, screen, 1, "3");
+				Assert.Contains("] x3", screen);
+				Assert.Matches(@"Итого: 18.960", screen);
+				screen = SetCount(app, screen, 0, "0");
+				Assert.DoesNotContain("Go 20", screen);
+				Assert.Matches(@"3 товара на сумму .*11.970", screen);
+
+				app.Host.Stop();
+				app.Start();
+				app.Host.Tap(1);
+				screen = app.Tap("Корзина | 1");
+				Assert.Contains("Pulsar Портативная колонка Boom 10", screen);
+				Assert.Contains("] x3", screen);
+				Assert.Contains("GetProductDetails", app.ServerLog.ToString());
+			}
+		}
+
+		[Fact]
+		public void J21_J24_J25_J26_PickupWithCashIsOrderedShownAndRepeated()
+		{
+			using (var app = new AppHarness()) {
+				var screen = SetCount(app, TwoProducts(app), 1, "3");
+				screen = Contact(app, screen);
+				screen = app.Tap("Способ получения");
+				Assert.Contains("ЗАБЕРУ САМ", screen);
+				Assert.Contains("ДОСТАВКА", screen);
+				app.Tap("ЭлектроДом на Тверской");
+				screen = app.Tap("Принять");
+				Assert.Contains("Самовывоз / ул. Тверская, д. 12", screen);
+				app.Tap("Оплата");
+				screen = app.Tap("Оплата наличными");
+				Assert.Contains("] Наличными", screen);
+				screen = app.Tap("Оформить");
+				Assert.Contains("Мои заказы", screen);
+				Assert.Matches(@"100000001 \| 18.960\D*\(2 товара\) \| Новый", screen);
+				Assert.Contains("100000001 placed: 2 item(s), 18960 руб., StorePickup, Store", app.ServerLog.ToString());
+
+				screen = app.Tap("100000001");
+				Assert.Contains("самовывоз ул. Тверская, д. 12", screen);
+				Assert.Contains("оплата в магазине", screen);
+				Assert.Contains("(3 шт.)", screen);
+				screen = app.Tap("Штрих-код для самовывоза");
+				Assert.Contains("== popup ==", screen);
+				app.Host.Back();
+				screen = app.Wait();
+				Assert.DoesNotContain("== popup ==", screen);
+
+				screen = app.Tap("Повторить заказ");
+				Assert.Contains("Корзина", screen);
+				Assert.Contains("] x3", screen);
+				app.Host.Tap(1);
+				app.Tap("Мои заказы");
+				app.Tap("100000001");
+				screen = app.Tap("Повторить заказ");
+				Assert.Contains("Корзина не пуста, заменить её содержимое?", screen);
+			}
+		}
+
+		[Fact]
+		public void J21_J22_DeliveryToANewAddressWithAGiftCard()
+		{
+			using (var app = new AppHarness()) {
+				var screen = Contact(app, TwoProducts(app));
+				app.Tap("Способ получения");
+				app.Tap("ДОСТАВКА");
+				screen = app.Tap("Добавить новый");
+				Assert.Contains("edit \"Москва\" (hint: Город", screen);
+				screen = Type(app, screen, "hint: Улица", "ул. Ленина");
+				screen = app.Tap("ОК");
+				Assert.Contains("error: Не введен номер дома", screen);
+				screen = Type(app, screen, "hint: Дом", "а");
+				screen = app.Tap("ОК");
+				Assert.Contains("error: Номер дома начинается с цифры", screen);
+				screen = Type(app, screen, "hint: Дом", "5");
+				screen = app.Tap("ОК");
+				Assert.Contains("[x] Москва, ул. Ленина 5", screen);
+				screen = app.Tap("Принять");
+				Assert.Contains("Курьерская доставка / 300 руб. / Москва, ул. Ленина 5", screen);
+
+				app.Tap("Оплата");
+				app.Tap("Оплата подарочной картой");
+				screen = app.Tap("ОК");
+				Assert.Contains("error: Номер не введен", screen);
+				screen = Type(app, screen, "hint: Номер карты", "1234567890");
+				screen = app.Tap("ОК");
+				Assert.Contains("Подарочная карта #1234567890", screen);
+				screen = app.Tap("Оформить");
+				Assert.Contains("Мои заказы", screen);
+				Assert.Contains("Courier, GiftCard", app.ServerLog.ToString());
+
+				screen = app.Tap("100000001");
+				Assert.Contains("доставка курьером Москва, ул. Ленина д. 5", screen);
+				Assert.Contains("оплата подарочной картой #1234567890", screen);
+				Assert.DoesNotContain("Штрих-код", screen);
+			}
+		}
+
+		[Fact]
+		public void J21_FieldChecksAndAQuantityAboveTheStockStopTheOrder()
+		{
+			using (var app = new AppHarness()) {
+				var screen = TwoProducts(app);
+				screen = app.Tap("Способ получения");
+				Assert.Contains("error: Некорректный номер телефона", screen);
+				Assert.Contains("error: Не указаны имя и фамилия", screen);
+				Assert.Contains("error: Не задана электронная почта", screen);
+				screen = Contact(app, screen, " ");
+				screen = Type(app, screen, "hint: Электронная почта", "ivan@example");
+				screen = app.Tap("Способ получения");
+				Assert.Contains("error: Не указаны имя и фамилия", screen);
+				Assert.Contains("error: Некорректный адрес", screen);
+				Assert.DoesNotContain("PlaceOrder", app.ServerLog.ToString());
+
+				screen = Type(app, SetCount(app, screen, 1, "11"), "hint: Имя и Фамилия", "Иван Петров");
+				screen = Type(app, screen, "hint: Электронная почта", "ivan@example.com");
+				screen = app.Tap("Способ получения");
+				Assert.Contains("x11 (error: Уменьшите количество товара)", screen);
+				Assert.DoesNotContain("x1 (error", screen);
+				Assert.DoesNotContain("ЗАБЕРУ САМ", screen);
+			}
+		}
+
+		[Fact]
+		public void J23_FastBuyShowsTheServersMessageThenMyOrders()
+		{
+			using (var app = new AppHarness()) {
+				app.ChooseCity();
+				app.Tap("Товар дня");
+				app.Tap("Купить");
+				var screen = Contact(app, app.Tap("Быстрая покупка"));
+				screen = app.Tap("Подтвердить покупку");
+				Assert.Contains("Заказ №100000001 принят. Оператор свяжется с вами по телефону +7 (912) 345-6789.", screen);
+				screen = app.Tap("Закрыть");
+				Assert.Contains("Мои заказы", screen);
+				Assert.Matches(@"100000001 \| 6.990\D*\(1 товар\) \| Новый", screen);
+			}
+		}
+	}
+}
