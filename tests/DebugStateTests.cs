@@ -173,6 +173,21 @@ namespace Veltenex.Tests
 				screen = app.Wait();
 				Assert.Contains("Смартфоны", screen);
 				Assert.Contains("Vega Смартфон Vega One 128 ГБ", screen);
+
+				// the basket, with the contact fields typed in
+				app.Host.Tap("Orion X5");
+				app.Tap("Купить");
+				app.Tap("Добавить в корзину");
+				screen = app.Tap("Да");
+				app.Host.Type(Number(screen, "hint: Имя и Фамилия"), "Иван Петров");
+				app.Host.Type(Number(screen, "hint: Электронная почта"), "ivan@example.com");
+				app.Host.Stop();
+				screen = app.Start();
+
+				Assert.Contains("Корзина", screen);
+				Assert.Contains("Orion Смартфон Orion X5", screen);
+				Assert.Contains("edit \"Иван Петров\"", screen);
+				Assert.Contains("edit \"ivan@example.com\"", screen);
 			}
 		}
 	}
