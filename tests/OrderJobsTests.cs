@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Xunit;
 
 namespace Veltenex.Tests
@@ -181,17 +187,49 @@ namespace Veltenex.Tests
 			}
 		}
 
+		/// <summary>J23: the product of the day bought at once; closing the server's message opens "Мои заказы".</summary>
+		static string FastBuy(AppHarness app)
+		{
+			app.Tap("Товар дня");
+			app.Tap("Купить");
+			var screen = Contact(app, app.Tap("Быстрая покупка"));
+			screen = app.Tap("Подтвердить покупку");
+			Assert.Matches(@"Заказ №\d+ принят\. Оператор свяжется с вами по телефону \+7 \(912\) 345-6789\.", screen);
+			return app.Tap("Закрыть");
+		}
+
+		[Fact]
+		public void J24_ActiveOrdersComeFirstThenTheArchive()
+		{
+			using (var app = new AppHarness()) {
+				app.ChooseCity();
+				FastBuy(app);
+				app.Host.Tap(1);
+				app.Tap("Акции");
+				FastBuy(app);
+
+				// the shop rejects the first order (a call center would); the app's own session asks
+				var key = (string)JObject.Parse(File.ReadAllText(Path.Combine(app.DataDir, "shared_prefs", "veltenex.settings.json")))["SessionKey"];
+				var request = new Request { ApplicationId = "TI[Live]", ApplicationVersion = "1.0", ProtocolVersion = 1, RequestId = 1, Method = "CancelOrder", SessionKey = key.Substring(2), Params = new Dictionary<string, object> { { "OrderId", 1 } } };
+				using (var http = new HttpClient())
+					Assert.Null(JObject.Parse(http.PostAsync(app.Server.Url, new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["Error"]?.Value<string>());
+
+				app.Host.Tap(1);
+				app.Tap("Акции");
+				app.Host.Tap(1);
+				var screen = app.Tap("Мои заказы");
+				int active = screen.IndexOf("100000002"), archive = screen.LastIndexOf("Архив заказов"), rejected = screen.IndexOf("100000001");
+				Assert.True(active >= 0 && active < archive && archive < rejected, screen);
+				Assert.Matches(@"100000001 \| 6.990\D*\(1 товар\) \| Отменён", screen);
+			}
+		}
+
 		[Fact]
 		public void J23_FastBuyShowsTheServersMessageThenMyOrders()
 		{
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
-				app.Tap("Товар дня");
-				app.Tap("Купить");
-				var screen = Contact(app, app.Tap("Быстрая покупка"));
-				screen = app.Tap("Подтвердить покупку");
-				Assert.Contains("Заказ №100000001 принят. Оператор свяжется с вами по телефону +7 (912) 345-6789.", screen);
-				screen = app.Tap("Закрыть");
+				var screen = FastBuy(app);
 				Assert.Contains("Мои заказы", screen);
 				Assert.Matches(@"100000001 \| 6.990\D*\(1 товар\) \| Новый", screen);
 			}
