@@ -11,6 +11,8 @@ using Xunit;
 
 namespace Veltenex.Tests
 {
+	// in the Android collection: it swaps the process's web proxy, which the app tests also use
+	[Collection("Android")]
 	public class LoggingTests
 	{
 		// A plain HTTP proxy on 127.0.0.1 that records each request line and body and answers 200.
