@@ -27,7 +27,16 @@ namespace Launcher
   quit                    leave
   help                    this text";
 
+		// Android ends the app's process when it stops the app; the image loader's worker threads would keep it alive here.
 		static int Main(string[] args)
+		{
+			int code = Run(args);
+			Console.Out.Flush();
+			Environment.Exit(code);
+			return code;
+		}
+
+		static int Run(string[] args)
 		{
 			string data = "android-data", server = null;
 			for (int i = 0; i + 1 < args.Length; i += 2) {
