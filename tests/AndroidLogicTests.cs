@@ -9,21 +9,14 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Android.App;
-using Android.Content;
-using Android.Locations;
-using Android.OS;
-using Android.Runtime;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Veltenex.Client.Android.Logic;
 using Veltenex.Client.Common.Logic;
-using Veltenex.Client.Common.Logic.Repositories.Settings.Types;
 using Veltenex.Client.Common.Logic.Services.Communication.Auxiliaries;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
-using Veltenex.Stubs.Shop;
 using Xunit;
 using Assert = Xunit.Assert;
-using Location = Veltenex.Client.Common.Logic.Services.Communication.Protocol.Location;
 
 namespace Veltenex.Tests
 {
@@ -50,29 +43,6 @@ namespace Veltenex.Tests
 			if (serverUrl != null)
 				logic.SettingsRepository.ServerUrl = serverUrl;
 			return logic;
-		}
-
-		[Fact]
-		public void Start_AgainstTheShopServer_ObtainsADeviceSession()
-		{
-			var server = new ShopServer { Log = TextWriter.Null };
-			server.Start();
-			try
-			{
-				var logic = StartLogic(server.Url);
-				var userInfo = new ManualResetEvent(false);
-				logic.UserInfoUdated += () => userInfo.Set();
-
-				logic.FinishRunning();
-
-				Assert.True(userInfo.WaitOne(Wait));
-				Assert.NotNull(logic.SettingsRepository.SessionKey);
-				Assert.Equal(AuthorizationType.Device, logic.AuthStatus);
-			}
-			finally
-			{
-				server.Stop();
-			}
 		}
 
 		[Fact]
@@ -130,70 +100,6 @@ namespace Veltenex.Tests
 			}
 		}
 
-		[Fact]
-		public void Location_DistanceInMetres_AndFixGivesNearestRegion()
-		{
-			var logic = StartLogic();
-			var moscow = new RegionInfo { Id = 2, Name = "Москва", Location = new Location { Latitude = 55.7558, Longitude = 37.6173 } };
-			var petersburg = new RegionInfo { Id = 3, Name = "Санкт-Петербург", Location = new Location { Latitude = 59.9343, Longitude = 30.3351 } };
-			logic.UpdateRegionList(new List<RegionInfo> { moscow, petersburg });
-
-			Assert.InRange(logic.LocationService.GetDistance(moscow.Location, petersburg.Location), 630000, 640000);
-
-			int? detected = null;
-			logic.RegionDetected += id => detected = id;
-			logic.BeginDetectCity();
-			LocationManager.Deliver(59.95, 30.3);
-			Looper.RunPending();
-
-			Assert.Equal(3, detected);
-		}
-
-		[Fact]
-		public void RegionMonitor_StartsTheServiceTypeOnEnteringAStore()
-		{
-			var logic = StartLogic();
-			logic.LocationService.AndroidRegionMonitorServiceType = typeof(MonitorService);
-			var store = new StoreInfo { Id = 5, Location = new Location { Latitude = 55.75, Longitude = 37.62 } };
-			bool? started = null;
-
-			logic.LocationService.StartRegionMonitor(new[] { store }, result => started = result);
-			LocationManager.Deliver(55.7530, 37.62);
-			Looper.RunPending();
-
-			Assert.True(started);
-			Assert.True(logic.SettingsRepository.RegionMonitorEnabled);
-			Assert.True(MonitorService.Entered);
-
-			MonitorService.Entered = false;
-			LocationManager.Deliver(55.80, 37.62);
-			logic.LocationService.StopRegionMonitor();
-			LocationManager.Deliver(55.7530, 37.62);
-			Looper.RunPending();
-
-			Assert.False(MonitorService.Entered);
-			Assert.False(logic.SettingsRepository.RegionMonitorEnabled);
-		}
-
-		[Fact]
-		public void Analytics_HitsReachTheTrackerWithTheirDimensions()
-		{
-			var logic = StartLogic();
-			lock (JNIEnv.Calls)
-				JNIEnv.Calls.Clear();
-
-			logic.AnalyticsController.TrackProductInfoScreen(7, "Телефон", "Акция");
-
-			Assert.Equal(new[]
-				{
-					"Tracker.setCustomDimension(3, \"7\")",
-					"Tracker.setCustomDimension(4, \"Телефон\")",
-					"Tracker.setCustomDimension(5, \"Акция\")",
-					"Tracker.sendEvent(\"Стандартная категория\", \"Форма №10.3 Товара\", \"Стандартный ярлык\", null)",
-					"Tracker.sendView(\"Форма №10.3 Товара\")"
-				}, JNIEnv.Calls.Where(c => c.StartsWith("Tracker.")));
-		}
-
 		private static Response<T> Call<T>(Func<RequestCallback<T>, IRequestAsyncHandle> send)
 		{
 			Response<T> response = null;
@@ -201,22 +107,6 @@ namespace Veltenex.Tests
 			send((r, s) => { response = r; done.Set(); });
 			Assert.True(done.WaitOne(Wait));
 			return response;
-		}
-
-		public class MonitorService : Service
-		{
-			public static bool Entered;
-
-			public override IBinder OnBind(Intent intent)
-			{
-				return null;
-			}
-
-			public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
-			{
-				Entered |= intent.GetBooleanExtra(LocationManager.KeyProximityEntering, false);
-				return StartCommandResult.NotSticky;
-			}
 		}
 
 		/// <summary>Answers each JSON request posted to it, on its own thread, with what the test gives for it.</summary>

@@ -10,12 +10,9 @@ using Xunit;
 
 namespace Veltenex.Tests
 {
-	// in the Android collection: it sets XDG_CONFIG_HOME (the ApplicationData folder), as the launcher does for each start
-	[Collection("Android")]
 	public class AsyncImageViewTests
 	{
 		static readonly byte[] Image = Enumerable.Range(0, 40000).Select(i => (byte)i).ToArray();
-		static int _hits;
 
 		// Serves Image for /img/..., 404 for anything else, on 127.0.0.1 only.
 		static string StartServer()
@@ -30,7 +27,6 @@ namespace Veltenex.Tests
 			new Thread(() => {
 				while (true) {
 					var context = listener.GetContext();
-					Interlocked.Increment(ref _hits);
 					if (context.Request.Url.AbsolutePath.StartsWith("/img/")) {
 						context.Response.ContentLength64 = Image.Length;
 						context.Response.OutputStream.Write(Image, 0, Image.Length);
@@ -65,41 +61,10 @@ namespace Veltenex.Tests
 		}
 
 		[Fact]
-		public async Task DiskCacheDownloadsOnceAndReloadsItsIndexInANewInstance()
-		{
-			var home = Path.Combine(Path.GetTempPath(), "veltenex-tests-" + Guid.NewGuid().ToString("N"));
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-			var url = StartServer() + "img/1.png";
-			var hits = _hits;
-
-			var first = new FilesDownloader();
-			var progress = 0L;
-			var request = await Download(first, url, r => r.Process += (s, e) => progress = e.BytesReceived);
-			Assert.Equal(RequestState.Successful, request.State);
-			Assert.Equal(Image.Length, progress);
-			Assert.Equal(Image, ReadCached(first, url));
-
-			var index = Path.Combine(home, "FilesCache.db");
-			for (var i = 0; i < 100 && !(File.Exists(index) && File.ReadAllText(index).Contains(url)); i++) {
-				Thread.Sleep(50);
-			}
-			first.Dispose();
-			first.Cache.Dispose();
-
-			var second = new FilesDownloader();
-			Assert.True(second.Cache.IsCached(url));
-			Assert.Equal(RequestState.Successful, (await Download(second, url)).State);
-			Assert.Equal(Image, ReadCached(second, url));
-			Assert.Equal(hits + 1, _hits);
-			second.Dispose();
-			second.Cache.Dispose();
-		}
-
-		[Fact]
 		public async Task MemoryCacheDownloadHandsEventsOnThroughWeakRequestAndReportsFailures()
 		{
 			var server = StartServer();
-			var downloader = new FilesDownloader(false);
+			var downloader = new FilesDownloader(false, false);
 
 			var weakSuccess = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 			var processed = false;

@@ -306,7 +306,7 @@ namespace Veltenex.Tests
 
 				app.Host.Tap(int.Parse(Regex.Match(product, @"Отзывы\s+\[(\d+)\] Все").Groups[1].Value));
 				screen = Screen(app, app.Wait());
-				Assert.Matches(@"Ваш отзыв[\s\S]*Итоговая оценка: 4,5[\s\S]*Всего отзывов: 2[\s\S]*rating 4/5\s+Мария\s+20.11.2026\s+Хороший телевизор[\s\S]*rating 5/5\s+Сергей\s+02.11.2026", screen);
+				Assert.Matches(@"Ваш отзыв[\s\S]*Итоговая оценка: 4,5[\s\S]*Всего отзывов: 2\s+rating 5/5\s+1\s+rating 4/5\s+1\s+rating 3/5\s+0\s[\s\S]*rating 4/5\s+Мария\s+20.11.2026\s+Хороший телевизор[\s\S]*rating 5/5\s+Сергей\s+02.11.2026", screen);
 			}
 		}
 

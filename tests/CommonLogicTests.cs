@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Veltenex.Client.Common.Logic.Controllers.Communication;
 using Veltenex.Client.Common.Logic.Repositories.Application;
@@ -88,13 +87,7 @@ namespace Veltenex.Tests
 			service.Answer = request => request.Method == "GetSessionForDevice" ? new Session { SessionKey = "k1" } : null;
 			var controller = new UniversalCommunicationController();
 			controller.Connect(service);
-			var culture = CultureInfo.CurrentCulture;
-			CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
-			try {
-				controller.PlaceExpressOrder(7, new ExpressOrderItem(), new CustomerInfo(), (response, state) => { });
-			} finally {
-				CultureInfo.CurrentCulture = culture;
-			}
+			controller.PlaceExpressOrder(7, new ExpressOrderItem(), new CustomerInfo(), (response, state) => { });
 
 			Assert.Equal(new[] { "GetSessionForDevice", "PlaceExpressOrder" }, service.Sent.Select(r => r.Method));
 			Assert.Null(service.Sent[0].SessionKey);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Veltenex.Tests
@@ -94,6 +95,7 @@ namespace Veltenex.Tests
 				Assert.Contains("Test error log.", screen);
 				var report = Assert.Single(CrashReports(app));
 				Assert.Equal("Fatal", report.GetProperty("Level").GetString());
+				Assert.Equal("Exception", report.GetProperty("Tag").GetString());
 				Assert.Equal("System.Exception: Test exception.", report.GetProperty("Text").GetString());
 			}
 		}
@@ -129,7 +131,7 @@ namespace Veltenex.Tests
 
 				var hits = ((string)app.Host.Analytics()).Split('\n');
 				Assert.Contains("view: screen \"Форма №5. Акции\"", hits);
-				Assert.Contains(hits, h => h.StartsWith("event: category \"Стандартная категория\", action \"Форма №10.3 Товара\", label \"Стандартный ярлык\"; custom 3="));
+				Assert.Contains(hits, h => Regex.IsMatch(h, "^event: category \"Стандартная категория\", action \"Форма №10.3 Товара\", label \"Стандартный ярлык\"; custom 3=\"\\d+\", 4=null, 5=null$"));
 				Assert.Contains("view: screen \"Форма №10.3 Товара\"", hits);
 				Assert.Contains("event: category \"Стандартная категория\", action \"Вход пользователя\", label \"Стандартный ярлык\"", hits);
 			}

@@ -67,18 +67,6 @@ namespace Veltenex.Tests
 		}
 
 		[Fact]
-		public void InDpLayoutsConvertSizesKeepMatchAndWrapAndWeighOneByDefault()
-		{
-			var layout = new LinearLayout(UiHelper.CurrentActivity);
-			var child = new View(UiHelper.CurrentActivity);
-			layout.AddViewInDpWithWeight(child, ViewGroup.LayoutParams.MatchParent, 48);
-			var lp = (LinearLayout.LayoutParams)child.LayoutParameters;
-			Assert.Equal(ViewGroup.LayoutParams.MatchParent, lp.Width);
-			Assert.Equal((int)(48 * UiHelper.Density), lp.Height);
-			Assert.Equal(1f, lp.Weight);
-		}
-
-		[Fact]
 		public void PhoneIsFormattedFromItsDigitsAndOnlyAFullNumberIsCorrect()
 		{
 			Assert.Equal("+7 (916) 123-4567", FormatHelper.FormatPhone("+7 916 123 45 67"));

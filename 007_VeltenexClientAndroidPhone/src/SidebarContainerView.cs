@@ -284,10 +284,18 @@ namespace Veltenex.Client.Android.Phone
                 case 1:
                     HandleSettingsClick();
                     break;
-                case 2: AnalyticsDebugView.Instance.Navigate(); break;
-                case 3: CommunicationDebugView.Instance.Navigate(); break;
-                case 4: LoggingDebugView.Instance.Navigate(); break;
-                case 5: ProtocolDebugView.Instance.Navigate(); break;
+                case 2:
+                    AnalyticsDebugView.Instance.Navigate();
+                    break;
+                case 3:
+                    CommunicationDebugView.Instance.Navigate();
+                    break;
+                case 4:
+                    LoggingDebugView.Instance.Navigate();
+                    break;
+                case 5:
+                    ProtocolDebugView.Instance.Navigate();
+                    break;
             }
         }
 

@@ -25,8 +25,6 @@ namespace Android.App
 
 		/// <summary>Open dialogs and popups, in the order shown (the last is on top).</summary>
 		public static readonly List<object> Windows = new List<object>();
-		/// <summary>Toasts shown since the host last cleared the list.</summary>
-		public static readonly List<string> Toasts = new List<string>();
 		/// <summary>Every intent the app started or sent, with its kind (activity, service, broadcast, ...).</summary>
 		public static readonly List<KeyValuePair<string, Intent>> Intents = new List<KeyValuePair<string, Intent>>();
 		/// <summary>Notifications currently posted, by id.</summary>
@@ -174,9 +172,7 @@ namespace Android.App
 	public partial class Notification : Java.Lang.Object
 	{
 		public Notification() { }
-		public Notification(int icon, string tickerText, long when) { Icon = icon; TickerText = tickerText; }
 		public int Icon { get; set; }
-		public string TickerText { get; set; }
 		public string Title { get; set; }
 		public string Text { get; set; }
 		public PendingIntent ContentIntent { get; set; }
@@ -361,7 +357,6 @@ namespace Android.Locations
 		public string Provider { get; set; }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
-		public float Accuracy { get; set; }
 		public long Time { get; set; }
 
 		public float DistanceTo(Location dest) { return (float)Distance(Latitude, Longitude, dest.Latitude, dest.Longitude); }
@@ -407,7 +402,6 @@ namespace Android.Locations
 		public static readonly HashSet<string> EnabledProviders = new HashSet<string> { GpsProvider, NetworkProvider };
 
 		public bool IsProviderEnabled(string provider) { return EnabledProviders.Contains(provider); }
-		public IList<string> GetProviders(bool enabledOnly) { return EnabledProviders.ToList(); }
 
 		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
 		{
@@ -430,7 +424,7 @@ namespace Android.Locations
 		/// <summary>The host's fix: listeners hear it on the UI thread, proximity alerts fire on entering or leaving.</summary>
 		public static void Deliver(double latitude, double longitude)
 		{
-			var fix = last = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude, Accuracy = 10 };
+			var fix = last = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude };
 			List<KeyValuePair<string, ILocationListener>> listeners;
 			lock (Listeners) {
 				listeners = Listeners.ToList();

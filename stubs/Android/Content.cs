@@ -36,8 +36,6 @@ namespace Android.Content
 		public abstract Java.Lang.Object GetSystemService(string name);
 		public abstract void SetTheme(int resid);
 		public abstract void StartActivity(Intent intent);
-		public abstract ComponentName StartService(Intent service);
-		public abstract bool StopService(Intent service);
 	}
 
 	public partial class ContextWrapper : Context
@@ -70,8 +68,6 @@ namespace Android.Content
 		}
 
 		public override void StartActivity(Intent intent) { Device.Record("activity", intent); }
-		public override ComponentName StartService(Intent service) { Device.StartService(this, service); return new ComponentName(); }
-		public override bool StopService(Intent service) { return Device.StopService(service); }
 	}
 
 	public partial class ComponentName : Java.Lang.Object { }
@@ -84,8 +80,6 @@ namespace Android.Content
 		ISharedPreferencesEditor Edit();
 		bool GetBoolean(string key, bool defValue);
 		int GetInt(string key, int defValue);
-		long GetLong(string key, long defValue);
-		float GetFloat(string key, float defValue);
 		string GetString(string key, string defValue);
 		bool Contains(string key);
 	}
@@ -95,12 +89,9 @@ namespace Android.Content
 		ISharedPreferencesEditor Clear();
 		ISharedPreferencesEditor PutBoolean(string key, bool value);
 		ISharedPreferencesEditor PutInt(string key, int value);
-		ISharedPreferencesEditor PutLong(string key, long value);
-		ISharedPreferencesEditor PutFloat(string key, float value);
 		ISharedPreferencesEditor PutString(string key, string value);
 		ISharedPreferencesEditor Remove(string key);
 		bool Commit();
-		void Apply();
 	}
 
 	/// <summary>Preferences kept as one JSON file per name in the data folder: values are stored as "type:text".</summary>
@@ -126,8 +117,6 @@ namespace Android.Content
 		public bool Contains(string key) { return Load().ContainsKey(key); }
 		public bool GetBoolean(string key, bool defValue) { var v = Get(key, 'b'); return v == null ? defValue : bool.Parse(v); }
 		public int GetInt(string key, int defValue) { var v = Get(key, 'i'); return v == null ? defValue : int.Parse(v); }
-		public long GetLong(string key, long defValue) { var v = Get(key, 'l'); return v == null ? defValue : long.Parse(v); }
-		public float GetFloat(string key, float defValue) { var v = Get(key, 'f'); return v == null ? defValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture); }
 		public string GetString(string key, string defValue) { return Get(key, 's') ?? defValue; }
 
 		ISharedPreferencesEditor Put(string key, char type, string value)
@@ -140,10 +129,7 @@ namespace Android.Content
 		public ISharedPreferencesEditor Remove(string key) { edits.Add(d => d.Remove(key)); return this; }
 		public ISharedPreferencesEditor PutBoolean(string key, bool value) { return Put(key, 'b', value.ToString()); }
 		public ISharedPreferencesEditor PutInt(string key, int value) { return Put(key, 'i', value.ToString()); }
-		public ISharedPreferencesEditor PutLong(string key, long value) { return Put(key, 'l', value.ToString()); }
-		public ISharedPreferencesEditor PutFloat(string key, float value) { return Put(key, 'f', value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		public ISharedPreferencesEditor PutString(string key, string value) { return value == null ? Remove(key) : Put(key, 's', value); }
-		public void Apply() { Commit(); }
 
 		public bool Commit()
 		{
@@ -381,12 +367,10 @@ namespace Android.Database
 	public partial class DataSetObservable : Observable
 	{
 		public virtual void NotifyChanged() { foreach (DataSetObserver o in Observers.ToArray()) o.OnChanged(); }
-		public virtual void NotifyInvalidated() { foreach (DataSetObserver o in Observers.ToArray()) o.OnInvalidated(); }
 	}
 
 	public abstract partial class DataSetObserver : Java.Lang.Object
 	{
 		public virtual void OnChanged() { }
-		public virtual void OnInvalidated() { }
 	}
 }

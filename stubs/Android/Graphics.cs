@@ -276,12 +276,6 @@ namespace Android.Text
 		public int BeforeCount { get; }
 		public int AfterCount { get; }
 	}
-
-	public partial class AfterTextChangedEventArgs : EventArgs
-	{
-		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
-		public IEditable Editable { get; }
-	}
 }
 
 namespace Android.Text.Method

@@ -218,7 +218,6 @@ namespace Android.Gms.Maps
 		internal readonly List<Marker> MarkerList = new List<Marker>();
 		public event EventHandler<MapClickEventArgs> MapClick;
 		public event EventHandler<MarkerClickEventArgs> MarkerClick;
-		public event EventHandler<InfoWindowClickEventArgs> InfoWindowClick;
 
 		public CameraPosition CameraPosition { get; internal set; }
 		public IList<Marker> Markers => MarkerList.ToList();
@@ -255,12 +254,6 @@ namespace Android.Gms.Maps
 		{
 			public MarkerClickEventArgs(bool handled, Marker p0) { Handled = handled; P0 = p0; }
 			public bool Handled { get; set; }
-			public Marker P0 { get; }
-		}
-
-		public partial class InfoWindowClickEventArgs : EventArgs
-		{
-			public InfoWindowClickEventArgs(Marker p0) { P0 = p0; }
 			public Marker P0 { get; }
 		}
 	}

@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android (the Android platform), not the real thing: widgets and layouts.
 // Text views keep their text and raise the text-change callbacks; adapter views ask their adapter for rows
 // (headers, rows, footers; groups and children) and turn a tapped row into ItemClick/ChildClick;
-// PopupWindow and Toast are recorded in Device for the host to show.
+// PopupWindow is recorded in Device for the host to show.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +24,6 @@ namespace Android.Widget
 {
 	public enum Orientation { Horizontal = 0, Vertical = 1 }
 	public enum ChoiceMode { None = 0, Single = 1, Multiple = 2 }
-	public enum ToastLength { Short = 0, Long = 1 }
 
 	public enum LayoutRules
 	{
@@ -40,7 +39,6 @@ namespace Android.Widget
 		public TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public event EventHandler<TextChangedEventArgs> BeforeTextChanged, TextChanged;
-		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 		public event EventHandler<EditorActionEventArgs> EditorAction;
 
 		public virtual string Text
@@ -54,7 +52,6 @@ namespace Android.Widget
 				text = now;
 				TextChanged?.Invoke(this, new TextChangedEventArgs(sequence, 0, old.Length, now.Length));
 				OnTextChanged(sequence, 0, old.Length, now.Length);
-				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(null));
 			}
 		}
 
@@ -135,7 +132,6 @@ namespace Android.Widget
 	{
 		bool isChecked;
 		protected CompoundButton(Context context) : base(context) { }
-		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
 		public virtual bool Checked
 		{
@@ -143,19 +139,12 @@ namespace Android.Widget
 			set {
 				if (isChecked == value) return;
 				isChecked = value;
-				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
 			}
 		}
 
 		public virtual void Toggle() { Checked = !Checked; }
 		public override bool PerformClick() { Toggle(); base.PerformClick(); return true; }
 		public override bool OnTouchEvent(MotionEvent e) { if (Enabled && e.Action == MotionEventActions.Up) PerformClick(); return true; }
-
-		public partial class CheckedChangeEventArgs : EventArgs
-		{
-			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-			public bool IsChecked { get; }
-		}
 	}
 
 	public partial class ToggleButton : CompoundButton
@@ -321,14 +310,12 @@ namespace Android.Widget
 	{
 		public ScrollView(Context context) : base(context) { }
 		public virtual bool FillViewport { get; set; }
-		public void SmoothScrollTo(int x, int y) { ScrollTo(x, y); }
 	}
 
 	public partial class HorizontalScrollView : FrameLayout
 	{
 		public HorizontalScrollView(Context context) : base(context) { }
 		public HorizontalScrollView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
-		public void SmoothScrollTo(int x, int y) { ScrollTo(x, y); }
 	}
 
 	public partial class RelativeLayout : ViewGroup
@@ -503,7 +490,6 @@ namespace Android.Widget
 			readonly AbsListView owner;
 			public Observer(AbsListView owner) { this.owner = owner; }
 			public override void OnChanged() { owner.PostRefresh(); }
-			public override void OnInvalidated() { owner.PostRefresh(); }
 		}
 
 		public virtual ChoiceMode ChoiceMode { get; set; }
@@ -620,7 +606,6 @@ namespace Android.Widget
 		public ExpandableListView(Context context) : base(context) { }
 
 		public event EventHandler<ChildClickEventArgs> ChildClick;
-		public event EventHandler<GroupClickEventArgs> GroupClick;
 
 		public IExpandableListAdapter ExpandableListAdapter => expandable;
 
@@ -682,11 +667,6 @@ namespace Android.Widget
 				ChildClick?.Invoke(this, new ChildClickEventArgs(true, this, row, p.Group, p.Child, expandable.GetChildId(p.Group, p.Child)));
 				return;
 			}
-			if (GroupClick != null) {
-				var args = new GroupClickEventArgs(true, this, row, p.Group, expandable.GetGroupId(p.Group));
-				GroupClick(this, args);
-				if (args.Handled) return;
-			}
 			if (expanded.Contains(p.Group)) CollapseGroup(p.Group); else ExpandGroup(p.Group);
 		}
 
@@ -699,17 +679,6 @@ namespace Android.Widget
 			public View ClickedView { get; }
 			public int GroupPosition { get; }
 			public int ChildPosition { get; }
-			public long Id { get; }
-		}
-
-		public partial class GroupClickEventArgs : EventArgs
-		{
-			public GroupClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, long id)
-			{ Handled = handled; Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; Id = id; }
-			public bool Handled { get; set; }
-			public ExpandableListView Parent { get; }
-			public View ClickedView { get; }
-			public int GroupPosition { get; }
 			public long Id { get; }
 		}
 	}
@@ -736,8 +705,6 @@ namespace Android.Widget
 		public virtual void SetBackgroundDrawable(Drawable background) { }
 
 		public virtual void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) { Show(); }
-		public virtual void ShowAsDropDown(View anchor) { Show(); }
-		public virtual void ShowAsDropDown(View anchor, int xoff, int yoff) { Show(); }
 
 		void Show()
 		{
@@ -760,13 +727,5 @@ namespace Android.Widget
 			window.Detach();
 			DismissEvent?.Invoke(this, EventArgs.Empty);
 		}
-	}
-
-	public partial class Toast : Java.Lang.Object
-	{
-		string text;
-		public static Toast MakeText(Context context, string text, ToastLength duration) { return new Toast { text = text }; }
-		public static Toast MakeText(Context context, int resId, ToastLength duration) { return new Toast { text = context.Resources.GetString(resId) }; }
-		public virtual void Show() { lock (Device.Toasts) Device.Toasts.Add(text); }
 	}
 }

@@ -178,16 +178,12 @@ namespace Launcher
 
 		// ---- the screen ----
 
-		/// <summary>The screen as text: toasts, then windows from the top, then the activity; interactive views numbered.</summary>
+		/// <summary>The screen as text: windows from the top, then the activity; interactive views numbered.</summary>
 		public string Screen()
 		{
 			Pump();
 			numbered.Clear();
 			var sb = new StringBuilder();
-			lock (Device.Toasts) {
-				foreach (var toast in Device.Toasts) sb.AppendLine("toast: " + toast);
-				Device.Toasts.Clear();
-			}
 			List<object> windows;
 			lock (Device.Windows) windows = Device.Windows.ToList();
 			windows.Reverse();

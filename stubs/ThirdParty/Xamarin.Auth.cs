@@ -12,11 +12,8 @@ namespace Xamarin.Auth
 	{
 		public Account(string username, IDictionary<string, string> properties)
 		{
-			Username = username;
 			Properties = new Dictionary<string, string>(properties);
 		}
-
-		public string Username { get; set; }
 
 		public Dictionary<string, string> Properties { get; private set; }
 	}
@@ -25,14 +22,8 @@ namespace Xamarin.Auth
 	{
 		public Request(string method, Uri url, Account account)
 		{
-			Method = method;
-			Url = url;
 			Account = account;
 		}
-
-		public string Method { get; private set; }
-
-		public Uri Url { get; private set; }
 
 		public Account Account { get; private set; }
 

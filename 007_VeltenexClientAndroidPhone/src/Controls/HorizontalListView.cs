@@ -26,11 +26,6 @@ namespace Veltenex.Client.Android.Phone.Controls
             {
                 _listView.UpdateRows();
             }
-
-            public override void OnInvalidated()
-            {
-                _listView.UpdateRows();
-            }
         }
 
         private IListAdapter _adapter;

@@ -69,23 +69,6 @@ namespace AsyncImageView.Common
 			_downloader.ScheduleImageRequest(this);
 		}
 
-		public void Cancel()
-		{
-			lock (_locker)
-			{
-				if (State != RequestState.Pending && State != RequestState.Scheduled)
-				{
-					return;
-				}
-				State = RequestState.Cancelled;
-			}
-			var handler = Cancelled;
-			if (handler != null)
-			{
-				handler(this, EventArgs.Empty);
-			}
-		}
-
 		internal void TryDownloadInternal()
 		{
 			lock (_locker)

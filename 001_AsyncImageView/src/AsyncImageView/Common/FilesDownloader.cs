@@ -23,8 +23,8 @@ namespace AsyncImageView.Common
         readonly Dictionary<string, FileRequest> _filesRequests = new Dictionary<string, FileRequest>();
         readonly object requestsLocker = new object();
 
-        public FilesDownloader(bool isDiskCache,
-            bool decodingThreadPool,
+        public FilesDownloader(bool isDiskCache = true,
+            bool decodingThreadPool = false,
             int maxThreadsForCacheRead = MaxThreadsForCacheRead,
                 int maxThreadsForDownloading = MaxThreadsForDownloading)
         {

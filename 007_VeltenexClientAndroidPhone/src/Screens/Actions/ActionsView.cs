@@ -441,7 +441,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
             else
             {
                 // On success the list is always rebuilt from scratch. On error it keeps the
-                // previous contents and only an alert is shown.
+                // previous contents, an alert is shown and the wait indicator stops.
                 _actionList.Clear();
 
                 if (response.Result.ProductsOfTheDayMobile != null && response.Result.ProductsOfTheDayMobile.Count > 0)

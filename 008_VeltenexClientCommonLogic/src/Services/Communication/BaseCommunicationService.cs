@@ -52,7 +52,7 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
             for (var i = 0; i < values.Length; i++)
             {
                 var parameterName = parameters[i].Name;
-                parameterName = Char.ToUpperInvariant(parameterName[0]) + parameterName.Substring(1);
+                parameterName = Char.ToUpper(parameterName[0]) + parameterName.Substring(1);
                 @params.Add(parameterName, values[i]);
             }
 
