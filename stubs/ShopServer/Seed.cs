@@ -19,6 +19,7 @@ namespace Veltenex.Stubs.Shop
 		public List<SeedAction> Actions;
 		public List<SeedCoupon> Coupons;
 		public List<SeedUser> Users;
+		public List<SeedAuction> Auctions = new List<SeedAuction>();
 	}
 
 	sealed class SeedRegion : Veltenex.Client.Common.Logic.Services.Communication.Protocol.RegionInfo
@@ -59,6 +60,12 @@ namespace Veltenex.Stubs.Shop
 		public int Id, Days;
 		public string Name, Description, Image;
 		public List<int> ProductIds = new List<int>();
+	}
+
+	sealed class SeedAuction
+	{
+		public int Id;
+		public List<AuctionBet> Bets = new List<AuctionBet>();
 	}
 
 	sealed class SeedCoupon

@@ -1,8 +1,10 @@
-// The replacement shop server (see ShopServer.cs): sessions, users, password reset by SMS code, address book, social sign-in.
+// The replacement shop server (see ShopServer.cs): sessions, users, password reset by SMS code, address book,
+// notification settings, questions on products, social sign-in and sharing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 
 namespace Veltenex.Stubs.Shop
@@ -255,14 +257,116 @@ namespace Veltenex.Stubs.Shop
 
 		#endregion
 
+		#region Notification settings and questions on products
+
+		sealed class Topic
+		{
+			public int Id;
+			public string Owner;
+			public SeedProduct Product;
+			public List<LcMessage> Messages = new List<LcMessage>();
+		}
+
+		readonly Dictionary<string, NotificationSettings> _notifications = new Dictionary<string, NotificationSettings>();
+		readonly List<Topic> _topics = new List<Topic>();
+		int _lastMessageId;
+
+		// Until set: off, for the first region.
+		NotificationSettings NotificationsOf(SessionState session)
+		{
+			NotificationSettings settings;
+			return _notifications.TryGetValue(session.Owner, out settings) ? settings : new NotificationSettings { RegionId = _seed.Regions[0].Id, PushMessages = new PushMessagesSettings() };
+		}
+
+		object GetNotificationsSettings(Call c)
+		{
+			return NotificationsOf(c.Session);
+		}
+
+		// The app sends {"NotificationSettings":{...}}; the debug screen's sample holds the fields themselves.
+		object SetNotificationsSettings(Call c)
+		{
+			var settings = c.Arg<NotificationSettings>("NotificationSettings") ?? JToken.FromObject(c.Request.Params).ToObject<NotificationSettings>();
+			if (_seed.Regions.All(r => r.Id != settings.RegionId))
+				throw new ShopError("InvalidRegionId");
+			_notifications[c.Session.Owner] = settings;
+			return null;
+		}
+
+		Topic TopicArg(Call c)
+		{
+			int id = c.Arg<int>("TopicId");
+			return _topics.Find(t => t.Id == id && t.Owner == c.Session.Owner) ?? throw new ShopError("InvalidTopicId");
+		}
+
+		LcMessage AddMessage(Call c, Topic topic)
+		{
+			var text = c.Arg<string>("Message");
+			if (string.IsNullOrWhiteSpace(text))
+				throw new ShopError("InvalidMessage");
+			var message = new LcMessage { Id = ++_lastMessageId, Message = text.Trim(), CreatedAt = Now.ToString("s"), IsYours = true };
+			topic.Messages.Add(message);
+			return message;
+		}
+
+		object LcCreateTopic(Call c)
+		{
+			var topic = new Topic { Id = _topics.Count + 1, Owner = c.Session.Owner, Product = ProductArg(c) };
+			AddMessage(c, topic);
+			_topics.Add(topic);
+			return new CreatedTopic { TopicId = topic.Id };
+		}
+
+		object LcCreateMessage(Call c)
+		{
+			return new CreatedMessage { MessageId = AddMessage(c, TopicArg(c)).Id };
+		}
+
+		// Latest message first; products as in the region of the caller's notification settings.
+		object LcGetTopics(Call c)
+		{
+			var topics = _topics.Where(t => t.Owner == c.Session.Owner).OrderByDescending(t => t.Messages.Last().Id).ToList();
+			var region = _seed.Regions.Find(r => r.Id == NotificationsOf(c.Session).RegionId);
+			int limit, offset;
+			Paging(c, topics.Count, out limit, out offset);
+			return new TopicList {
+				Total = topics.Count, Limit = limit, Offset = offset,
+				Topics = topics.Skip(offset).Take(limit).Select(t => new TopicInfo {
+					Id = t.Id, Product = Info(t.Product, region), CreatedAt = t.Messages[0].CreatedAt, UpdatedAt = t.Messages.Last().CreatedAt,
+					FirstMessage = t.Messages[0], LastMessage = t.Messages.Last()
+				}).ToList()
+			};
+		}
+
+		object LcGetMessages(Call c)
+		{
+			var messages = TopicArg(c).Messages;
+			int limit, offset;
+			Paging(c, messages.Count, out limit, out offset);
+			return new MessageList { Total = messages.Count, Limit = limit, Offset = offset, Messages = messages.Skip(offset).Take(limit).ToList() };
+		}
+
+		#endregion
+
 		#region Social sign-in (stand-in)
 
 		object GetSocialEntryPoint(Call c)
 		{
-			SocialNetwork network;
-			if (!Enum.TryParse(c.Arg<string>("Network"), true, out network) || !Enum.IsDefined(typeof(SocialNetwork), network))
-				throw new ShopError("InvalidNetwork");
-			return new SocialEntryPoint { URL = Url + "social/" + network.ToString().ToLowerInvariant() };
+			return new SocialEntryPoint { URL = Url + "social/" + c.EnumArg<SocialNetwork>("Network", "InvalidNetwork").ToString().ToLowerInvariant() };
+		}
+
+		// From the sign-in page to blank.html, whose #social= token is to be sent on (GetSocialSession).
+		object GetSocialTokenUrl(Call c)
+		{
+			return new SocialTokenUrl { StartFrom = ((SocialEntryPoint)GetSocialEntryPoint(c)).URL, EndOn = Url + "blank.html", ShouldSend = true };
+		}
+
+		// What the network would have posted is printed on the server's console.
+		object SocialShare(Call c)
+		{
+			var network = c.EnumArg<SocialNetwork>("Network", "InvalidNetwork");
+			Print("[share] " + network + ": " + string.Join(" | ", new[] { "Title", "Text", "Url", "Picture" }.Select(c.Arg<string>).Where(s => !string.IsNullOrEmpty(s))));
+			return null;
 		}
 
 		// The network's sign-in page: it signs in the network's one stand-in account at once and

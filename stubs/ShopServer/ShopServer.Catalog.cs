@@ -1,4 +1,4 @@
-// The replacement shop server (see ShopServer.cs): regions, stores, categories, products, search, reviews, sales.
+// The replacement shop server (see ShopServer.cs): regions, stores, categories, products, search, reviews, sales, recommendations, auctions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,8 +39,13 @@ namespace Veltenex.Stubs.Shop
 
 		SeedProduct ProductArg(Call c)
 		{
+			return ProductById(c.Arg<int>("ProductId"));
+		}
+
+		SeedProduct ProductById(int id)
+		{
 			SeedProduct product;
-			return _products.TryGetValue(c.Arg<int>("ProductId"), out product) ? product : throw new ShopError("InvalidProductId");
+			return _products.TryGetValue(id, out product) ? product : throw new ShopError("InvalidProductId");
 		}
 
 		static int Stock(SeedProduct p, SeedRegion r)
@@ -316,7 +321,7 @@ namespace Veltenex.Stubs.Shop
 			return new ActionInfo { Id = a.Id, Name = a.Name, Description = a.Description, Image = ImageUrl(a.Image, "l"), Products = Infos(ProductsByIds(a.ProductIds), r) };
 		}
 
-		// Each list holds at most the requested count; a list not asked for (null or 0) stays null. The seed holds no auctions.
+		// Each list holds at most the requested count; a list not asked for (null or 0) stays null, and so does Auction.
 		object GetSales(Call c)
 		{
 			var r = RegionArg(c);
@@ -336,10 +341,7 @@ namespace Veltenex.Stubs.Shop
 		object GetSaleProducts(Call c)
 		{
 			var r = RegionArg(c);
-			SaleType type;
-			if (!Enum.TryParse(c.Arg<string>("SaleType"), out type) || !Enum.IsDefined(typeof(SaleType), type))
-				throw new ShopError("ProtocolViolation");
-			return Page(c, SaleProducts(type, r), r, (total, limit, offset, page) => new ProductList { Total = total, Limit = limit, Offset = offset, Products = page });
+			return Page(c, SaleProducts(c.EnumArg<SaleType>("SaleType", "ProtocolViolation"), r), r, (total, limit, offset, page) => new ProductList { Total = total, Limit = limit, Offset = offset, Products = page });
 		}
 
 		object GetActionProducts(Call c)
@@ -350,9 +352,51 @@ namespace Veltenex.Stubs.Shop
 			return Page(c, ProductsByIds(action.ProductIds), r, (total, limit, offset, page) => new ProductList { Total = total, Limit = limit, Offset = offset, Products = page });
 		}
 
-		object GetAuction(Call c)
+		// ProductType names two of the SaleType lists.
+		object GetPushedProducts(Call c)
 		{
-			throw new ShopError("InvalidAuctionId");
+			var r = RegionArg(c);
+			var type = (SaleType)Enum.Parse(typeof(SaleType), c.EnumArg<ProductType>("ProductType", "ProtocolViolation").ToString());
+			var products = Infos(SaleProducts(type, r), r);
+			return new ProductsList { Total = products.Count, Products = products };
+		}
+
+		// Similar products for Similar, accessories for the other types: those in stock in the region, less the items asked about.
+		object GetRecommendations(Call c)
+		{
+			var r = RegionArg(c);
+			bool similar = c.EnumArg<RecommendationType>("Type", "ProtocolViolation") == RecommendationType.Similar;
+			var items = (c.Arg<List<int>>("ItemsIds") ?? new List<int>()).Select(ProductById).ToList();
+			var found = InStock(ProductsByIds(items.SelectMany(p => similar ? p.Similar : p.Accessories).Distinct()), r).Except(items).ToList();
+			int limit, offset;
+			Paging(c, 0, out limit, out offset);
+			return new ProductsList { Total = found.Count, Products = Infos(found.Take(limit), r) };
+		}
+
+		#endregion
+
+		#region Auctions
+
+		SeedAuction AuctionArg(Call c)
+		{
+			int id = c.Arg<int>("AuctionId");
+			return _seed.Auctions.Find(a => a.Id == id) ?? throw new ShopError("InvalidAuctionId");
+		}
+
+		object GetAuctionBets(Call c)
+		{
+			return new AuctionBetList { Bets = AuctionArg(c).Bets.OrderByDescending(b => b.Id).ToList() };
+		}
+
+		// A bet must top every bet so far; a device session bets as a guest.
+		object RaiseAuctionBet(Call c)
+		{
+			var auction = AuctionArg(c);
+			var value = c.Arg<decimal>("BetValue");
+			if (auction.Bets.Any(b => b.PriceAfter >= value))
+				throw new ShopError("AuctionAlreadyRaised");
+			auction.Bets.Add(new AuctionBet { Id = auction.Bets.Select(b => b.Id).DefaultIfEmpty().Max() + 1, UserName = c.Session.User?.DisplayName ?? "Гость", PriceAfter = value, PlacedAt = Now });
+			return null;
 		}
 
 		#endregion

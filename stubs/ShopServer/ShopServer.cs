@@ -67,7 +67,11 @@ namespace Veltenex.Stubs.Shop
 				{"SearchProducts", SearchProducts}, {"GetProductReviews", GetProductReviews},
 				{"PlaceProductReview", PlaceProductReview}, {"GetSales", GetSales}, {"GetSaleProducts", GetSaleProducts},
 				{"GetActionProducts", GetActionProducts},
-				{"GetAuctionBets", GetAuction}, {"RaiseAuctionBet", GetAuction},
+				{"GetAuctionBets", GetAuctionBets}, {"RaiseAuctionBet", RaiseAuctionBet},
+				{"GetPushedProducts", GetPushedProducts}, {"GetRecommendations", GetRecommendations},
+				{"GetNotificationsSettings", GetNotificationsSettings}, {"SetNotificationsSettings", SetNotificationsSettings},
+				{"LcCreateTopic", LcCreateTopic}, {"LcCreateMessage", LcCreateMessage}, {"LcGetTopics", LcGetTopics},
+				{"LcGetMessages", LcGetMessages}, {"GetSocialTokenUrl", GetSocialTokenUrl}, {"SocialShare", SocialShare},
 				{"PlaceOrder", PlaceOrder}, {"PlaceExpressOrder", PlaceExpressOrder},
 				{"GetOrdersHistory", GetOrdersHistory}, {"GetOrderDetails", GetOrderDetails}, {"CancelOrder", CancelOrder}
 			};
@@ -303,6 +307,15 @@ namespace Veltenex.Stubs.Shop
 				if (Request.Params == null || !Request.Params.TryGetValue(name, out value) || value == null)
 					return default(T);
 				return JToken.FromObject(value).ToObject<T>();
+			}
+
+			/// <summary>An enum sent by name (any case) or by number; a value the enum lacks is the error <paramref name="error"/>.</summary>
+			public T EnumArg<T>(string name, string error) where T : struct
+			{
+				T value;
+				if (!Enum.TryParse(Arg<string>(name), true, out value) || !Enum.IsDefined(typeof(T), value))
+					throw new ShopError(error);
+				return value;
 			}
 		}
 
