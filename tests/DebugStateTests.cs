@@ -71,6 +71,10 @@ namespace Veltenex.Tests
 				screen = app.Tap("Change Server");
 				Assert.Contains("Адрес сервера был изменён, необходим перезапуск приложения.", screen);
 				Assert.Contains("Server URL: " + url, screen);
+				// the old server's session and city went with the cleared settings
+				dynamic logic = ((object)app.Host.Activity).GetType().Assembly.GetType("Veltenex.Client.Android.Phone.VeltenexApplication").GetProperty("Logic").GetValue(null);
+				Assert.Null(logic.SettingsRepository.SessionKey);
+				Assert.Null(logic.SettingsRepository.UserRegionId);
 				app.Tap("Закрыть");
 				Assert.Contains("kill-process", (string)app.Host.Intents());
 

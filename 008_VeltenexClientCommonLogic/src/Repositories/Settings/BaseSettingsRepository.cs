@@ -357,8 +357,17 @@ namespace Veltenex.Client.Common.Logic.Repositories.Settings
             set
             {
                 // Runs before the new URL is stored, so the URL written next is kept whatever
-                // ClearValues removes. The cache fields of this instance are not reset here.
+                // ClearValues removes. The cache fields are reset with it, so getters read storage again.
                 ClearValues();
+                _authorizationType = null;
+                _lastLocation = null;
+                _regions = null;
+                _userRegionId = null;
+                _sessionKey = _pushNotificationToken = _customer = _phoneNumber = _email = _monitoringShops = null;
+                _regionMonitorEnabled = null;
+                _lastRadarNotifyTime = DateTime.MinValue;
+                _basket = null;
+                _lastProductOfTheDay = null;
 
                 _serverUrl = value;
                 SetStringValue(ServerUrlSettingKey, value);
