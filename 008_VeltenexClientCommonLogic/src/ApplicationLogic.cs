@@ -404,7 +404,9 @@ namespace Veltenex.Client.Common.Logic
             this.LoggingController.Log.Trace();
 
             this.LocationService.LocationUpdated += this.OnLocationDetected;
-            this.LocationService.TryUpdateLocation();
+
+            if (!this.LocationService.TryUpdateLocation())
+                this.OnLocationDetected(null);
         }
 
         public void BeginDetectCity()

@@ -598,7 +598,7 @@ namespace Veltenex.Client.Common.Logic.Controllers.Communication
         [ProtocolMethodAttribute]
         public IRequestAsyncHandle LcCreateMessage(int topicId, string message, RequestCallback<CreatedMessage> callback, object state = null)
         {
-            return _communicationService.SendRequest(callback, state, NeedSessionKey[ProtocolMethod.LcCreateTopic],
+            return _communicationService.SendRequest(callback, state, NeedSessionKey[ProtocolMethod.LcCreateMessage],
                 topicId, message);
         }
 

@@ -70,7 +70,7 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
             if (_settingsRepository.SessionKey == null && needSessionKey)
             {
                 var handle = new WaitRequestAsyncHandle(
-                    (h) => _waitedRequests.Remove(h),
+                    (h) => { lock (_waitedRequests) { _waitedRequests.Remove(h); } },
                     () =>
                         {
                             request.SessionKey = _settingsRepository.SessionKey;
@@ -101,7 +101,7 @@ namespace Veltenex.Client.Common.Logic.Services.Communication
             if (_settingsRepository.SessionKey == null && needSessionKey)
             {
                 var handle = new WaitRequestAsyncHandle(
-                    (h) => _waitedRequests.Remove(h),
+                    (h) => { lock (_waitedRequests) { _waitedRequests.Remove(h); } },
                     () =>
                         {
                             return ExecuteRequest(CreateStringRequest(method, parameters), callback, state);
