@@ -65,6 +65,10 @@ namespace Veltenex.Tests
 		{
 			var server = StartServer();
 			var downloader = new FilesDownloader(false, false);
+			string level = null;
+			downloader.Cache.MaxSizeInBytes = 60000;
+			downloader.Cache.WarningThreshold += (s, e) => level = "warning";
+			downloader.Cache.FatalThreshold += (s, e) => level = "fatal";
 
 			var weakSuccess = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 			var processed = false;
@@ -76,6 +80,7 @@ namespace Veltenex.Tests
 			Assert.True(processed);
 			Assert.True(await weakSuccess.Task.WaitAsync(TimeSpan.FromSeconds(5)));
 			Assert.Equal(Image, ReadCached(downloader, server + "img/2.png"));
+			Assert.Equal("warning", level);
 
 			var failed = await Download(downloader, server + "missing.png");
 			Assert.Equal(RequestState.Failed, failed.State);

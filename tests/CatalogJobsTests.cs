@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using AsyncImageView.Common;
+using AsyncImageView.Common.Cache;
 using Newtonsoft.Json.Linq;
 using Veltenex.Client.Common.Logic.Services.Communication.Protocol;
 using Xunit;
@@ -381,6 +383,24 @@ namespace Veltenex.Tests
 				screen = Screen(app, app.Start());
 				Assert.Equal(3, Count(screen, "image 16x16"));
 				Assert.Equal(downloads, Count(app.ServerLog.ToString(), "[img] GET /img/"));
+
+				// the disk cache of the same folder: a write to 60 % of its size is a warning, and an entry saved just before Dispose is kept
+				var url = "http://127.0.0.1/img/saved.png";
+				var images = new FilesDownloader();
+				var level = "";
+				images.Cache.WarningThreshold += (s, e) => level = "warning";
+				images.Cache.FatalThreshold += (s, e) => level = "fatal";
+				images.Cache.MaxSizeInBytes = 100;
+				using (var stream = images.Cache.CreateStreamForWriting(new StoredFileDetails { Url = url }))
+					stream.Write(new byte[60], 0, 60);
+				Assert.Equal("warning", level);
+				images.Cache.SaveFileDetails(new StoredFileDetails { Url = url, ContentLength = 60 });
+				images.Cache.Dispose();
+				images.Dispose();
+				images = new FilesDownloader();
+				Assert.True(images.Cache.IsCached(url));
+				images.Cache.Dispose();
+				images.Dispose();
 			}
 		}
 	}

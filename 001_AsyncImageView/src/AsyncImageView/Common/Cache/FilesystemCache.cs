@@ -21,7 +21,7 @@ namespace AsyncImageView.Common.Cache
 		private const int DatabaseWriteMinimumInterval = 60;
 		private const float DefaultThresholdWarning = 0.5f;
 		private const float DefaultThresholdCritical = 0.9f;
-		private const float DefaultThresholdFatal = 0.1f;
+		private const float DefaultThresholdFatal = 1.0f;
 
 		private long _maxCacheSizeInBytes = DefaultCacheMaxSize;
 
@@ -64,7 +64,7 @@ namespace AsyncImageView.Common.Cache
 		}
 
 		public event EventHandler FatalThreshold;
-		private float _fatalThresholdValue = 0.1f;
+		private float _fatalThresholdValue = 1.0f;
 		public float FatalThresholdValue
 		{
 			get
@@ -231,7 +231,7 @@ namespace AsyncImageView.Common.Cache
 		private void HandleStreamClosed(object sender, EventArgs e)
 		{
 			var streamwrapper = sender as EventableStreamWrapper;
-			_processingStreamsTotalSize -= streamwrapper.Length;
+			Interlocked.Add(ref _processingStreamsTotalSize, -streamwrapper.Length);
 			lock (dict) dict.Remove(dict.First(x => x.Value == streamwrapper).Key);
 		}
 
@@ -277,7 +277,7 @@ namespace AsyncImageView.Common.Cache
 		{
 			if (!args.WasRead)
 			{
-				_processingStreamsTotalSize += args.BytesMoved;
+				Interlocked.Add(ref _processingStreamsTotalSize, args.BytesMoved);
 				CheckThresholds();
 			}
 		}
@@ -400,9 +400,10 @@ namespace AsyncImageView.Common.Cache
 		public void Dispose()
 		{
 			CheckDisposed();
+			_workingThread.WaitThreadsAndStop();
+			DbWrittingLock.WaitOne();
 			DbWrittingLock.Dispose();
 			_dictionaryInitialized.Dispose();
-			_workingThread.WaitThreadsAndStop();
 			_disposed = true;
 		}
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Common.Cache;
 using System.Linq;
 using System.Timers;
+using System.Threading;
 using System.IO;
 
 namespace AsyncImageView.Common.Cache
@@ -33,7 +34,7 @@ namespace AsyncImageView.Common.Cache
         private const long DefaultCacheSize = 8 * 1024 * 1024;
         private const float ThresholdWarning = 0.5f;
         private const float ThresholdCritical = 0.9f;
-        private const float ThresholdFatal = 0.1f;
+        private const float ThresholdFatal = 1.0f;
 
         private long cachedLibraryTotalSize;
         private long processingStreamsTotalSize;
@@ -167,7 +168,10 @@ namespace AsyncImageView.Common.Cache
 					streams.Remove(image);
 				}
 				streams[image] = new byte[image.ContentLength];
-				return new EventableStreamWrapper(new MemoryStream(streams[image]));
+				var wrapper = new EventableStreamWrapper(new MemoryStream(streams[image]));
+				wrapper.BytesWritten += HandleBytesWritten;
+				wrapper.Closing += (sender, e) => Interlocked.Add(ref processingStreamsTotalSize, -wrapper.Length);
+				return wrapper;
 			}
 		}
 
@@ -193,7 +197,7 @@ namespace AsyncImageView.Common.Cache
         {
             if (!args.WasRead)
             {
-                processingStreamsTotalSize += args.BytesMoved;
+                Interlocked.Add(ref processingStreamsTotalSize, args.BytesMoved);
                 CheckThresholds();
             }
         }
