@@ -86,6 +86,12 @@ namespace Veltenex.Tests
 			Assert.Equal(RequestState.Failed, failed.State);
 			Assert.NotNull(failed.Exception);
 			Assert.False(downloader.Cache.IsCached(server + "missing.png"));
+
+			var cancelled = false;
+			var weakCancelled = new WeakRequest(failed);
+			weakCancelled.Cancelled += (s, e) => cancelled = true;
+			weakCancelled.CancelDownloading();
+			Assert.True(cancelled);
 			downloader.Dispose();
 		}
 	}

@@ -127,8 +127,8 @@ namespace AsyncImageView.Common
 
 		public void CancelDownloading ()
 		{
-			Unsubscribe ();
 			OnCancelled (EventArgs.Empty);
+			Unsubscribe ();
 		}
 		#endregion
 		#region Events invocators
