@@ -17,7 +17,7 @@ namespace Calvalin.Logging
 		
 		public SimpleNetOutput(IErrorStorage storage = null, string serverUrl = "http://bugs.example/Error/Add-Json")
 		{
-			_lastErrorKey = string.Format(LastErrorKeyFormat, serverUrl.GetHashCode());
+			_lastErrorKey = string.Format(LastErrorKeyFormat, serverUrl);
 		
 			_serverUri = new Uri(serverUrl);			
 			
@@ -50,6 +50,10 @@ namespace Calvalin.Logging
 				{
 					return;
 				}
+				catch (NotSupportedException)
+				{
+					return;
+				}
 				
 				_storage.Save(_lastErrorKey, null);
 			}
@@ -60,12 +64,12 @@ namespace Calvalin.Logging
 			var lastError = _storage.Load(_lastErrorKey);
 
 			if (!string.IsNullOrEmpty(lastError) && !WebClient.IsBusy)
-				WebClient.UploadStringAsync(_serverUri, lastError);
+				WebClient.UploadStringAsync(_serverUri, null, lastError, lastError);
 		}
 
 		private void UploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
 		{
-			if (!e.Cancelled && e.Error == null)
+			if (!e.Cancelled && e.Error == null && Equals(e.UserState, _storage.Load(_lastErrorKey)))
 				_storage.Save(_lastErrorKey, null);
 		}
 		
