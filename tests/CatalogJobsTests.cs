@@ -194,6 +194,19 @@ namespace Veltenex.Tests
 				Back(app);
 				screen = Screen(app, app.Tap("Телефоны"));
 				Assert.Matches(@"Аксессуары для телефонов\s+\[\d+\] Чехлы\s+\[\d+\] Зарядные устройства\s+\[\d+\] Другое\s+\[\d+\] Смартфоны", screen);
+
+				// both loads fail; with the server back, each alert's retry loads again: the popular products come once
+				Back(app);
+				app.Server.Stop();
+				Assert.Equal(2, Count(app.Tap("Компьютеры"), "Закрыть"));
+				var server = new Veltenex.Stubs.Shop.ShopServer(app.Server.Port) { Log = TextWriter.Null };
+				server.Start();
+				try {
+					app.Tap("Закрыть");
+					Assert.Equal(1, Count(Screen(app, app.Tap("Закрыть")), "image 16x16 | 54 990"));
+				} finally {
+					server.Stop();
+				}
 			}
 		}
 

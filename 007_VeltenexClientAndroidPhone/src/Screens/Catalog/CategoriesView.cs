@@ -444,6 +444,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
 			public void SetProducts(IEnumerable<ProductInfo> images)
 			{
+				_products.Clear();
 				_products.AddRange(images);
 				_dataSetObservable.NotifyChanged();
 			}
