@@ -283,6 +283,10 @@ namespace Veltenex.Tests
 				var indicator = Find(app.Host.Activity.Window.DecorView, "LinePageIndicator");
 				Assert.Equal(2, (int)indicator.ChildCount);
 				Assert.Equal(2, (int)Find(app.Host.Activity.Window.DecorView, "ViewPager").Adapter.Count);
+				// the header was filled twice (details, then reviews): a swipe to the second image leaves only its page
+				var pager = Find(app.Host.Activity.Window.DecorView, "ViewPager");
+				pager.CurrentItem = 1;
+				Assert.Equal(1, (int)pager.ChildCount);
 				Assert.Contains("Диагональ: 55\" /  / Разрешение: 3840x2160", screen);
 				Assert.Matches(@"Итоговая оценка: 4,5[\s\S]*Всего отзывов: 2[\s\S]*Мария[\s\S]*Сергей", screen);
 				Assert.Matches(@"Аксессуары:[\s\S]*Кабель HDMI 2.1, 2 м \| 590[\s\S]*Похожие товары:[\s\S]*50UA700", screen);

@@ -1314,7 +1314,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
             public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object view)
             {
-                Controls.WebImageView imageView = _images[position];
+                Controls.WebImageView imageView = view as Controls.WebImageView;
                 if (imageView != null)
                 {
                     container.RemoveView(imageView);
