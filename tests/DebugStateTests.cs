@@ -159,6 +159,15 @@ namespace Veltenex.Tests
 		{
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
+				// a restored promotion's product screen is saved again at the next stop
+				app.Tap("Новинки");
+				app.Host.Stop();
+				app.Start();
+				app.Host.Stop();
+				Assert.Contains("Купить", app.Start());
+				app.Host.Back();
+				app.Wait();
+
 				app.Host.Tap("action_bar_home");
 				app.Tap("Каталог");
 				app.Tap("Телефоны");

@@ -113,6 +113,14 @@ namespace Veltenex.Client.Android.Phone.Screens
             _timerUpdater.Elapsed += (sender, e) => Post(UpdateTimer);
         }
 
+        public int ActionId
+        {
+            get
+            {
+                return _actionId;
+            }
+        }
+
         public int Count
         {
             get

@@ -709,17 +709,18 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
         {
             var state = _nextScreen == null ? null : new State { NextViewState = _nextScreen.GetState(), NextScreenTitle = _nextScreen.Title };
             // The screen kind is recovered by type for search and by title for the others. A
-            // product screen stores the id of the matching stored product.
+            // product or product set screen stores the id it was opened for, which a restored
+            // screen keeps although the list is not loaded.
             if (_nextScreen != null)
             {
                 if (_nextScreen is MainSearchView)
                     state.NextScreenIsSearch = true;
                 else if (_nextScreen.Title == ProductInfoTitleForNewProducts)
-                    state.NextScreenInitId = _newProduct.Id;
+                    state.NextScreenInitId = ((ProductInfoView)_nextScreen).ProductId;
                 else if (_nextScreen.Title == ProductInfoTitleForProductOfTheDay)
-                    state.NextScreenInitId = _productOfTheDay.Id;
-                else if (_action != null && _nextScreen.Title == _action.Name)
-                    state.NextScreenInitId = _action.Id;
+                    state.NextScreenInitId = ((ProductInfoView)_nextScreen).ProductId;
+                else if (_nextScreen is ActionInfoView)
+                    state.NextScreenInitId = ((ActionInfoView)_nextScreen).ActionId;
             }
 
             return state;
@@ -736,13 +737,16 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
                 return;
 
             // Search is checked first. The two product screens are recognised by comparing the
-            // saved title with the same constants used to create them.
+            // saved title with the same constants used to create them; any other title is the
+            // product set's name.
             if (actionsState.NextScreenIsSearch)
                 _nextScreen = new MainSearchView();
             else if (actionsState.NextScreenTitle == ProductInfoTitleForNewProducts)
                 _nextScreen = new ProductInfoView(ProductInfoTitleForNewProducts, actionsState.NextScreenInitId);
             else if (actionsState.NextScreenTitle == ProductInfoTitleForProductOfTheDay)
                 _nextScreen = new ProductInfoView(ProductInfoTitleForProductOfTheDay, actionsState.NextScreenInitId);
+            else
+                _nextScreen = new ActionInfoView(actionsState.NextScreenInitId, actionsState.NextScreenTitle);
 
             // Navigate runs before SetState, so the restored screen receives its state after it
             // has been shown.

@@ -380,6 +380,11 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
             _timerUpdater.Elapsed += (sender, e) => Post(UpdateTimer);
         }
 
+        public int ProductId
+        {
+            get { return _productId; }
+        }
+
         #region ExpandableListAdapter
 
         public int GroupCount
