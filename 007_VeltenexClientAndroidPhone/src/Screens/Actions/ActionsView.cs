@@ -1,11 +1,11 @@
 /*
  * Shows the current promotions as a scrolling list of cards, opens a detail or search screen on
  * tap, and saves which screen it opened so it can be rebuilt. On attach it asks the application's
- * communication controller for sales in the user's region. The reply callback keeps only the first
- * entry of each kind (product of the day, new product, action) and rebuilds the list, then posts a
- * change notice and the empty-label toggle to the UI thread. The screen is its own list adapter,
- * and nested SaleInfoView cards show each entry. GetState and SetState store and rebuild the next
- * screen by its title.
+ * communication controller for sales in the user's region. The reply callback posts to the UI
+ * thread the rebuild of the list, which keeps only the first entry of each kind (product of the
+ * day, new product, action), the change notice and the empty-label toggle. The screen is its own
+ * list adapter, and nested SaleInfoView cards show each entry. GetState and SetState store and
+ * rebuild the next screen by its title.
  */
 using System;
 using System.Collections.Generic;
@@ -440,42 +440,42 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
             }
             else
             {
-                // On success the list is always rebuilt from scratch. On error it keeps the
-                // previous contents, an alert is shown and the wait indicator stops.
-                _actionList.Clear();
-
-                if (response.Result.ProductsOfTheDayMobile != null && response.Result.ProductsOfTheDayMobile.Count > 0)
-                {
-                    _productOfTheDay = response.Result.ProductsOfTheDayMobile[0];
-                    _actionList.Add(_productOfTheDay);
-                }
-                else
-                    _productOfTheDay = null;
-                // Written on every successful reply, so a reply with no product of the day stores
-                // null and overwrites the previous value.
-                VeltenexApplication.Logic.SettingsRepository.LastProductOfTheDay = _productOfTheDay;
-
-                if (response.Result.NewProducts != null && response.Result.NewProducts.Count > 0)
-                {
-                    _newProduct = response.Result.NewProducts[0];
-                    _actionList.Add(_newProduct);
-                }
-                else
-                    _newProduct = null;
-
-                if (response.Result.Actions != null && response.Result.Actions.Count > 0)
-                {
-                    _action = response.Result.Actions[0];
-                    _actionList.Add(_action);
-                }
-                else
-                    _action = null;
-
-                // The notice to observers, stopping the wait indicator and switching between the
-                // list and the "no actions" label are posted to the view's thread, because they
-                // touch views.
+                // The list is the adapter's data, so it is rebuilt on the view's thread, together
+                // with the notice to observers, stopping the wait indicator and switching between
+                // the list and the "no actions" label.
                 Post(() =>
                 {
+                    // On success the list is always rebuilt from scratch. On error it keeps the
+                    // previous contents, an alert is shown and the wait indicator stops.
+                    _actionList.Clear();
+
+                    if (response.Result.ProductsOfTheDayMobile != null && response.Result.ProductsOfTheDayMobile.Count > 0)
+                    {
+                        _productOfTheDay = response.Result.ProductsOfTheDayMobile[0];
+                        _actionList.Add(_productOfTheDay);
+                    }
+                    else
+                        _productOfTheDay = null;
+                    // Written on every successful reply, so a reply with no product of the day stores
+                    // null and overwrites the previous value.
+                    VeltenexApplication.Logic.SettingsRepository.LastProductOfTheDay = _productOfTheDay;
+
+                    if (response.Result.NewProducts != null && response.Result.NewProducts.Count > 0)
+                    {
+                        _newProduct = response.Result.NewProducts[0];
+                        _actionList.Add(_newProduct);
+                    }
+                    else
+                        _newProduct = null;
+
+                    if (response.Result.Actions != null && response.Result.Actions.Count > 0)
+                    {
+                        _action = response.Result.Actions[0];
+                        _actionList.Add(_action);
+                    }
+                    else
+                        _action = null;
+
                     _dataSetObservable.NotifyChanged();
                     StopWait();
 

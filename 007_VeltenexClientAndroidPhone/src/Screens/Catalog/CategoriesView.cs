@@ -223,10 +223,12 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				categories.Add(new Category {Id = -1, Name = EmptyCategorySectionHeader, Children = emptyCategories.ToList()});
 			}
 			
-			_category.Children.Clear();
-			_category.Children.AddRange(categories);
+			Post(() => {
+				_category.Children.Clear();
+				_category.Children.AddRange(categories);
 
-			Post(DataUpdated);
+				DataUpdated();
+			});
 		}
 
 		private void HandlePopularLoaded(Response<CategoryProducts> response, object state)
