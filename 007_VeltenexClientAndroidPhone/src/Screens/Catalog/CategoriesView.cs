@@ -409,7 +409,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
 				switch(s.NextScreenType) {
 					case NextScreen.ProductInfo:
-						_nextView = new ProductInfoView(_selectedName, _selectedId);
+						_nextView = new ProductInfoView("О товаре", _selectedId);
 						break;
 					case NextScreen.ProductList:
 						_nextView = new ProductListView(_selectedName, _selectedId);
