@@ -271,14 +271,15 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
 	        private void HandleProductsLoaded(Response<CategoryProducts> response, object state)
 	        {
-	            _requestHandle = null;
 	            if (response.Error != null)
 	            {
+	                _requestHandle = null;
 	                AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage, CheckNeedAndBeginLoadProducts, "Закрыть", "Ошибка");
 	                return;
 	            }
 	            UiHelper.RunOnUiThread(() =>
 	                {
+                        _requestHandle = null;
                         _total = response.Result.Total;
                         _needLoad = false;
                         AddProducts(response.Result.Products);
@@ -307,14 +308,15 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
             private void HandleProductsLoaded(Response<FoundProducts> response, object state)
             {
-                _requestHandle = null;
                 if (response.Error != null)
                 {
+                    _requestHandle = null;
                     AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage, null, "Закрыть", "Ошибка");
                     return;
                 }
                 UiHelper.RunOnUiThread(() =>
                 {
+                    _requestHandle = null;
                     _total = response.Result.Total;
                     _needLoad = false;
                     AddProducts(response.Result.Products);
