@@ -87,19 +87,19 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
 			_nameField = new EditTextWithError(Context);
 			_nameField.Hint = UserNameFieldHint;
-			_nameField.InputType = InputTypes.TextVariationPersonName;
+			_nameField.InputType = InputTypes.ClassText | InputTypes.TextVariationPersonName;
             InitAddressField(_nameField);
             this.AddViewWithMarginsInDp(_nameField, -1, -2, 7);
 
 			_emailField = new EditTextWithError(Context);
 			_emailField.Hint = EmailFieldHint;
-			_emailField.InputType = InputTypes.TextVariationEmailAddress;
+			_emailField.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
             InitAddressField(_emailField);
             this.AddViewWithMarginsInDp(_emailField, -1, -2, 7);
 
 			_reviewField = new EditTextWithError(Context);
 			_reviewField.Hint = ReviewFieldHint;
-            _reviewField.InputType = InputTypes.TextFlagMultiLine;
+            _reviewField.InputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine;
 			InitAddressField(_reviewField);
 			_reviewField.SetSingleLine(false);
 			_reviewField.SetHeight(65.DpToPixels());

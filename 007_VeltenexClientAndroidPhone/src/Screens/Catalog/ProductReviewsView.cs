@@ -311,7 +311,8 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
                 _rating = new RatingBar(Context)
                     {
-                        NumStars = 5
+                        NumStars = 5,
+                        IsIndicator = true
                     };
                 UiHelper.AddViewInDp(headerLayout, _rating, ViewGroup.LayoutParams.WrapContent, 11);
 
