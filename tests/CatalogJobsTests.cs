@@ -196,6 +196,19 @@ namespace Veltenex.Tests
 				Back(app);
 				screen = Screen(app, app.Tap("Телефоны"));
 				Assert.Matches(@"Аксессуары для телефонов\s+\[\d+\] Чехлы\s+\[\d+\] Зарядные устройства\s+\[\d+\] Другое\s+\[\d+\] Смартфоны", screen);
+
+				// both loads fail; with the server back, each alert's retry loads again: the popular products come once
+				Back(app);
+				app.Server.Stop();
+				Assert.Equal(2, Count(app.Tap("Компьютеры"), "Закрыть"));
+				var server = new Veltenex.Stubs.Shop.ShopServer(app.Server.Port) { Log = TextWriter.Null };
+				server.Start();
+				try {
+					app.Tap("Закрыть");
+					Assert.Equal(1, Count(Screen(app, app.Tap("Закрыть")), "image 16x16 | 54 990"));
+				} finally {
+					server.Stop();
+				}
 			}
 		}
 
@@ -272,6 +285,10 @@ namespace Veltenex.Tests
 				var indicator = Find(app.Host.Activity.Window.DecorView, "LinePageIndicator");
 				Assert.Equal(2, (int)indicator.ChildCount);
 				Assert.Equal(2, (int)Find(app.Host.Activity.Window.DecorView, "ViewPager").Adapter.Count);
+				// the header was filled twice (details, then reviews): a swipe to the second image leaves only its page
+				var pager = Find(app.Host.Activity.Window.DecorView, "ViewPager");
+				pager.CurrentItem = 1;
+				Assert.Equal(1, (int)pager.ChildCount);
 				Assert.Contains("Диагональ: 55\" /  / Разрешение: 3840x2160", screen);
 				Assert.Matches(@"Итоговая оценка: 4,5[\s\S]*Всего отзывов: 2[\s\S]*Мария[\s\S]*Сергей", screen);
 				Assert.Matches(@"Аксессуары:[\s\S]*Кабель HDMI 2.1, 2 м \| 590[\s\S]*Похожие товары:[\s\S]*50UA700", screen);

@@ -223,10 +223,12 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				categories.Add(new Category {Id = -1, Name = EmptyCategorySectionHeader, Children = emptyCategories.ToList()});
 			}
 			
-			_category.Children.Clear();
-			_category.Children.AddRange(categories);
+			Post(() => {
+				_category.Children.Clear();
+				_category.Children.AddRange(categories);
 
-			Post(DataUpdated);
+				DataUpdated();
+			});
 		}
 
 		private void HandlePopularLoaded(Response<CategoryProducts> response, object state)
@@ -407,7 +409,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
 				switch(s.NextScreenType) {
 					case NextScreen.ProductInfo:
-						_nextView = new ProductInfoView(_selectedName, _selectedId);
+						_nextView = new ProductInfoView("О товаре", _selectedId);
 						break;
 					case NextScreen.ProductList:
 						_nextView = new ProductListView(_selectedName, _selectedId);
@@ -444,6 +446,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
 			public void SetProducts(IEnumerable<ProductInfo> images)
 			{
+				_products.Clear();
 				_products.AddRange(images);
 				_dataSetObservable.NotifyChanged();
 			}

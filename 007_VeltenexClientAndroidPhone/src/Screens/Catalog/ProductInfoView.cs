@@ -380,6 +380,11 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
             _timerUpdater.Elapsed += (sender, e) => Post(UpdateTimer);
         }
 
+        public int ProductId
+        {
+            get { return _productId; }
+        }
+
         #region ExpandableListAdapter
 
         public int GroupCount
@@ -1314,7 +1319,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
             public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object view)
             {
-                Controls.WebImageView imageView = _images[position];
+                Controls.WebImageView imageView = view as Controls.WebImageView;
                 if (imageView != null)
                 {
                     container.RemoveView(imageView);
