@@ -79,6 +79,13 @@ namespace Veltenex.Tests
 				Assert.Contains("Pulsar Портативная колонка Boom 10", screen);
 				Assert.Contains("] x3", screen);
 				Assert.Contains("GetProductDetails", app.ServerLog.ToString());
+
+				// J21: the store checked on the pickup list stays checked when a location fix sorts the list
+				Contact(app, screen);
+				app.Tap("Способ получения");
+				app.Tap("ЭлектроДом на Тверской");
+				app.Host.Location(55.7618, 37.6065);
+				Assert.Contains("[x] ЭлектроДом на Тверской", app.Wait());
 			}
 		}
 

@@ -581,6 +581,7 @@ namespace Android.Widget
 		public ListView(Context context) : base(context) { }
 		public virtual Drawable Divider { get; set; }
 		public virtual int DividerHeight { get; set; }
+		public virtual int HeaderViewsCount => Headers.Count;
 
 		public virtual void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { Headers.Add(v); if (!isSelectable) Unselectable.Add(v); PostRefresh(); }
 		public virtual void AddHeaderView(View v) { AddHeaderView(v, null, true); }

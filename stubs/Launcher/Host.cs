@@ -225,7 +225,7 @@ namespace Launcher
 			}
 			if (view is ViewGroup group && !(view is Android.Webkit.WebView)) {
 				if (row || (view.HasClickHandler && view.Enabled)) {
-					sb.AppendLine($"{pad}[{Number(view)}] " + Summary(view) + (view.Enabled ? "" : " (disabled)"));
+					sb.AppendLine($"{pad}[{Number(view)}] " + (view is ICheckable c && c.Checked ? "[x] " : "") + Summary(view) + (view.Enabled ? "" : " (disabled)"));
 					RenderInteractive(group, sb, depth + 1);
 					return;
 				}

@@ -120,7 +120,7 @@ namespace Veltenex.Client.Android.Phone.Controls
         {
             if (this._storeSelected != null)
             {
-                this._storeSelected(this._stores[e.Position - (_selectable ? 1 : 0)]);
+                this._storeSelected(this._stores[e.Position - _storeList.HeaderViewsCount]);
             }
         }
 
@@ -145,7 +145,7 @@ namespace Veltenex.Client.Android.Phone.Controls
                 int pos = _stores.FindIndex(store => store.Id == storeId.Value);
                 if (pos != -1)
                 {
-                    if (_selectable)
+                    if (_storeList.HeaderViewsCount > 0)
                     {
                         ++pos;
                     }
@@ -163,8 +163,14 @@ namespace Veltenex.Client.Android.Phone.Controls
         {
             if (location != null)
             {
+                int checkedPos = _storeList.CheckedItemPosition - _storeList.HeaderViewsCount;
+                StoreInfo checkedStore = checkedPos >= 0 && checkedPos < _stores.Count ? _stores[checkedPos] : null;
                 _userLocation = location;
                 SortStores();
+                if (checkedStore != null)
+                {
+                    _storeList.SetItemChecked(_stores.IndexOf(checkedStore) + _storeList.HeaderViewsCount, true);
+                }
                 _dataSetObservable.NotifyChanged();
             }
         }
