@@ -86,6 +86,14 @@ namespace Veltenex.Tests
 				Assert.Contains("ул. Тверская, д. 12 - ЭлектроДом на Тверской\n  +7 (000) 555-0-100", map.Replace("\r", ""));
 				app.Host.Back();
 				Assert.Contains("Наличие в магазинах", app.Wait());
+
+				// a load error stops the wait
+				app.Host.Back();
+				app.Wait();
+				app.Server.Stop();
+				app.Tap("action_bar_home");
+				Assert.Contains("Не удалось загрузить список магазинов", app.Tap("Адреса магазинов"));
+				Assert.DoesNotContain("(busy)", app.Tap("Закрыть"));
 			}
 		}
 

@@ -205,7 +205,7 @@ namespace Veltenex.Client.Android.Phone.Controls
             }
 
             _name.TextFormatted = text;
-            _address.Text = _store.GetAddressWithOutIndexAndCity(VeltenexApplication.Logic.UserRegion.Name);
+            _address.Text = _store.GetAddressWithOutIndexAndCity(VeltenexApplication.Logic.UserRegion != null ? VeltenexApplication.Logic.UserRegion.Name : null);
         }
 
         /// <summary>

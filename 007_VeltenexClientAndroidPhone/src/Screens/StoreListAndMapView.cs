@@ -235,6 +235,7 @@ namespace Veltenex.Client.Android.Phone.Screens
             _requestHandle = null;
             if (response.Error != null)
             {
+                Post(StopWait);
                 AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage);
                 return;
             }
@@ -272,7 +273,7 @@ namespace Veltenex.Client.Android.Phone.Screens
                 {
                     var marker = new MarkerOptions().InvokeIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.MapViewMarker)).
                         SetPosition(new LatLng(store.Location.Latitude, store.Location.Longitude)).
-                        SetTitle(store.GetAddressWithOutIndexAndCity(region.Name) + " - " + store.Name).
+                        SetTitle(store.GetAddressWithOutIndexAndCity(region != null ? region.Name : null) + " - " + store.Name).
                         Anchor(0.5f, 0.5f);
                     
                     _storeDic.Add(store.Id, _map.Map.AddMarker(marker));
