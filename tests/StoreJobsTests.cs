@@ -139,6 +139,13 @@ namespace Veltenex.Tests
 				var list = app.Tap("Адреса магазинов");
 				Assert.Contains("ЭлектроДом на Невском", list);
 				Assert.DoesNotContain("на Таганке", list);
+
+				app.Tap("action_bar_home");
+				app.Tap("Акции");
+				app.Server.Stop();
+				app.Tap("Sandwich");
+				Assert.Contains("Не удалось загрузить список городов", app.Tap("Настройки"));
+				Assert.DoesNotContain("(busy)", app.Tap("Закрыть"));
 			}
 		}
 

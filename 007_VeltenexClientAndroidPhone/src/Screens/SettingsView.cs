@@ -200,6 +200,7 @@ namespace Veltenex.Client.Android.Phone.Screens
 
 			if (response.Error != null)
 			{
+				Post(StopWait);
 				AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage, null, "Закрыть", "Ошибка");
 				return;
 			}
