@@ -186,6 +186,12 @@ namespace Veltenex.Tests
 				Assert.Contains("Товар дня\n", screen.Replace("\r", ""));
 				Assert.Contains("Наличие в магазинах", screen);
 				Assert.Equal(0, (int)app.Host.Activity.Intent.GetIntExtra("from_notify", 0));
+
+				// screen off and on: the product is not opened again
+				app.Host.Activity.PerformPause();
+				app.Host.Activity.PerformResume();
+				app.Host.Back();
+				Assert.Contains("Новинки", app.Wait());
 			}
 		}
 
