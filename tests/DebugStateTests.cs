@@ -158,6 +158,8 @@ namespace Veltenex.Tests
 		public void N8_StopSavesTheScreenChain_AndTheNextStartRestoresIt()
 		{
 			using (var app = new AppHarness()) {
+				app.Host.Stop();
+				Assert.Contains("Выберите город", app.Start());
 				app.ChooseCity();
 				app.Host.Tap("action_bar_home");
 				app.Tap("Каталог");

@@ -438,7 +438,7 @@ namespace Veltenex.Client.Android.Phone
 			_restoring = true;
 			if (_navigationStack.Count > 1)
 			{
-				_contentView.RemoveView (_navigationStack.Pop());
+				_contentView.RemoveView (_navigationStack.Peek());
 				PopToRoot (false);
 			}
 			var stateObj = CustomView.ViewState.DeserializeFromBase64 (state);
