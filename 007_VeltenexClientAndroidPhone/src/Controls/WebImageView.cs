@@ -70,6 +70,17 @@ namespace Veltenex.Client.Android.Phone.Controls
         {
             if (disposing && _image != null)
             {
+                lock (_image)
+                {
+                    if (_request != null)
+                    {
+                        _request.Process -= OnImageDownloadingProcess;
+                        _request.Success -= OnImageDownloadingSuccess;
+                        _request.Failure -= OnImageDownloadingFailed;
+                        _request = null;
+                    }
+                }
+
                 FreeImage();
                 _image = null;
             }
