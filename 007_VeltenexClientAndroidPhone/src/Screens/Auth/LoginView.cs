@@ -144,7 +144,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			_emailField = new EditTextWithError(Context);
 			_emailField.Typeface = FontsHelper.RobotoRegular;
 			_emailField.Hint = EmailFieldHint;
-			_emailField.InputType = InputTypes.TextVariationEmailAddress;
+			_emailField.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
 			_emailField.SetSingleLine();
 			_emailField.FocusChange += (sender, e) => { if(!e.HasFocus) CheckMail(); };
 			UiHelper.AddViewWithMarginsInDp(ContentView, _emailField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7, UiHelper.CenterLeftRight);
@@ -156,7 +156,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			_passwordField = new EditTextWithError(Context);
 			_passwordField.Typeface = FontsHelper.RobotoRegular;
 			_passwordField.Hint = PasswordFieldHint;
-			_passwordField.InputType = InputTypes.TextVariationPassword;
+			_passwordField.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
 			_passwordField.SetSingleLine();
 			_passwordField.TransformationMethod = PasswordTransformationMethod.Instance;
 			_passwordField.FocusChange += (sender, e) => { if(!e.HasFocus) CheckPass(); };
@@ -250,7 +250,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 
 			var inputField = new EditText(Context);
 			inputField.Text = _emailField.Text;
-			inputField.InputType = InputTypes.TextVariationEmailAddress;
+			inputField.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
 			InitField(inputField);
 			inputView.AddView(inputField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
@@ -348,7 +348,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			inputView.SetPaddingInDp(14);
 
 			var inputField = new EditText(Context);
-			inputField.InputType = InputTypes.TextVariationPassword;
+			inputField.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
 			inputField.TransformationMethod = PasswordTransformationMethod.Instance;
 			InitField(inputField);
 			inputView.AddView(inputField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
