@@ -162,6 +162,8 @@ namespace Veltenex.Tests
 		public void N8_StopSavesTheScreenChain_AndTheNextStartRestoresIt()
 		{
 			using (var app = new AppHarness()) {
+				app.Host.Stop();
+				Assert.Contains("Выберите город", app.Start());
 				app.ChooseCity();
 				// a restored promotion's product screen is saved again at the next stop
 				app.Tap("Новинки");

@@ -86,6 +86,14 @@ namespace Veltenex.Tests
 				Assert.Contains("ул. Тверская, д. 12 - ЭлектроДом на Тверской\n  +7 (000) 555-0-100", map.Replace("\r", ""));
 				app.Host.Back();
 				Assert.Contains("Наличие в магазинах", app.Wait());
+
+				// a load error stops the wait
+				app.Host.Back();
+				app.Wait();
+				app.Server.Stop();
+				app.Tap("action_bar_home");
+				Assert.Contains("Не удалось загрузить список магазинов", app.Tap("Адреса магазинов"));
+				Assert.DoesNotContain("(busy)", app.Tap("Закрыть"));
 			}
 		}
 
@@ -131,6 +139,13 @@ namespace Veltenex.Tests
 				var list = app.Tap("Адреса магазинов");
 				Assert.Contains("ЭлектроДом на Невском", list);
 				Assert.DoesNotContain("на Таганке", list);
+
+				app.Tap("action_bar_home");
+				app.Tap("Акции");
+				app.Server.Stop();
+				app.Tap("Sandwich");
+				Assert.Contains("Не удалось загрузить список городов", app.Tap("Настройки"));
+				Assert.DoesNotContain("(busy)", app.Tap("Закрыть"));
 			}
 		}
 
@@ -171,6 +186,12 @@ namespace Veltenex.Tests
 				Assert.Contains("Товар дня\n", screen.Replace("\r", ""));
 				Assert.Contains("Наличие в магазинах", screen);
 				Assert.Equal(0, (int)app.Host.Activity.Intent.GetIntExtra("from_notify", 0));
+
+				// screen off and on: the product is not opened again
+				app.Host.Activity.PerformPause();
+				app.Host.Activity.PerformResume();
+				app.Host.Back();
+				Assert.Contains("Новинки", app.Wait());
 			}
 		}
 
