@@ -210,7 +210,7 @@ namespace Android.Text
 	public enum InputTypes
 	{
 		Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4,
-		TextVariationEmailAddress = 0x21, TextVariationPassword = 0x81, TextVariationPersonName = 0x61, TextVariationPostalAddress = 0x71,
+		TextVariationEmailAddress = 0x20, TextVariationPassword = 0x80, TextVariationPersonName = 0x60, TextVariationPostalAddress = 0x70,
 		TextFlagMultiLine = 0x20000, TextFlagCapSentences = 0x4000, NumberFlagDecimal = 0x2000
 	}
 

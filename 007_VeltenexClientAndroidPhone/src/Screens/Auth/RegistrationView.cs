@@ -81,7 +81,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			_emailField = new EditTextWithError(Context);
 			_emailField.Typeface = FontsHelper.RobotoRegular;
 			_emailField.Hint = EmailFieldHint;
-			_emailField.InputType = InputTypes.TextVariationEmailAddress;
+			_emailField.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
 			_emailField.SetSingleLine();
 			_emailField.FocusChange += (sender, e) => { if (!e.HasFocus) CheckMail(); };
 
@@ -93,7 +93,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			_passwordField = new EditTextWithError(Context);
             _passwordField.Typeface = FontsHelper.RobotoRegular;
 			_passwordField.Hint = PasswordFieldHint;
-			_passwordField.InputType = InputTypes.TextVariationPassword;
+			_passwordField.InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
 			_passwordField.TransformationMethod = PasswordTransformationMethod.Instance;
             _passwordField.SetSingleLine();
 			_passwordField.FocusChange += (sender, e) => { if (!e.HasFocus) CheckPass(); };

@@ -179,6 +179,9 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 		{
 			UiHelper.RunOnUiThread(() =>
 			                       {
+				                       // the reply and the dismiss both restore: the second finds the original in place and keeps the switch
+				                       if (VeltenexApplication.Logic.SettingsRepository.AuthorizationType == _originalAuthorizationType)
+					                       return;
 				                       _authSwitcher.Checked = VeltenexApplication.Logic.SettingsRepository.AuthorizationType
 				                                               == AuthorizationType.User;
 				                       VeltenexApplication.Logic.SettingsRepository.AuthorizationType = _originalAuthorizationType;
