@@ -115,11 +115,17 @@ namespace Veltenex.Tests
 				screen = app.Tap("Повторить заказ");
 				Assert.Contains("Корзина", screen);
 				Assert.Contains("] x3", screen);
+				// the order took 3 of the store's 5 Boom 10: the repeat takes 1, then pickup there
+				SetCount(app, screen, Nums(screen, "] x").IndexOf(Nums(screen, "] x3")[0]), "1");
+				app.Tap("Способ получения");
+				app.Tap("ЭлектроДом на Тверской");
+				app.Tap("Принять");
 				app.Host.Tap(1);
 				app.Tap("Мои заказы");
 				app.Tap("100000001");
 				screen = app.Tap("Повторить заказ");
 				Assert.Contains("Корзина не пуста, заменить её содержимое?", screen);
+				Assert.Contains("] Способ получения", app.Tap("Да"));
 			}
 		}
 
@@ -143,6 +149,19 @@ namespace Veltenex.Tests
 				Assert.Contains("[x] Москва, ул. Ленина 5", screen);
 				screen = app.Tap("Принять");
 				Assert.Contains("Курьерская доставка / 300 руб. / Москва, ул. Ленина 5", screen);
+				// one more product: the choice is dropped, so it is made again
+				app.Host.Tap(1);
+				app.Tap("Акции");
+				app.Tap("Товар дня");
+				app.Tap("Купить");
+				app.Tap("Добавить в корзину");
+				screen = app.Tap("Да");
+				Assert.Contains("] Способ получения", screen);
+				Assert.Contains("Оплата (disabled)", screen);
+				app.Tap("Способ получения");
+				app.Tap("ДОСТАВКА");
+				app.Tap("Москва, ул. Ленина 5");
+				Assert.Contains("Курьерская доставка / 300 руб.", app.Tap("Принять"));
 
 				app.Tap("Оплата");
 				app.Tap("Оплата подарочной картой");

@@ -516,8 +516,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
         /// <summary>
         /// Replaces the basket with a product set. If the basket is not empty, the user is asked
         /// first; on "Yes" the basket is cleared and the method calls itself again, which now takes
-        /// the else branch. The else branch adds the products, recalculates, drops the delivery
-        /// choice, payment choice and shipping cost, and switches to this screen.
+        /// the else branch. The else branch adds the products, drops the delivery choice, payment
+        /// choice and shipping cost with their button titles, recalculates, and switches to this
+        /// screen.
         /// </summary>
         public void AddProducts(IEnumerable<ProductDetails> products)
         {
@@ -536,11 +537,12 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             else
             {
                 this._products.AddRange(products);
-                this.UpdateOrder();
                 //сброс состояний меню способа доставки и оплаты
                 _selectedShippingMethod = DeliveryType.None;
                 _paymentMethod = BillingType.None;
                 _shippingCost = 0;
+                ResetState();
+                this.UpdateOrder();
 
                 //Сразу переходим к корзине
                 VeltenexApplication.NavigationController.SwitchToScreen<BasketView>();
@@ -551,9 +553,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
         /// <summary>
         /// Adds one unit of a product. If a product with the same Id is already in the basket, only
         /// its count goes up. Otherwise the given object is added with count 1 and the sidebar is
-        /// refreshed for the new line. Changing the basket drops the shipping and payment choices,
-        /// because the service must price the new contents again. The user is then offered a jump
-        /// to the basket.
+        /// refreshed for the new line. Changing the basket drops the shipping and payment choices
+        /// and their button titles before the recalculation, because the service must price the new
+        /// contents again. The user is then offered a jump to the basket.
         /// </summary>
         public void AddProduct(ProductDetails product, Action<CustomScreenView> onNavigate)
         {
@@ -568,12 +570,13 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                 VeltenexApplication.NavigationController.UpdateSidebar();
             }
 
-            this.UpdateOrder();
-
             //сброс состояний меню способа доставки и оплаты
             _selectedShippingMethod = DeliveryType.None;
             _paymentMethod = BillingType.None;
             _shippingCost = 0;
+            ResetState();
+
+            this.UpdateOrder();
 
             AlertHelper.ShowAlert(
                 "Товар добавлен в корзину, перейти к корзине?",
