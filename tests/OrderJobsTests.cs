@@ -58,6 +58,16 @@ namespace Veltenex.Tests
 			return Type(app, screen, "hint: Электронная почта", "ivan@example.com");
 		}
 
+		/// <summary>Logs the seed user in from the main menu's "Вход"; the app returns to "Акции".</summary>
+		static void LogIn(AppHarness app)
+		{
+			app.Host.Tap(1);
+			app.Tap("Акции");
+			app.Tap("Sandwich");
+			Type(app, Type(app, app.Tap("Вход"), "hint: Электронная почта", "test@example.com"), "hint: Пароль", "qwerty123");
+			app.Tap("Войти");
+		}
+
 		[Fact]
 		public void J19_J20_BasketCountsLinesKeepsQuantitiesAndSurvivesARestart()
 		{
@@ -79,6 +89,12 @@ namespace Veltenex.Tests
 				Assert.Contains("Pulsar Портативная колонка Boom 10", screen);
 				Assert.Contains("] x3", screen);
 				Assert.Contains("GetProductDetails", app.ServerLog.ToString());
+				// the basket was shown before the log-in: now empty fields take the account's data
+				LogIn(app);
+				app.Host.Tap(1);
+				screen = app.Tap("Корзина | 1");
+				Assert.Contains("edit \"+7 (912) 345-6789\"", screen);
+				Assert.Contains("edit \"test@example.com\"", screen);
 			}
 		}
 
@@ -248,7 +264,18 @@ namespace Veltenex.Tests
 		{
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
-				var screen = FastBuy(app);
+				LogIn(app);
+				app.Tap("Товар дня");
+				app.Tap("Купить");
+				var screen = app.Tap("Быстрая покупка");
+				Assert.Contains("edit \"+7 (912) 345-6789\"", screen);
+				Assert.Contains("edit \"Анна Петрова\" (hint: Имя и Фамилия)", screen);
+				Assert.Contains("edit \"test@example.com\" (hint: Электронная почта)", screen);
+				app.Host.Back();
+				app.Wait();
+				app.Host.Back();
+				app.Wait();
+				screen = FastBuy(app);
 				Assert.Contains("Мои заказы", screen);
 				Assert.Matches(@"100000001 \| 6.990\D*\(1 товар\) \| Новый", screen);
 			}

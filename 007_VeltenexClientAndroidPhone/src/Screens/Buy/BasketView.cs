@@ -1309,16 +1309,16 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             if (userInfo != null)
             {
                 var settingsRepository = VeltenexApplication.Logic.SettingsRepository;
-                // The saved or account phone is filled in only while the field still holds the
+                // The saved or account phone is filled in only while the field is empty or holds the
                 // same text that FormatHelper.FormatPhone gives for no input, so digits the user
-                // typed are never overwritten.
-                if (_phoneField.Text == Veltenex.Client.Android.Helpers.FormatHelper.FormatPhone(""))
+                // typed are never overwritten. An empty e-mail or name field is filled in the same way.
+                if (String.IsNullOrEmpty(_phoneField.Text) || _phoneField.Text == Veltenex.Client.Android.Helpers.FormatHelper.FormatPhone(""))
                 {
                     _phoneField.Text = settingsRepository.PhoneNumber ?? userInfo.PhoneNumber;
                 }
                 
-                _emailField.Text = this._emailField.Text ?? settingsRepository.Email ?? userInfo.Email;
-                _nameField.Text = this._nameField.Text ?? settingsRepository.Customer ?? $"{userInfo.FirstName} {userInfo.LastName}".Trim();
+                _emailField.Text = String.IsNullOrEmpty(this._emailField.Text) ? settingsRepository.Email ?? userInfo.Email : this._emailField.Text;
+                _nameField.Text = String.IsNullOrEmpty(this._nameField.Text) ? settingsRepository.Customer ?? $"{userInfo.FirstName} {userInfo.LastName}".Trim() : this._nameField.Text;
             }
         }
 

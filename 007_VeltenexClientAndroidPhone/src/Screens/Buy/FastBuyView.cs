@@ -134,9 +134,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_nameField.Text = settings.Customer;
 			if (VeltenexApplication.Logic.UserInfo != null)
 			{
-				_phoneField.Text = _phoneField.Text ?? VeltenexApplication.Logic.UserInfo.PhoneNumber;
-				_emailField.Text = _emailField.Text ?? VeltenexApplication.Logic.UserInfo.Email;
-				_nameField.Text = _nameField.Text ?? String.Format ("{0} {1}", VeltenexApplication.Logic.UserInfo.FirstName, VeltenexApplication.Logic.UserInfo.LastName).Trim ();
+				_phoneField.Text = settings.PhoneNumber ?? VeltenexApplication.Logic.UserInfo.PhoneNumber;
+				_emailField.Text = settings.Email ?? VeltenexApplication.Logic.UserInfo.Email;
+				_nameField.Text = settings.Customer ?? String.Format ("{0} {1}", VeltenexApplication.Logic.UserInfo.FirstName, VeltenexApplication.Logic.UserInfo.LastName).Trim ();
 			}
 		}
 
