@@ -256,6 +256,16 @@ namespace Veltenex.Tests
 				int active = screen.IndexOf("100000002"), archive = screen.LastIndexOf("Архив заказов"), rejected = screen.IndexOf("100000001");
 				Assert.True(active >= 0 && active < archive && archive < rejected, screen);
 				Assert.Matches(@"100000001 \| 6.990\D*\(1 товар\) \| Отменён", screen);
+
+				// the list cannot load: the alert shows and the wait ends
+				app.Server.Stop();
+				app.Host.Tap(1);
+				app.Tap("Акции");
+				app.Tap("Закрыть");
+				app.Host.Tap(1);
+				screen = app.Tap("Мои заказы");
+				Assert.Contains("Не удалось загрузить список заказов", screen);
+				Assert.DoesNotContain("(busy)", app.Wait());
 			}
 		}
 

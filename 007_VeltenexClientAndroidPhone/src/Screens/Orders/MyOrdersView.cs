@@ -118,6 +118,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders {
             _requestHandle = null;
             if (response.Error != null) {
                 AlertHelper.ShowAlertOnUiThread(DataLoadErrorMessage);
+                UiHelper.RunOnUiThread(StopWait);
             } else {
                 List<OrderInfo> orders = (List<OrderInfo>)state;
                 orders.AddRange(response.Result.Orders);
@@ -336,6 +337,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders {
                 _statusLabel.Text = _order.Status;
                 _costLabel.Text = _order.GrandTotal.ToString("#,#0.##' \uF888'");
                 _idLabel.Text = _order.IncrementId;
+                if (_requestHandle != null) {
+                    _requestHandle.Abort();
+                }
                 bool requestWasGenerated = false;
                 string orderImageUrl;
                 if (_orderImageCache.TryGetValue(_order.Id, out orderImageUrl)) {
