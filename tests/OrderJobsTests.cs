@@ -142,6 +142,18 @@ namespace Veltenex.Tests
 				screen = app.Tap("Повторить заказ");
 				Assert.Contains("Корзина не пуста, заменить её содержимое?", screen);
 				Assert.Contains("] Способ получения", app.Tap("Да"));
+
+				// no store list yet in a new process: the details wait for it before they show
+				app.Host.Stop();
+				app.Start();
+				app.Host.Tap(1);
+				screen = app.Tap("Мои заказы");
+				app.Host.Tap(Nums(screen, "100000001")[0]);
+				for (int i = 0; i < 2000 && !screen.Contains("самовывоз"); i++) {
+					System.Threading.Thread.Sleep(5);
+					screen = (string)app.Host.Screen();
+				}
+				Assert.Contains("самовывоз ул. Тверская, д. 12", screen);
 			}
 		}
 

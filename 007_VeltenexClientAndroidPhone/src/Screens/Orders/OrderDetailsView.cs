@@ -442,9 +442,8 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 					else
 					{
 						StopWait();
+						UpdateLabels();
 					}
-
-					UpdateLabels();
 				});
 		}
 
