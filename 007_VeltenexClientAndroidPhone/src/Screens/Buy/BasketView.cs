@@ -1559,6 +1559,13 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                 // accepted.
                 if (s.DeliveryAddress != null)
                     HandleDeliverySelected(s.SelectedShippingMethod, s.SelectedStoreId, s.DetailedAddress, s.DeliveryAddress, s.ZoneId,true);
+                // The delivery button text as HandleGetDeliveryCost builds it.
+                if (s.DeliveryAddress != null && s.SelectedShippingMethod != DeliveryType.None)
+                {
+                    _deliveryButton.Text = (s.SelectedShippingMethod == DeliveryType.Courier ? SippingMethodCoirier : SippingMethodPickup) + "\n"
+                        + (_shippingCost > 0 ? _shippingCost.ToString("#,#0.##") + " руб.\n" : "") + s.DeliveryAddress;
+                    _deliveryButton.SetTextSize(ComplexUnitType.Sp, 12);
+                }
                 if (s.PaymentMethod != BillingType.None)
                     HandlePaymentAccept(s.PaymentMethod, s.CardNumber);
                 if (s.NextScreenType != null)

@@ -211,7 +211,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_addressList.Adapter = this;
 
 			if (!_storesIds.Any())
-				deliveryTypes ^= DeliveryType.StorePickup;
+				deliveryTypes &= ~DeliveryType.StorePickup;
 			if (!deliveryTypes.HasFlag(DeliveryType.StorePickup) || !deliveryTypes.HasFlag(DeliveryType.Courier))
 			{
 				_tabsLayout.Visibility = ViewStates.Gone;
