@@ -58,6 +58,16 @@ namespace Veltenex.Tests
 			return Type(app, screen, "hint: Электронная почта", "ivan@example.com");
 		}
 
+		/// <summary>Logs the seed user in from the main menu's "Вход"; the app returns to "Акции".</summary>
+		static void LogIn(AppHarness app)
+		{
+			app.Host.Tap(1);
+			app.Tap("Акции");
+			app.Tap("Sandwich");
+			Type(app, Type(app, app.Tap("Вход"), "hint: Электронная почта", "test@example.com"), "hint: Пароль", "qwerty123");
+			app.Tap("Войти");
+		}
+
 		[Fact]
 		public void J19_J20_BasketCountsLinesKeepsQuantitiesAndSurvivesARestart()
 		{
@@ -79,9 +89,14 @@ namespace Veltenex.Tests
 				Assert.Contains("Pulsar Портативная колонка Boom 10", screen);
 				Assert.Contains("] x3", screen);
 				Assert.Contains("GetProductDetails", app.ServerLog.ToString());
+				// the basket was shown before the log-in: now empty fields take the account's data
+				LogIn(app);
+				app.Host.Tap(1);
+				screen = app.Tap("Корзина | 1");
+				Assert.Contains("edit \"+7 (912) 345-6789\"", screen);
+				Assert.Contains("edit \"test@example.com\"", screen);
 
-				// J21: the store checked on the pickup list stays checked when a location fix sorts the list
-				Contact(app, screen);
+				// J21 with the account's contact data: the store checked on the pickup list stays checked when a location fix sorts the list
 				app.Tap("Способ получения");
 				app.Tap("ЭлектроДом на Тверской");
 				app.Host.Location(55.7618, 37.6065);
@@ -122,11 +137,29 @@ namespace Veltenex.Tests
 				screen = app.Tap("Повторить заказ");
 				Assert.Contains("Корзина", screen);
 				Assert.Contains("] x3", screen);
+				// the order took 3 of the store's 5 Boom 10: the repeat takes 1, then pickup there
+				SetCount(app, screen, Nums(screen, "] x").IndexOf(Nums(screen, "] x3")[0]), "1");
+				app.Tap("Способ получения");
+				app.Tap("ЭлектроДом на Тверской");
+				app.Tap("Принять");
 				app.Host.Tap(1);
 				app.Tap("Мои заказы");
 				app.Tap("100000001");
 				screen = app.Tap("Повторить заказ");
 				Assert.Contains("Корзина не пуста, заменить её содержимое?", screen);
+				Assert.Contains("] Способ получения", app.Tap("Да"));
+
+				// no store list yet in a new process: the details wait for it before they show
+				app.Host.Stop();
+				app.Start();
+				app.Host.Tap(1);
+				screen = app.Tap("Мои заказы");
+				app.Host.Tap(Nums(screen, "100000001")[0]);
+				for (int i = 0; i < 2000 && !screen.Contains("самовывоз"); i++) {
+					System.Threading.Thread.Sleep(5);
+					screen = (string)app.Host.Screen();
+				}
+				Assert.Contains("самовывоз ул. Тверская, д. 12", screen);
 			}
 		}
 
@@ -150,6 +183,19 @@ namespace Veltenex.Tests
 				Assert.Contains("[x] Москва, ул. Ленина 5", screen);
 				screen = app.Tap("Принять");
 				Assert.Contains("Курьерская доставка / 300 руб. / Москва, ул. Ленина 5", screen);
+				// one more product: the choice is dropped, so it is made again
+				app.Host.Tap(1);
+				app.Tap("Акции");
+				app.Tap("Товар дня");
+				app.Tap("Купить");
+				app.Tap("Добавить в корзину");
+				screen = app.Tap("Да");
+				Assert.Contains("] Способ получения", screen);
+				Assert.Contains("Оплата (disabled)", screen);
+				app.Tap("Способ получения");
+				app.Tap("ДОСТАВКА");
+				app.Tap("Москва, ул. Ленина 5");
+				Assert.Contains("Курьерская доставка / 300 руб.", app.Tap("Принять"));
 
 				app.Tap("Оплата");
 				app.Tap("Оплата подарочной картой");
@@ -228,6 +274,16 @@ namespace Veltenex.Tests
 				int active = screen.IndexOf("100000002"), archive = screen.LastIndexOf("Архив заказов"), rejected = screen.IndexOf("100000001");
 				Assert.True(active >= 0 && active < archive && archive < rejected, screen);
 				Assert.Matches(@"100000001 \| 6.990\D*\(1 товар\) \| Отменён", screen);
+
+				// the list cannot load: the alert shows and the wait ends
+				app.Server.Stop();
+				app.Host.Tap(1);
+				app.Tap("Акции");
+				app.Tap("Закрыть");
+				app.Host.Tap(1);
+				screen = app.Tap("Мои заказы");
+				Assert.Contains("Не удалось загрузить список заказов", screen);
+				Assert.DoesNotContain("(busy)", app.Wait());
 			}
 		}
 
@@ -236,7 +292,18 @@ namespace Veltenex.Tests
 		{
 			using (var app = new AppHarness()) {
 				app.ChooseCity();
-				var screen = FastBuy(app);
+				LogIn(app);
+				app.Tap("Товар дня");
+				app.Tap("Купить");
+				var screen = app.Tap("Быстрая покупка");
+				Assert.Contains("edit \"+7 (912) 345-6789\"", screen);
+				Assert.Contains("edit \"Анна Петрова\" (hint: Имя и Фамилия)", screen);
+				Assert.Contains("edit \"test@example.com\" (hint: Электронная почта)", screen);
+				app.Host.Back();
+				app.Wait();
+				app.Host.Back();
+				app.Wait();
+				screen = FastBuy(app);
 				Assert.Contains("Мои заказы", screen);
 				Assert.Matches(@"100000001 \| 6.990\D*\(1 товар\) \| Новый", screen);
 			}
