@@ -293,7 +293,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             this._nameField = new EditTextWithError(Context);
             this._nameField.Typeface = FontsHelper.RobotoRegular;
             this._nameField.Hint = NameHint;
-            this._nameField.InputType = InputTypes.TextVariationPersonName;
+            this._nameField.InputType = InputTypes.ClassText | InputTypes.TextVariationPersonName;
             this._nameField.SetSingleLine();
             this._nameField.FocusChange += (object sender, View.FocusChangeEventArgs e) =>
             {
@@ -306,7 +306,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             this._emailField = new EditTextWithError(Context);
             this._emailField.Typeface = FontsHelper.RobotoRegular;
             this._emailField.Hint = EmailHint;
-            this._emailField.InputType = InputTypes.TextVariationEmailAddress;
+            this._emailField.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
             this._emailField.SetSingleLine();
             this._emailField.FocusChange += (object sender, View.FocusChangeEventArgs e) =>
             {

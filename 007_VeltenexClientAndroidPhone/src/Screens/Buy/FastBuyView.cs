@@ -73,7 +73,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_nameField = new EditTextWithError(Context);
 			_nameField.Typeface = FontsHelper.RobotoRegular;
 			_nameField.Hint = NameHint;
-			_nameField.InputType = InputTypes.TextVariationPersonName;
+			_nameField.InputType = InputTypes.ClassText | InputTypes.TextVariationPersonName;
 			_nameField.SetSingleLine ();
 			_nameField.FocusChange += (sender, e) =>
 			{
@@ -85,7 +85,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_emailField = new EditTextWithError(Context);
 			_emailField.Typeface = FontsHelper.RobotoRegular;
 			_emailField.Hint = EmailHint;
-			_emailField.InputType = InputTypes.TextVariationEmailAddress;
+			_emailField.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
 			_emailField.SetSingleLine ();
 			_emailField.FocusChange += (sender, e) =>
 			{

@@ -328,7 +328,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 		{
 			field.SetBackgroundResource(Resource.Drawable.Common_Controls_TextBox);
 			field.SetPaddingInDp(14, 0, 14, 5);
-			field.InputType = InputTypes.TextVariationPostalAddress;
+			field.InputType = InputTypes.ClassText | InputTypes.TextVariationPostalAddress;
 			field.SetSingleLine();
 			field.FocusChange += HandleFocusChange;
 			field.Typeface = FontsHelper.RobotoRegular;
