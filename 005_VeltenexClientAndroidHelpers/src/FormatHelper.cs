@@ -53,15 +53,15 @@ namespace Veltenex.Client.Android.Helpers
 
 		private static string Number(int number, string one, string twoToFour, string other)
 		{
-			int preLastDigit = number % 10;
+			int lastDigit = number % 10;
 			int lastTwoDigits = number % 100;
-			if (preLastDigit == 1)
+			if (lastDigit == 1)
 			{
 				if (lastTwoDigits < 10 || lastTwoDigits > 20)
 					return number + " " + one;
 			}
 
-			if (preLastDigit > 1 && preLastDigit < 5)
+			if (lastDigit > 1 && lastDigit < 5)
 			{
 				if (lastTwoDigits < 10 || lastTwoDigits > 20)
 					return number + " " + twoToFour;
