@@ -62,20 +62,20 @@ namespace Veltenex.Client.Android.Helpers
 
 		public static Animation CreateSlideFromBottomAnimation()
 		{
-			var inFromTop = new TranslateAnimation(Dimension.Absolute, 0.0f, Dimension.Absolute, 0.0f,
+			var inFromBottom = new TranslateAnimation(Dimension.Absolute, 0.0f, Dimension.Absolute, 0.0f,
 				Dimension.RelativeToParent, +1.0f, Dimension.Absolute, 0.0f);
-			inFromTop.Duration = AnimationsDuration;
-			inFromTop.ZAdjustment = ContentZorder.Top;
-			return inFromTop;
+			inFromBottom.Duration = AnimationsDuration;
+			inFromBottom.ZAdjustment = ContentZorder.Top;
+			return inFromBottom;
 		}
 
 		public static Animation CreateSlideToBottomAnimation()
 		{
-			var outToTop = new TranslateAnimation(Dimension.Absolute, 0.0f, Dimension.Absolute, 0.0f,
+			var outToBottom = new TranslateAnimation(Dimension.Absolute, 0.0f, Dimension.Absolute, 0.0f,
 				Dimension.Absolute, 0.0f, Dimension.RelativeToParent, +1.0f);
-			outToTop.Duration = AnimationsDuration;
-			outToTop.ZAdjustment = ContentZorder.Top;
-			return outToTop;
+			outToBottom.Duration = AnimationsDuration;
+			outToBottom.ZAdjustment = ContentZorder.Top;
+			return outToBottom;
 		}
 
 		public static Animation CreateScaleInAnimation()
