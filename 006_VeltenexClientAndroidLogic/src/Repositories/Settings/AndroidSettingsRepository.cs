@@ -38,8 +38,7 @@ namespace Veltenex.Client.Android.Logic.Repositories.Settings
 
         protected override bool GetBoolValue(string key)
         {
-            var result = _prefs.GetBoolean(key, false);
-            return result;
+            return _prefs.GetBoolean(key, false);
         }
 
         protected override void SetBoolValue(string key, bool value)
@@ -52,8 +51,7 @@ namespace Veltenex.Client.Android.Logic.Repositories.Settings
 
         protected override int GetIntValue(string key)
         {
-            var result = _prefs.GetInt(key, 0);
-            return result;
+            return _prefs.GetInt(key, 0);
         }
 
         protected override void SetIntValue(string key, int value)
@@ -65,8 +63,7 @@ namespace Veltenex.Client.Android.Logic.Repositories.Settings
 
         protected override string GetStringValue(string key)
         {
-            var result = _prefs.GetString(key, null);
-            return result;
+            return _prefs.GetString(key, null);
         }
 
         protected override void SetStringValue(string key, string value)
