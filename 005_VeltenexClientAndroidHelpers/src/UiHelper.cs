@@ -265,7 +265,7 @@ namespace Veltenex.Client.Android.Helpers
 			}
 		}
 
-		public static Drawable CreateRectDrawable(int inset = 14, int stroke = 1)
+		public static Drawable CreateRectDrawable(int inset = UiDefaults.Padding, int stroke = 1)
 		{
 			return CreateRectDrawable(Color.White, new Color(200, 200, 200), inset, inset, inset, inset, stroke);
 		}
@@ -276,8 +276,8 @@ namespace Veltenex.Client.Android.Helpers
 		}
 
 		public static Drawable CreateRectDrawable(Color fillColor, Color strokeColor,
-			int insetLeft = 14, int insetTop = 14, 
-			int insetRight = 14, int insetBottom = 14, int stroke = 1)
+			int insetLeft = UiDefaults.Padding, int insetTop = UiDefaults.Padding, 
+			int insetRight = UiDefaults.Padding, int insetBottom = UiDefaults.Padding, int stroke = 1)
 		{
 			var strokeDrawable = new ShapeDrawable(new RectShape());
 			strokeDrawable.Paint.SetStyle(Paint.Style.Fill);
