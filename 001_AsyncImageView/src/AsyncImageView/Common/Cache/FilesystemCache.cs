@@ -33,7 +33,7 @@ namespace AsyncImageView.Common.Cache
 
 		private const long DefaultCacheMaxSize = 100 * 1024 * 1024;
 		public event EventHandler WarningThreshold;
-		private float _warningThresholdValue = 0.5f;
+		private float _warningThresholdValue = DefaultThresholdWarning;
 		public float WarningThresholdValue
 		{
 			get
@@ -49,7 +49,7 @@ namespace AsyncImageView.Common.Cache
 
 		//MaxSize*0.9
 		public event EventHandler CriticalThreshold;
-		private float _criticalThresholdValue = 0.9f;
+		private float _criticalThresholdValue = DefaultThresholdCritical;
 		public float CriticalThresholdValue
 		{
 			get
@@ -64,7 +64,7 @@ namespace AsyncImageView.Common.Cache
 		}
 
 		public event EventHandler FatalThreshold;
-		private float _fatalThresholdValue = 1.0f;
+		private float _fatalThresholdValue = DefaultThresholdFatal;
 		public float FatalThresholdValue
 		{
 			get
