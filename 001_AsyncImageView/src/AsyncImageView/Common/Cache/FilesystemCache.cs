@@ -1,10 +1,7 @@
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Collections.Generic;
 using System.Linq;
-using AsyncImageView.Common.Cache;
-using Common.Cache;
 using System.Threading;
 using Newtonsoft.Json;
 using System.Text;

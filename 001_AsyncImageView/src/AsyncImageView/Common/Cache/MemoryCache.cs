@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Common.Cache;
 using System.Linq;
-using System.Timers;
 using System.Threading;
 using System.IO;
 
