@@ -92,7 +92,7 @@ namespace AsyncImageView.Common.Cache
 
 		private TaskScheduler _workingThread = new TaskScheduler("Storage DB Writer", 1);
 
-		Dictionary<StoredFileDetails, EventableStreamWrapper> dict = new Dictionary<StoredFileDetails, EventableStreamWrapper>();
+		Dictionary<StoredFileDetails, EventableStreamWrapper> _writingStreams = new Dictionary<StoredFileDetails, EventableStreamWrapper>();
 
 		public FilesystemCache(string storageName = DatabaseFolderName)
 		{
@@ -219,7 +219,7 @@ namespace AsyncImageView.Common.Cache
 			}
 			var strm = File.OpenWrite(filename);
 			var wrapper = new EventableStreamWrapper(strm);
-			lock (dict) dict.Add(image, wrapper);
+			lock (_writingStreams) _writingStreams.Add(image, wrapper);
 			wrapper.BytesWritten += HandleBytesWritten;
 			wrapper.Closing += HandleStreamClosed;
 			return wrapper;
@@ -229,7 +229,7 @@ namespace AsyncImageView.Common.Cache
 		{
 			var streamwrapper = sender as EventableStreamWrapper;
 			Interlocked.Add(ref _processingStreamsTotalSize, -streamwrapper.Length);
-			lock (dict) dict.Remove(dict.First(x => x.Value == streamwrapper).Key);
+			lock (_writingStreams) _writingStreams.Remove(_writingStreams.First(x => x.Value == streamwrapper).Key);
 		}
 
 		public EventableStreamWrapper CreateStreamForReading(StoredFileDetails image)
@@ -341,9 +341,9 @@ namespace AsyncImageView.Common.Cache
 						DbWrittingLock.WaitOne();
 						try
 						{
-							string xdoc = null;
-							lock (_lock) xdoc = JsonConvert.SerializeObject(Dictionary);
-							var data = Encoding.UTF8.GetBytes(xdoc);
+							string json = null;
+							lock (_lock) json = JsonConvert.SerializeObject(Dictionary);
+							var data = Encoding.UTF8.GetBytes(json);
 							var stream = new FileStream(_databaseFileName, FileMode.Create, FileAccess.Write, FileShare.None);
 
 							stream.BeginWrite(data, 0, data.Length, EndWriteDatabaseToDisk, stream);
