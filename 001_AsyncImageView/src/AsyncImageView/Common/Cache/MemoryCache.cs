@@ -227,7 +227,7 @@ namespace AsyncImageView.Common.Cache
         private void CheckThresholds()
         {
             var size = cachedLibraryTotalSize + processingStreamsTotalSize;
-            var percentage = ((float)size / (float)MaxSizeInBytes);
+            var percentage = (size / (float)MaxSizeInBytes);
             if (percentage >= FatalThresholdValue)
             {
                 OnFatalThreshold(this);
