@@ -380,8 +380,7 @@ namespace AsyncImageView.Common.Cache
 				url = url.Replace(ch, PathInvalidCharsReplacer);
 			}
 			url = url.Replace('/', PathInvalidCharsReplacer).Replace(':', PathInvalidCharsReplacer);
-			var file = Path.Combine(_databaseFolderName, url);
-			return file;
+			return Path.Combine(_databaseFolderName, url);
 		}
 
 		private void CheckDisposed()
