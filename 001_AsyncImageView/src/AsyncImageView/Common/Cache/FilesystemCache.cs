@@ -1,10 +1,7 @@
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Collections.Generic;
 using System.Linq;
-using AsyncImageView.Common.Cache;
-using Common.Cache;
 using System.Threading;
 using Newtonsoft.Json;
 using System.Text;
@@ -33,7 +30,7 @@ namespace AsyncImageView.Common.Cache
 
 		private const long DefaultCacheMaxSize = 100 * 1024 * 1024;
 		public event EventHandler WarningThreshold;
-		private float _warningThresholdValue = 0.5f;
+		private float _warningThresholdValue = DefaultThresholdWarning;
 		public float WarningThresholdValue
 		{
 			get
@@ -49,7 +46,7 @@ namespace AsyncImageView.Common.Cache
 
 		//MaxSize*0.9
 		public event EventHandler CriticalThreshold;
-		private float _criticalThresholdValue = 0.9f;
+		private float _criticalThresholdValue = DefaultThresholdCritical;
 		public float CriticalThresholdValue
 		{
 			get
@@ -64,7 +61,7 @@ namespace AsyncImageView.Common.Cache
 		}
 
 		public event EventHandler FatalThreshold;
-		private float _fatalThresholdValue = 1.0f;
+		private float _fatalThresholdValue = DefaultThresholdFatal;
 		public float FatalThresholdValue
 		{
 			get
@@ -95,7 +92,7 @@ namespace AsyncImageView.Common.Cache
 
 		private TaskScheduler _workingThread = new TaskScheduler("Storage DB Writer", 1);
 
-		Dictionary<StoredFileDetails, EventableStreamWrapper> dict = new Dictionary<StoredFileDetails, EventableStreamWrapper>();
+		Dictionary<StoredFileDetails, EventableStreamWrapper> _writingStreams = new Dictionary<StoredFileDetails, EventableStreamWrapper>();
 
 		public FilesystemCache(string storageName = DatabaseFolderName)
 		{
@@ -222,7 +219,7 @@ namespace AsyncImageView.Common.Cache
 			}
 			var strm = File.OpenWrite(filename);
 			var wrapper = new EventableStreamWrapper(strm);
-			lock (dict) dict.Add(image, wrapper);
+			lock (_writingStreams) _writingStreams.Add(image, wrapper);
 			wrapper.BytesWritten += HandleBytesWritten;
 			wrapper.Closing += HandleStreamClosed;
 			return wrapper;
@@ -232,7 +229,7 @@ namespace AsyncImageView.Common.Cache
 		{
 			var streamwrapper = sender as EventableStreamWrapper;
 			Interlocked.Add(ref _processingStreamsTotalSize, -streamwrapper.Length);
-			lock (dict) dict.Remove(dict.First(x => x.Value == streamwrapper).Key);
+			lock (_writingStreams) _writingStreams.Remove(_writingStreams.First(x => x.Value == streamwrapper).Key);
 		}
 
 		public EventableStreamWrapper CreateStreamForReading(StoredFileDetails image)
@@ -344,9 +341,9 @@ namespace AsyncImageView.Common.Cache
 						DbWrittingLock.WaitOne();
 						try
 						{
-							string xdoc = null;
-							lock (_lock) xdoc = JsonConvert.SerializeObject(Dictionary);
-							var data = Encoding.UTF8.GetBytes(xdoc);
+							string json = null;
+							lock (_lock) json = JsonConvert.SerializeObject(Dictionary);
+							var data = Encoding.UTF8.GetBytes(json);
 							var stream = new FileStream(_databaseFileName, FileMode.Create, FileAccess.Write, FileShare.None);
 
 							stream.BeginWrite(data, 0, data.Length, EndWriteDatabaseToDisk, stream);
@@ -383,8 +380,7 @@ namespace AsyncImageView.Common.Cache
 				url = url.Replace(ch, PathInvalidCharsReplacer);
 			}
 			url = url.Replace('/', PathInvalidCharsReplacer).Replace(':', PathInvalidCharsReplacer);
-			var file = Path.Combine(_databaseFolderName, url);
-			return file;
+			return Path.Combine(_databaseFolderName, url);
 		}
 
 		private void CheckDisposed()

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Common.Cache;
 using System.Linq;
-using System.Timers;
 using System.Threading;
 using System.IO;
 
@@ -229,7 +227,7 @@ namespace AsyncImageView.Common.Cache
         private void CheckThresholds()
         {
             var size = cachedLibraryTotalSize + processingStreamsTotalSize;
-            var percentage = ((float)size / (float)MaxSizeInBytes);
+            var percentage = (size / (float)MaxSizeInBytes);
             if (percentage >= FatalThresholdValue)
             {
                 OnFatalThreshold(this);
