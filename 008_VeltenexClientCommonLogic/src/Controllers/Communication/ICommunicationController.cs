@@ -77,7 +77,7 @@ namespace Veltenex.Client.Common.Logic.Controllers.Communication
 
 		#region actions
 
-		#region regionzed information
+		#region regionalized information
 
 		[ProtocolMethod]
         IRequestAsyncHandle GetRegions( RequestCallback<RegionList> callback, object state = null );
