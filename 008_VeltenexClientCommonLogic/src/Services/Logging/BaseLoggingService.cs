@@ -53,7 +53,7 @@ namespace Veltenex.Client.Common.Logic.Services.Logging
         private LogSettings CreateLogSettings()
         {
             var outputs = new List<ILogOutput>();
-            outputs.Add(new SimpleNetOutput((IErrorStorage)null, "http://bugs.example/Error/Add-Json"));
+            outputs.Add(new SimpleNetOutput(null, "http://bugs.example/Error/Add-Json"));
             outputs.Add(this);
             return new LogSettings {
                 AppName = _settingsRepository.ApplicationNameForLogging,
