@@ -55,13 +55,13 @@ namespace Veltenex.Client.Common.Logic.Services.Cart
 			if(qty<1)
 				throw new ArgumentOutOfRangeException("qty", "Qty < 1");
 
-			int currentCart;
+			int currentQty;
 
-			_cart.TryGetValue(productId, out currentCart);
+			_cart.TryGetValue(productId, out currentQty);
 
-			currentCart += qty;
+			currentQty += qty;
 
-			_cart[productId] = currentCart;
+			_cart[productId] = currentQty;
 
 			_settingsRepository.ShoppingCart = _cart;
 		}
@@ -70,15 +70,15 @@ namespace Veltenex.Client.Common.Logic.Services.Cart
 		{
 			if (!removeAllUnits)
 			{
-				int currentCart;
+				int currentQty;
 
-				if (_cart.TryGetValue(productId, out currentCart))
+				if (_cart.TryGetValue(productId, out currentQty))
 				{
-					currentCart--;
+					currentQty--;
 
-					if (currentCart > 0)
+					if (currentQty > 0)
 					{
-						_cart[productId] = currentCart;
+						_cart[productId] = currentQty;
 					}
 					else
 					{
