@@ -93,7 +93,7 @@ namespace Veltenex.Client.Android.Phone.Screens
             _actionTime.Visibility = ViewStates.Gone;
             // -1 and -2 are match_parent and wrap_content, so the bar spans the width and fits its
             // text; it stays hidden until every page has loaded.
-            ContentView.AddView(_actionTime, -1, -2);
+            ContentView.AddView(_actionTime, LayoutParams.MatchParent, LayoutParams.WrapContent);
             _productsGrid = new GridView(Context);
             _productsGrid.Adapter = this;
             _productsGrid.VerticalFadingEdgeEnabled = false;
@@ -106,7 +106,7 @@ namespace Veltenex.Client.Android.Phone.Screens
             _productsGrid.SetPaddingInDp(7);
             _productsGrid.SetClipToPadding(false);
             _productsGrid.ScrollBarStyle = ScrollbarStyles.OutsideOverlay;
-            ContentView.AddView(_productsGrid, -1, -1);
+            ContentView.AddView(_productsGrid, LayoutParams.MatchParent, LayoutParams.MatchParent);
             _timerUpdater = new System.Timers.Timer(5000);
             // Elapsed fires on a thread-pool thread, so the text update is posted to the UI
             // thread.
@@ -412,16 +412,16 @@ namespace Veltenex.Client.Android.Phone.Screens
                 SetClipToPadding(false);
                 _productPhoto = new Veltenex.Client.Android.Phone.Controls.WebImageView(Context);
                 _productPhoto.SetMinimumWidth(UiHelper.DpToPixels(130));
-                this.AddViewWithMarginsInDp(_productPhoto, -1, 90, 0, 3, 0, 14);
+                this.AddViewWithMarginsInDp(_productPhoto, LayoutParams.MatchParent, 90, 0, 3, 0, 14);
                 _name = new TextView(Context);
                 _name.SetSingleLine();
                 _name.Typeface = FontsHelper.RobotoRegular;
                 _name.SetTextSize(global::Android.Util.ComplexUnitType.Sp, 13);
                 _name.Ellipsize = global::Android.Text.TextUtils.TruncateAt.End;
-                this.AddViewWithMarginsInDp(_name, -1, -2, -3, 0);
+                this.AddViewWithMarginsInDp(_name, LayoutParams.MatchParent, LayoutParams.WrapContent, -3, 0);
                 var linearLayout = new LinearLayout(Context);
                 linearLayout.SetVerticalGravity(GravityFlags.Bottom);
-                this.AddViewWithMarginsInDp(linearLayout, -1, -2, -3, 0, -3, -2);
+                this.AddViewWithMarginsInDp(linearLayout, LayoutParams.MatchParent, LayoutParams.WrapContent, -3, 0, -3, -2);
                 _price = new TextView(Context);
                 _price.SetSingleLine();
                 _price.Typeface = FontsHelper.RobotoBold;
@@ -429,13 +429,13 @@ namespace Veltenex.Client.Android.Phone.Screens
                 _price.SetTextColor(UiHelper.RgbColor(0xEB3C37));
                 // Weight 1 lets the price take the remaining width, which pushes the old price to
                 // the right end of the row.
-                linearLayout.AddViewInDpWithWeight(_price, -2, -2, 1);
+                linearLayout.AddViewInDpWithWeight(_price, LayoutParams.WrapContent, LayoutParams.WrapContent, 1);
                 _oldPrice = new TextView(Context);
                 _oldPrice.SetSingleLine();
                 _oldPrice.Typeface = FontsHelper.RobotoRegular;
                 _oldPrice.SetTextSize(global::Android.Util.ComplexUnitType.Sp, 11);
                 _oldPrice.SetTextColor(UiHelper.RgbColor(0x979A9D));
-                linearLayout.AddView(_oldPrice, -2, -2);
+                linearLayout.AddView(_oldPrice, LayoutParams.WrapContent, LayoutParams.WrapContent);
             }
 
             public ProductInfo Product

@@ -131,28 +131,28 @@ namespace Veltenex.Client.Android.Phone.Screens
                 _horizontalScroller.ScrollX = _savedScrollX;
                 _verticalScroller.ScrollY = _savedScrollY;
             };
-            ContentView.AddView(_horizontalScroller, -1, -1);
+            ContentView.AddView(_horizontalScroller, LayoutParams.MatchParent, LayoutParams.MatchParent);
 
             var outerLayout = new LinearLayout(Context);
             outerLayout.Orientation = Orientation.Vertical;
-            _horizontalScroller.AddView(outerLayout, -2, -1);
+            _horizontalScroller.AddView(outerLayout, LayoutParams.WrapContent, LayoutParams.MatchParent);
 
             _tableHeader = new TableLayout(Context);
             _tableHeader.SetBackgroundColor(Color.White);
-            UiHelper.AddViewInDp(outerLayout, _tableHeader, -2, -2);
+            UiHelper.AddViewInDp(outerLayout, _tableHeader, LayoutParams.WrapContent, LayoutParams.WrapContent);
 
             var separatorView = new View(Context);
             separatorView.SetBackgroundColor(UiHelper.RgbColor(0xC8C8C8));
-            UiHelper.AddViewInDp(outerLayout, separatorView, -1, 1);
+            UiHelper.AddViewInDp(outerLayout, separatorView, LayoutParams.MatchParent, 1);
 
             _verticalScroller = new ScrollView(Context);
             _verticalScroller.VerticalScrollBarEnabled = false;
             _verticalScroller.Touch += HandleVerticalScrollerTouch;
 
-            outerLayout.AddView(_verticalScroller, -2, -1);
+            outerLayout.AddView(_verticalScroller, LayoutParams.WrapContent, LayoutParams.MatchParent);
 
             _table = new TableLayout(Context);
-            _verticalScroller.AddView(_table, -2, -2);
+            _verticalScroller.AddView(_table, LayoutParams.WrapContent, LayoutParams.WrapContent);
 
             var backgroundPattern = Bitmap.CreateBitmap(
                 UiHelper.DpToPixels(_columnWidth) * 2, 1, Bitmap.Config.Argb8888);

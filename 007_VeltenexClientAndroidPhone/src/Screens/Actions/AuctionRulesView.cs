@@ -22,7 +22,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
 
             var fullRulesHtml = string.Format(HtmlTemplate, AuctionRules);
 
-            ContentView.AddView(rulesWebView, -1, -1);
+            ContentView.AddView(rulesWebView, LayoutParams.MatchParent, LayoutParams.MatchParent);
             Title = "Правила аукциона";
             rulesWebView.LoadDataWithBaseURL(null, fullRulesHtml, "text/html", "utf-8", null);
             rulesWebView.SetBackgroundColor(Color.Transparent);
