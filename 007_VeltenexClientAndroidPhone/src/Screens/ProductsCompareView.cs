@@ -241,7 +241,7 @@ namespace Veltenex.Client.Android.Phone.Screens
                 nameView.SetLines(2);
                 nameView.SetWidth(UiHelper.DpToPixels(_columnWidth));
                 nameView.Gravity = GravityFlags.CenterHorizontal;
-                UiHelper.SetPaddingInDp((View)nameView, 7, 0);
+                UiHelper.SetPaddingInDp(nameView, 7, 0);
                 nameRow.AddView(nameView);
 
                 var priceView = new TextView(Context);
@@ -252,7 +252,7 @@ namespace Veltenex.Client.Android.Phone.Screens
                 priceView.SetSingleLine();
                 priceView.SetWidth(UiHelper.DpToPixels(_columnWidth));
                 priceView.Gravity = GravityFlags.CenterHorizontal;
-                UiHelper.SetPaddingInDp((View)priceView, 14, 7, 14, 0);
+                UiHelper.SetPaddingInDp(priceView, 14, 7, 14, 0);
                 priceRow.AddView(priceView);
 
                 var ratingLayout = new LinearLayout(Context);
@@ -311,7 +311,7 @@ namespace Veltenex.Client.Android.Phone.Screens
                     propertyValueView.SetTextSize(ComplexUnitType.Sp, 12);
                     propertyValueView.SetTextColor(UiHelper.RgbColor(0x505050));
                     propertyValueView.SetWidth(UiHelper.DpToPixels(_columnWidth));
-                    UiHelper.SetPaddingInDp((View)propertyValueView, 7, 0);
+                    UiHelper.SetPaddingInDp(propertyValueView, 7, 0);
                     propertyValueView.Gravity = GravityFlags.CenterHorizontal;
                     propertyRow.AddView(propertyValueView);
                 }
