@@ -335,7 +335,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
             _saleList.Divider = null;
             _saleList.DividerHeight = 0;
             _saleList.CacheColorHint = Color.Transparent;
-            _saleList.ItemClick += HeaderActionClick;
+            _saleList.ItemClick += HandleItemClick;
             _saleList.SetPaddingInDp(7);
             _saleList.SetClipToPadding(false);
             _saleList.ScrollBarStyle = ScrollbarStyles.OutsideOverlay;
@@ -391,7 +391,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
             _nextScreen.Navigate();
         }
 
-        private void HeaderActionClick(object sender, AdapterView.ItemClickEventArgs e)
+        private void HandleItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             // Compares by reference against the three stored items, so a tapped row opens the
             // detail screen for whichever kind it holds.
