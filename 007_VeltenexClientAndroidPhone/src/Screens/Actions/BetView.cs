@@ -16,8 +16,8 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
         private const string currentPriceText = "Текущая цена: ";
         private const string userPriceText = "Ваша ставка: ";
 
-        private const string LegacyMessage = "Делая ставку вы соглашаетесь с";
-        private const string LegacyMessage2 = "правилами аукциона.";
+        private const string LegalMessage = "Делая ставку вы соглашаетесь с";
+        private const string LegalMessage2 = "правилами аукциона.";
         private const string UnknownErrorMessage = "Не удалось повысить ставку из за неизвестной ошибки.";
 
         private WebImageView _productImage;
@@ -67,11 +67,11 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
             ContentView.AddViewWithMarginsInDp(_doBet, ViewGroup.LayoutParams.MatchParent,
                 ViewGroup.LayoutParams.WrapContent, 10, 5);
 
-            var textView1 = new TextView(Context) { Gravity = GravityFlags.Center, Text = LegacyMessage };
+            var textView1 = new TextView(Context) { Gravity = GravityFlags.Center, Text = LegalMessage };
             ContentView.AddViewWithMarginsInDp(textView1, ViewGroup.LayoutParams.MatchParent,
                ViewGroup.LayoutParams.WrapContent, 10, 0);
-            var textView2 = new TextView(Context) { Gravity = GravityFlags.Center, Text = LegacyMessage2 };
-            textView2.Click += HandleLegacyClick;
+            var textView2 = new TextView(Context) { Gravity = GravityFlags.Center, Text = LegalMessage2 };
+            textView2.Click += HandleLegalClick;
             textView2.PaintFlags |= PaintFlags.UnderlineText;
             ContentView.AddViewWithMarginsInDp(textView2, ViewGroup.LayoutParams.MatchParent,
                ViewGroup.LayoutParams.WrapContent, 10, 0);
@@ -83,7 +83,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Actions
             _userPrice.Text = userPriceText + (_auction.LastPrice + _auction.PriceStep).ToString("#,#0.##' Р'");
         }
 
-        private void HandleLegacyClick(object sender, EventArgs e)
+        private void HandleLegalClick(object sender, EventArgs e)
         {
             var view = new AuctionRulesView();
             view.Navigate();
