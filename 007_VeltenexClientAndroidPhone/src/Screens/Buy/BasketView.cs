@@ -645,7 +645,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             VeltenexApplication.Logic.SettingsRepository.Basket = _products;
         }
 
-        #region Belled Buy
+        #region Long Buy
 
         /// <summary>
         /// Validates the phone with FormatHelper.IsCorrectPhone. It shows or clears the field error
