@@ -492,8 +492,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			_emailField.Text = s.Email;
 			_passwordField.Text = s.Password;
 
-			var nextScreenType = s.NextScreenType;
-			if (nextScreenType != null)
+			if (s.NextScreenType != null)
 			{
 				NavigateTo(s.NextScreenType.Value);
 				_nextView.SetState(s.NextViewState);

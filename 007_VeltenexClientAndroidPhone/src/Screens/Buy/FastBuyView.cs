@@ -173,7 +173,6 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			buttonMinus.Click += (sender, e) => ChangeCount(editCount, -1);
 			buttonPlus.Click += (sender, e) => ChangeCount(editCount, +1);
 
-			string title = null;
 			Action accept = () => 
 			{
 				int count;
@@ -183,10 +182,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 				_productView.Product = product;
 				UpdatePrice();
 			};
-			string acceptTitle = "OK";
-			string cancelTitle = "Количество товара";
-			LinearLayout view = stack;
-			AlertHelper.ShowAlert(title, accept, acceptTitle, cancelTitle, null, null, view);
+			AlertHelper.ShowAlert(null, accept, "OK", "Количество товара", null, null, stack);
 		}
 		void ChangeCount(EditText editText, int inc)
 		{
