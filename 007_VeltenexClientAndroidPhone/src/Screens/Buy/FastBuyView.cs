@@ -265,7 +265,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			}
 			else
 			{
-				VeltenexApplication.Logic.AnalyticsController.TrackFastBuy(_product.NameWithBrand, String.Empty, ((decimal)_product.CountInBasket * _product.OnlinePrice.Value).ToString (), _product.CountInBasket.ToString ());
+				VeltenexApplication.Logic.AnalyticsController.TrackFastBuy(_product.NameWithBrand, String.Empty, (_product.CountInBasket * _product.OnlinePrice.Value).ToString (), _product.CountInBasket.ToString ());
 				AlertHelper.ShowAlertOnUiThread (response.Result.Message, () =>
 				{
 					VeltenexApplication.NavigationController.SwitchToScreen<Veltenex.Client.Android.Phone.Screens.Orders.MyOrdersView>(true);

@@ -430,10 +430,10 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			}
 			else if (response.Error != null)
 			{
-				Post(new Action(() =>
+				Post(() =>
 				{
 					_addAddressDialog.Wait = false;
-				}));
+				});
 				AlertHelper.ShowAlertOnUiThread(FailedCreateAddressMessage);
 			}
 			else // Всё хорошо
