@@ -711,10 +711,10 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             // Each check runs on its own rather than in an && chain, so all three fields get their
             // error markers at once. The ternaries only keep the result false after any check
             // fails.
-            var goodPhone = this.CheckPhone();
-            goodPhone = this.CheckMail() ? goodPhone : false;
-            goodPhone = this.CheckName() ? goodPhone : false;
-            if (goodPhone)
+            var areCorrect = this.CheckPhone();
+            areCorrect = this.CheckMail() ? areCorrect : false;
+            areCorrect = this.CheckName() ? areCorrect : false;
+            if (areCorrect)
             {
                 //Дополнительяно сохраняем информацию о пользователе
                 VeltenexApplication.Logic.SettingsRepository.Customer = _nameField.Text;

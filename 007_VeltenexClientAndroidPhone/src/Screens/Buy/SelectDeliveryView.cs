@@ -58,9 +58,9 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			
 			FrameLayout layout1 = new FrameLayout(Context);
 			UiHelper.AddViewInDp(_tabsLayout, layout1, width, LinearLayout.LayoutParams.MatchParent);
-			View tos = new View(Context);
-			tos.SetBackgroundColor(UiHelper.RgbColor(0xB4B4B4));
-			UiHelper.AddViewInDp(_tabsLayout, tos, 1, 20);
+			View tabsSeparator = new View(Context);
+			tabsSeparator.SetBackgroundColor(UiHelper.RgbColor(0xB4B4B4));
+			UiHelper.AddViewInDp(_tabsLayout, tabsSeparator, 1, 20);
 			FrameLayout layout2 = new FrameLayout(Context);
 			UiHelper.AddViewInDp(_tabsLayout, layout2, width, LinearLayout.LayoutParams.MatchParent);
 

@@ -252,11 +252,11 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders {
         }
 
         public override void SetState(ViewState state) {
-            State sss = state as State;
-            if (sss != null) {
-                _nextScreen = new OrderDetailsView(sss.OrderId);
+            State localState = state as State;
+            if (localState != null) {
+                _nextScreen = new OrderDetailsView(localState.OrderId);
                 _nextScreen.Navigate();
-                _nextScreen.SetState(sss.NextViewState);
+                _nextScreen.SetState(localState.NextViewState);
             }
         }
 
