@@ -255,7 +255,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			inputView.AddView(inputField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
 			AlertHelper.ShowAlert(RepairPasswordAlertMailMessage, () => HandlePasswordResetAlertClicked(inputField.Text), 
-				RepairPasswordAlertButtonSend, RepairPasswordAlertTitle, null, RepairPasswordAlertButtonCancel, inputView, 0);
+				RepairPasswordAlertButtonSend, RepairPasswordAlertTitle, null, RepairPasswordAlertButtonCancel, inputView, AlertHelper.PriorityDefault);
 		}
 
 		void HandlePasswordResetAlertClicked(string email)
@@ -277,7 +277,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 				if (Enum.TryParse(response.Error, out responseError))
 					message = ErrorMessages[responseError];
 
-				AlertHelper.ShowAlertOnUiThread(message, () => HandlePasswordRepairClick(null, null), "Закрыть", "Ошибка", null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(message, () => HandlePasswordRepairClick(null, null), "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 			}
 			else
 				Post(ShowVerifyCodeAlert);
@@ -294,7 +294,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			inputView.AddView(inputField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
 			AlertHelper.ShowAlert(RepairPasswordAlertGetCodeMessage, () => HandleVerifyCodeAlertClicked(inputField.Text), 
-				RepairPasswordAlertButtonSend, RepairPasswordAlertTitle, null, RepairPasswordAlertButtonCancel, inputView, 0);
+				RepairPasswordAlertButtonSend, RepairPasswordAlertTitle, null, RepairPasswordAlertButtonCancel, inputView, AlertHelper.PriorityDefault);
 		}
 
 		void HandleVerifyCodeAlertClicked(string code)
@@ -322,7 +322,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 				if (Enum.TryParse(response.Error, out responseError))
 					message = ErrorMessages[responseError];
 
-				AlertHelper.ShowAlertOnUiThread(message, ShowVerifyCodeAlert, "Закрыть", "Ошибка", null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(message, ShowVerifyCodeAlert, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 			}
 			else
 			{
@@ -354,7 +354,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 			inputView.AddView(inputField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
 			AlertHelper.ShowAlert(RepairPasswordAlertNewPasswordMessage, () => HandlePasswordChangeCompleteClicked(inputField.Text),
-				RepairPasswordAlertButtonChange, RepairPasswordAlertTitle, CloseForm, RepairPasswordAlertButtonCancel, inputView, 0);
+				RepairPasswordAlertButtonChange, RepairPasswordAlertTitle, CloseForm, RepairPasswordAlertButtonCancel, inputView, AlertHelper.PriorityDefault);
 		}
 
 		void HandlePasswordChangeCompleteClicked(string password)
@@ -378,10 +378,10 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 					message = ErrorMessages[responseError];
 				}
 
-				AlertHelper.ShowAlertOnUiThread(message, ShowPasswordChangeAlert, "Закрыть", "Ошибка", null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(message, ShowPasswordChangeAlert, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 			}
 			else
-				AlertHelper.ShowAlertOnUiThread(RepairPasswordAlertSuccesMessage, CloseForm, "Закрыть", RepairPasswordAlertChangeTitle, null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(RepairPasswordAlertSuccesMessage, CloseForm, "Закрыть", RepairPasswordAlertChangeTitle, null, null, null, AlertHelper.PriorityDefault);
 		}
 
 		private void HandleLoginResponse(Response<Session> response, object state)
@@ -398,7 +398,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Auth
 				}
 				else
 				{
-					AlertHelper.ShowAlertOnUiThread(AuthError, null, "Закрыть", "Ошибка", null, null, null, 0);
+					AlertHelper.ShowAlertOnUiThread(AuthError, null, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 				}
 			}
 			else
