@@ -33,18 +33,18 @@ namespace Veltenex.Client.Android.Phone.Controls
 
         static StoreInfoCellView()
         {
-            int[] capterrsIds = { 
+            int[] metroIconIds = { 
                                   Resource.Drawable.metro5, Resource.Drawable.metro6, Resource.Drawable.metro9,
                                   Resource.Drawable.metro10, Resource.Drawable.metro11, Resource.Drawable.metro12,
                                   Resource.Drawable.metro13, Resource.Drawable.metro14, Resource.Drawable.metro15,
                                   Resource.Drawable.metro16, Resource.Drawable.metro7, Resource.Drawable.metro8,
                                   Resource.Drawable.metro11
                               };
-            for (int i = 0; i < capterrsIds.Length; i++)
+            for (int i = 0; i < metroIconIds.Length; i++)
             {
                 // Loaded from the application context because no row exists yet. Bounds are set to
                 // the intrinsic size because an ImageSpan draws with the drawable's bounds.
-                var metroIcon = (BitmapDrawable)Application.Context.Resources.GetDrawable(capterrsIds[i]);
+                var metroIcon = (BitmapDrawable)Application.Context.Resources.GetDrawable(metroIconIds[i]);
                 metroIcon.SetBounds(0, 0, metroIcon.IntrinsicWidth, metroIcon.IntrinsicHeight);
                 _metroIcons.Add(i, metroIcon);
             }
