@@ -140,7 +140,7 @@ namespace Veltenex.Client.Android.Phone
 		}
 
 		#endregion
-		#region AndroidContore-Specific
+		#region Navigation
 
 		public void UpdateActionBar ()
 		{
