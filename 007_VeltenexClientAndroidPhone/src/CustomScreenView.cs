@@ -79,10 +79,10 @@ namespace Veltenex.Client.Android.Phone
                 rootLayout.AddView(ContentView);
             }
             _waitIndicator = new FrameLayout(Context);
-            ((View)_waitIndicator).LayoutParameters = new FrameLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent, GravityFlags.Fill);
-            ((View)_waitIndicator).Visibility = ViewStates.Gone;
-            ((View)_waitIndicator).SetBackgroundColor(Color.Argb(128, 0, 0, 0));
-            ((View)_waitIndicator).Touch += (sender, e) => e.Handled = true;
+            _waitIndicator.LayoutParameters = new FrameLayout.LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent, GravityFlags.Fill);
+            _waitIndicator.Visibility = ViewStates.Gone;
+            _waitIndicator.SetBackgroundColor(Color.Argb(128, 0, 0, 0));
+            _waitIndicator.Touch += (sender, e) => e.Handled = true;
             rootLayout.AddView(_waitIndicator);
 
             var progressBar = new ProgressBar(Context);
@@ -106,8 +106,8 @@ namespace Veltenex.Client.Android.Phone
         protected ImageButton AddActionButton(int iconResId, Action action)
         {
             var button = new ImageButton(Context);
-            ((View)button).SetBackgroundResource(Resource.Drawable.action_button_background);
-            ((ImageView)button).SetImageResource(iconResId);
+            button.SetBackgroundResource(Resource.Drawable.action_button_background);
+            button.SetImageResource(iconResId);
             button.SetPaddingInDp(0);
             button.Click += (sender, e) => {
                 if (!UserInteractionEnabled)  // защита от двойного нажатия 
@@ -230,7 +230,7 @@ namespace Veltenex.Client.Android.Phone
                 _waitIndicator.ClearAnimation();
             }
 
-            var animation = new AlphaAnimation((float)currentAlpha, endAlpha);
+            var animation = new AlphaAnimation(currentAlpha, endAlpha);
             animation.Duration = duration;
 
             if (endAlpha < 0.5f)
