@@ -52,7 +52,7 @@ namespace Veltenex.Client.Android.Phone
                 _title.SetTextColor(Color.White);
 
 
-                UiHelper.AddViewInDpWithWeight(this, _title, -2, -2, 1);
+                UiHelper.AddViewInDpWithWeight(this, _title, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1);
 
                 _count = new TextView(Context);
                 _count.SetBackgroundResource(Resource.Drawable.gray_bubble);
@@ -61,7 +61,7 @@ namespace Veltenex.Client.Android.Phone
                 _count.SetTextSize(ComplexUnitType.Sp, 16);
                 _count.Gravity = GravityFlags.Center;
                        
-                AddView(_count, -2, -2);
+                AddView(_count, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             }
 
             #region ICheckable
@@ -163,7 +163,7 @@ namespace Veltenex.Client.Android.Phone
             _drawerLayout = new DrawerLayout(context);
             _drawerLayout.SetScrimColor(0x7F000000);
             _drawerLayout.SetDrawerListener(VeltenexApplication.NavigationController);
-            AddView(_drawerLayout, -1, -1);
+            AddView(_drawerLayout, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
             _sidebarView = new LinearLayout(Context);
             _sidebarView.SetBackgroundColor(new Color(58, 59, 63));
@@ -189,7 +189,7 @@ namespace Veltenex.Client.Android.Phone
             _menuList.DividerHeight = UiHelper.DpToPixels(1);
             _menuList.SetHeaderDividersEnabled(true);
 
-            UiHelper.AddViewInDpWithWeight(_sidebarView, _menuList, -1, -2, 1);
+            UiHelper.AddViewInDpWithWeight(_sidebarView, _menuList, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 
             //// user info
             var userInfoContainer = new LinearLayout(Context);
@@ -206,12 +206,12 @@ namespace Veltenex.Client.Android.Phone
             _userInfo.SetTextColor(new Color(160, 160, 160));
             _userInfo.Typeface = FontsHelper.RobotoLight;
             _userInfo.Gravity = GravityFlags.CenterVertical;
-            userInfoContainer.AddView(_userInfo, -1, -2);
+            userInfoContainer.AddView(_userInfo, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
 
             _userInfoRowDivider = new View(Context);
             _userInfoRowDivider.SetBackgroundColor(menuRowDividerColor);
-            UiHelper.AddViewInDp(userInfoContainer, _userInfoRowDivider, -1, 2, (GravityFlags)(-1));
+            UiHelper.AddViewInDp(userInfoContainer, _userInfoRowDivider, ViewGroup.LayoutParams.MatchParent, 2, (GravityFlags)(-1));
 
 
             //// phone
@@ -229,11 +229,11 @@ namespace Veltenex.Client.Android.Phone
             _phoneButton.Gravity = GravityFlags.CenterVertical;
             _phoneButton.SetBackgroundResource(Resource.Drawable.menu_clicked2);
             _phoneButton.Click += HandlePhoneClick;
-            phoneContainer.AddView(_phoneButton, -1, -2);
+            phoneContainer.AddView(_phoneButton, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
             var phoneButtonDivider = new View(Context);
             phoneButtonDivider.SetBackgroundColor(menuRowDividerColor);
-            UiHelper.AddViewInDp(phoneContainer, phoneButtonDivider, -1, 1, (GravityFlags)(-1));
+            UiHelper.AddViewInDp(phoneContainer, phoneButtonDivider, ViewGroup.LayoutParams.MatchParent, 1, (GravityFlags)(-1));
 
 
             var telephonyManager = (TelephonyManager)Context.GetSystemService(Context.TelephonyService);

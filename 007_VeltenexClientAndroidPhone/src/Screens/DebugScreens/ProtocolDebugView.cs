@@ -68,7 +68,7 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 			_jsonSerializer = new JsonSerializer();
 
 			var methodLabel = new TextView(Context) { Text = MethodLabelText };
-			UiHelper.AddViewWithMarginsInDp(ContentView, methodLabel, -1, -2, 10, 0);
+			UiHelper.AddViewWithMarginsInDp(ContentView, methodLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 0);
 
 			_methodsChooser = new TextView(Context);
 			_methodsChooser.Click += (sender, e) =>
@@ -84,19 +84,19 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 			_methodsChooser.SetBackgroundResource(Resource.Drawable.Background__SelectableSquare);
 			UiHelper.SetPaddingInDp(_methodsChooser, 5, 0, 10, 4);
 			_methodsChooser.Text = Enum.GetNames(typeof(ProtocolMethod)).First();
-			UiHelper.AddViewWithMarginsInDp(ContentView, _methodsChooser, -1, -2, 10, 5);
+			UiHelper.AddViewWithMarginsInDp(ContentView, _methodsChooser, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 5);
 
 			_authSwitcher = new ToggleButton(Context);
 			_authSwitcher.TextOn = "Authorized";
 			_authSwitcher.TextOff = "Not authorized";
 			_authSwitcher.Checked = false;
-			UiHelper.AddViewWithMarginsInDp(ContentView, _authSwitcher, -1, -2, 10, 5);
+			UiHelper.AddViewWithMarginsInDp(ContentView, _authSwitcher, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 5);
 
 			var requestParametersLabel = new TextView(Context) { Text = RequestParametersLabelText };
-			UiHelper.AddViewWithMarginsInDp(ContentView, requestParametersLabel, -1, -2, 10, 0);
+			UiHelper.AddViewWithMarginsInDp(ContentView, requestParametersLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 0);
 
 			_requestField = new EditText(Context);
-			UiHelper.AddViewWithMarginsInDp(ContentView, _requestField, -1, -2, 10, 5);
+			UiHelper.AddViewWithMarginsInDp(ContentView, _requestField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 5);
 
 			var submitButton = new Button(Context);
 			submitButton.Text = SendButtonTitle;
@@ -124,13 +124,13 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 				                      _progressAlertView.Show();
 			                      };
 
-			UiHelper.AddViewWithMarginsInDp(ContentView, submitButton, -1, -2, 10, 0);
+			UiHelper.AddViewWithMarginsInDp(ContentView, submitButton, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 0);
 
 			var responseBodyLabel = new TextView(Context) { Text = ResponseBodyLabelText };
-			UiHelper.AddViewWithMarginsInDp(ContentView, responseBodyLabel, -1, -2, 10, 0);
+			UiHelper.AddViewWithMarginsInDp(ContentView, responseBodyLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 0);
 
 			_responseField = new TextView(Context);
-			UiHelper.AddViewWithMarginsInDp(ContentView, _responseField, -1, -2, 10, 5);
+			UiHelper.AddViewWithMarginsInDp(ContentView, _responseField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 10, 5);
 		}
 
 		#endregion
