@@ -211,7 +211,7 @@ namespace Veltenex.Client.Android.Phone
 
             _userInfoRowDivider = new View(Context);
             _userInfoRowDivider.SetBackgroundColor(menuRowDividerColor);
-            UiHelper.AddViewInDp(userInfoContainer, _userInfoRowDivider, ViewGroup.LayoutParams.MatchParent, 2, (GravityFlags)(-1));
+            UiHelper.AddViewInDp(userInfoContainer, _userInfoRowDivider, ViewGroup.LayoutParams.MatchParent, 2);
 
 
             //// phone
@@ -233,7 +233,7 @@ namespace Veltenex.Client.Android.Phone
 
             var phoneButtonDivider = new View(Context);
             phoneButtonDivider.SetBackgroundColor(menuRowDividerColor);
-            UiHelper.AddViewInDp(phoneContainer, phoneButtonDivider, ViewGroup.LayoutParams.MatchParent, 1, (GravityFlags)(-1));
+            UiHelper.AddViewInDp(phoneContainer, phoneButtonDivider, ViewGroup.LayoutParams.MatchParent, 1);
 
 
             var telephonyManager = (TelephonyManager)Context.GetSystemService(Context.TelephonyService);

@@ -67,7 +67,7 @@ namespace Veltenex.Client.Android.Phone.Screens.DebugScreens
 			_logTextView = new TextView (Context);
 			_logTextView.VerticalScrollBarEnabled = true;
 			_logTextView.MovementMethod = new ScrollingMovementMethod ();
-			ContentView.AddViewWithMarginsInDp (_logTextView, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent, 10, 0, (GravityFlags)(-1));
+			ContentView.AddViewWithMarginsInDp (_logTextView, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent, 10, 0);
 
 
 			VeltenexApplication.Logic.LoggingService.LogUpdated += HandleLogUpdated;
