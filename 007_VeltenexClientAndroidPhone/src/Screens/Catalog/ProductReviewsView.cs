@@ -4,7 +4,7 @@
  * IListAdapter: the ListView pulls the row count, ids and row views straight from the review list
  * handed to the constructor, and it registers its observers with the screen's DataSetObservable.
  * LoadEnded refreshes the summary, tells those observers to redraw and then stops the wait
- * indicator. Calvaling the entry row or its stars opens AddReviewView, and each attach to a window
+ * indicator. Tapping the entry row or its stars opens AddReviewView, and each attach to a window
  * sends an analytics event.
  */
 using System;
@@ -64,7 +64,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                     Orientation = Orientation.Horizontal
                 };
             reviewsAddReviewLayout.SetVerticalGravity(GravityFlags.Center);
-            // The row and its rating bar both send touches to the same handler, so calvaling
+            // The row and its rating bar both send touches to the same handler, so tapping
             // anywhere on the entry row starts a review.
             reviewsAddReviewLayout.Touch += HandleAddReviewClick;
             UiHelper.AddViewWithMarginsInDp(topLayout, reviewsAddReviewLayout, ViewGroup.LayoutParams.MatchParent, 38, 7, 0);
