@@ -77,7 +77,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
             yourReviewLabel.SetTextSize(ComplexUnitType.Sp, 16);
             UiHelper.AddViewWithMarginsAndWeightInDp(reviewsAddReviewLayout, yourReviewLabel, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 7, 1);
 
-            var ratingBar = new RatingBar(Context, null, 2130771983)
+            var ratingBar = new RatingBar(Context, null, Resource.Attribute.ratingButtonStyle)
                 {
                     NumStars = 5
                 };
