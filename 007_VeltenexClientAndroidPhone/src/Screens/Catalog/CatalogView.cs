@@ -148,7 +148,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 
             if (response.Error != null)
             {
-                AlertHelper.ShowAlertOnUiThread(AlertBody, BeginLoadCatalog, "Закрыть", "Ошибка", null, null, null, 0);
+                AlertHelper.ShowAlertOnUiThread(AlertBody, BeginLoadCatalog, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
                 return;
             }
 

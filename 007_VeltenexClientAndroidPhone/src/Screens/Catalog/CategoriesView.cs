@@ -209,7 +209,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 		{
 			_categoriesHandle = null;
 			if(response.Error != null) {
-				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 				return;
 			}
 
@@ -235,7 +235,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 		{
 			_popularHandle = null;
 			if(response.Error != null) {
-				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 				return;
 			}
 
