@@ -83,19 +83,19 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                     }
                 }
 		    };
-            this.AddViewWithMarginsInDp(_ratingBar, -2, -2, 7);
+            this.AddViewWithMarginsInDp(_ratingBar, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 7);
 
 			_nameField = new EditTextWithError(Context);
 			_nameField.Hint = UserNameFieldHint;
 			_nameField.InputType = InputTypes.ClassText | InputTypes.TextVariationPersonName;
             InitAddressField(_nameField);
-            this.AddViewWithMarginsInDp(_nameField, -1, -2, 7);
+            this.AddViewWithMarginsInDp(_nameField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 7);
 
 			_emailField = new EditTextWithError(Context);
 			_emailField.Hint = EmailFieldHint;
 			_emailField.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
             InitAddressField(_emailField);
-            this.AddViewWithMarginsInDp(_emailField, -1, -2, 7);
+            this.AddViewWithMarginsInDp(_emailField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 7);
 
 			_reviewField = new EditTextWithError(Context);
 			_reviewField.Hint = ReviewFieldHint;
@@ -108,7 +108,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 			_reviewField.MovementMethod = new ScrollingMovementMethod();
 			_reviewField.Gravity = GravityFlags.Top;
     		_reviewField.SetPaddingInDp(14, 0, 14, 2);
-            this.AddViewWithMarginsInDp(_reviewField, -1, -2, 7);
+            this.AddViewWithMarginsInDp(_reviewField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 7);
 
 			_dialog = AlertHelper.ShowDialog(null, ScreenTitle, this, "ОК", OnAcceptButtonClick);
 		}

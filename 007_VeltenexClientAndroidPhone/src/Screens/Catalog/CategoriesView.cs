@@ -496,12 +496,12 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 					this.AddViewWithMarginsInDp(container, 120, 120, 0, 0, -14, 0);
 					
 					_image = new Controls.WebImageView(Context);
-					container.AddViewWithMarginsAndWeightInDp(_image, -1, -2, 14, 1);
+					container.AddViewWithMarginsAndWeightInDp(_image, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 1);
 
 					_price = new TextView(Context) {Gravity = GravityFlags.Center, Typeface = FontsHelper.RobotoBold};
 					_price.SetTextSize(ComplexUnitType.Dip, 12);
 					
-					container.AddViewWithMarginsInDp(_price, -2, -2, 0, 0, 0, 7);
+					container.AddViewWithMarginsInDp(_price, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 0, 0, 0, 7);
 				}
 
 				public void SetNameAndImageUrl(decimal price, string url)

@@ -44,7 +44,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				this.SetPaddingInDp(7);
 
 				_loadIndicator = new ProgressBar(Context);
-				var loadIndicatorLayoutParams = new LayoutParams(-2, -2);
+				var loadIndicatorLayoutParams = new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 				loadIndicatorLayoutParams.AddRule(LayoutRules.CenterInParent);
 				AddView(_loadIndicator, loadIndicatorLayoutParams);
 
@@ -53,34 +53,34 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				_mainLayout.SetPaddingInDp(14);
 				_mainLayout.Orientation = global::Android.Widget.Orientation.Vertical;
 				_mainLayout.SetClipToPadding(false);
-				AddView(_mainLayout, -1, -2);
+				AddView(_mainLayout, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
 				_productPhoto = new WebImageView(Context);
-				_mainLayout.AddViewWithMarginsInDp(_productPhoto, -1, 90, 0, 3, 0, 14);
+				_mainLayout.AddViewWithMarginsInDp(_productPhoto, ViewGroup.LayoutParams.MatchParent, 90, 0, 3, 0, 14);
 
 				_name = new TextView(Context);
 				_name.SetSingleLine();
 				_name.Typeface = FontsHelper.RobotoRegular;
 				_name.SetTextSize(ComplexUnitType.Sp, 13);
 				_name.Ellipsize = global::Android.Text.TextUtils.TruncateAt.End;
-				_mainLayout.AddViewWithMarginsInDp(_name, -1, -2, -3, 0);
+				_mainLayout.AddViewWithMarginsInDp(_name, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, -3, 0);
 
 				var layout = new LinearLayout(Context);
 				layout.SetVerticalGravity(GravityFlags.CenterVertical);
-				_mainLayout.AddViewWithMarginsInDp(layout, -1, -2, -3, 0, -3, -2);
+				_mainLayout.AddViewWithMarginsInDp(layout, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, -3, 0, -3, -2);
 
 				_price = new TextView(Context);
 				_price.SetSingleLine();
 				_price.Typeface = FontsHelper.RobotoBold;
 				_price.SetTextSize(ComplexUnitType.Sp, 12);
-				layout.AddView(_price, -2, -2);
+				layout.AddView(_price, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
 				var spacer = new View(Context);
-				layout.AddViewInDpWithWeight(spacer, -2, -2, 1);
+				layout.AddViewInDpWithWeight(spacer, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1);
 
 				_rating = new RatingBar(Context);
 				_rating.NumStars = 5;
-				layout.AddViewInDp(_rating, -2, -2);
+				layout.AddViewInDp(_rating, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
 				_ratingCount = new TextView(Context);
 				_ratingCount.SetSingleLine();
@@ -445,11 +445,11 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 			var filterLayout = new LinearLayout(Context);
 			filterLayout.Orientation = global::Android.Widget.Orientation.Vertical;
 			filterLayout.SetBackgroundColor(UiHelper.RgbColor(0xF0F0F0));
-			ContentView.AddViewInDp(filterLayout, -1, 40);
+			ContentView.AddViewInDp(filterLayout, ViewGroup.LayoutParams.MatchParent, 40);
 
 			var line1 = new LinearLayout(Context);
 			line1.SetGravity(GravityFlags.Center);
-			filterLayout.AddViewWithMarginsInDp(line1, -1, 39, 7, 0);
+			filterLayout.AddViewWithMarginsInDp(line1, ViewGroup.LayoutParams.MatchParent, 39, 7, 0);
 
 			var minimalPrice = new TextView(Context);
 			minimalPrice.SetSingleLine();
@@ -458,14 +458,14 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 			minimalPrice.SetTextColor(UiHelper.RgbColor(0xB4B4B4));
 			minimalPrice.SetWidth(UiHelper.DpToPixels(60));
 			minimalPrice.Text = "0 р.";
-			line1.AddViewWithMarginsInDp(minimalPrice, -2, -2, 7, 0);
+			line1.AddViewWithMarginsInDp(minimalPrice, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 7, 0);
 
 			var progress = new RangeSliderView(Context);
 			progress.ProgressDrawable = Resources.GetDrawable(Resource.Drawable.CatalogFilterProgressBackground);
 			progress.Thumb = Resources.GetDrawable(Resource.Drawable.CatalogFilterProgress);
 			progress.SetPaddingInDp(5, 8);
 			progress.ThumbPadding = UiHelper.DpToPixels(8);
-			line1.AddViewInDpWithWeight(progress, -2, 27, 1);
+			line1.AddViewInDpWithWeight(progress, ViewGroup.LayoutParams.WrapContent, 27, 1);
 
 			var maximalPrice = new TextView(Context);
 			maximalPrice.SetSingleLine();
@@ -474,14 +474,14 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 			maximalPrice.SetTextColor(UiHelper.RgbColor(0xB4B4B4));
 			maximalPrice.SetWidth(UiHelper.DpToPixels(60));
 			maximalPrice.Text = "0 р.";
-			line1.AddViewWithMarginsInDp(maximalPrice, -2, -2, 7, 0);
+			line1.AddViewWithMarginsInDp(maximalPrice, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 7, 0);
 
 			progress.ProgressChanged += () => minimalPrice.Text = (progress.Progress * FilterStep).ToString("#,#0.##' р.'");
 			progress.SecondaryProgressChanged += () => maximalPrice.Text = (progress.SecondaryProgress * FilterStep).ToString("#,#0.##' р.'");
 
 			var line2 = new View(Context);
 			line2.SetBackgroundColor(UiHelper.RgbColor(0xC8C8C8));
-			filterLayout.AddViewInDp(line2, -1, 1);
+			filterLayout.AddViewInDp(line2, ViewGroup.LayoutParams.MatchParent, 1);
 
 			_productsGrid = new GridView(Context);
 			_productsGrid.Adapter = _adapter;
@@ -494,7 +494,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 			_productsGrid.SetPaddingInDp(7);
 			_productsGrid.SetClipToPadding(false);
 			_productsGrid.ScrollBarStyle = ScrollbarStyles.OutsideOverlay;
-			ContentView.AddView(_productsGrid, -1, -1);
+			ContentView.AddView(_productsGrid, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
 			
 			_adapter.MaxPriceChanged += () =>

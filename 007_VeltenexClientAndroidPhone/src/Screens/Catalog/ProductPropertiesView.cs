@@ -45,7 +45,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                     specificationGroup.SetTextSize(ComplexUnitType.Sp, 13f);
                     specificationGroup.SetTextColor(UiHelper.RgbColor(0x505050));
                     specificationGroup.Text = htmlText;
-                    UiHelper.AddViewWithMarginsInDp(ContentView, specificationGroup, -1, -2, 14, 7, 14, 0);
+                    UiHelper.AddViewWithMarginsInDp(ContentView, specificationGroup, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7, 14, 0);
 
                     var properties = string.Empty;
 
@@ -59,7 +59,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                     specificationPropertiesList.SetTextSize(ComplexUnitType.Sp, 12f);
                     specificationPropertiesList.SetTextColor(UiHelper.RgbColor(0x505050));
                     specificationPropertiesList.Text = properties.Length > 0 ? properties.Remove(properties.Length - 1) : properties;
-                    UiHelper.AddViewWithMarginsInDp(ContentView, specificationPropertiesList, -1, -2, 14, 7);
+                    UiHelper.AddViewWithMarginsInDp(ContentView, specificationPropertiesList, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
                 }
             }
         }
