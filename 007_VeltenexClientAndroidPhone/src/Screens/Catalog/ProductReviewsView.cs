@@ -283,7 +283,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
         {
             private TextView _comment;
             private TextView _author;
-            private TextView _data;
+            private TextView _date;
             private RatingBar _rating;
             private Review _review;
 
@@ -329,16 +329,16 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                 // name is cut with an ellipsis at the end, so the date stays visible on the right.
                 UiHelper.AddViewInDpWithWeight(headerLayout, _author, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1);
 
-                _data = new TextView(Context)
+                _date = new TextView(Context)
                     {
                         Gravity = GravityFlags.Right | GravityFlags.CenterVertical,
                         Typeface = FontsHelper.RobotoItalic
                     };
-                _data.SetTextSize(ComplexUnitType.Sp, 14);
-                _data.SetSingleLine();
+                _date.SetTextSize(ComplexUnitType.Sp, 14);
+                _date.SetSingleLine();
                 // The date is added last, so it sits at the right end of the header after the
                 // author's weighted space.
-                headerLayout.AddView(_data, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                headerLayout.AddView(_date, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             }
 
             public Review Review
@@ -363,7 +363,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                 // The review's rating is cast to float for the five-star bar.
                 _rating.Rating = (float)_review.Rating;
                 // Only the date is shown, formatted by the current culture's short date pattern.
-                _data.Text = _review.PlacedAt.ToShortDateString();
+                _date.Text = _review.PlacedAt.ToShortDateString();
             }
         }
 
