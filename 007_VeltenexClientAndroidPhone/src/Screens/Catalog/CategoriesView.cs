@@ -444,10 +444,10 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				get { return _products[position]; }
 			}
 
-			public void SetProducts(IEnumerable<ProductInfo> images)
+			public void SetProducts(IEnumerable<ProductInfo> products)
 			{
 				_products.Clear();
-				_products.AddRange(images);
+				_products.AddRange(products);
 				_dataSetObservable.NotifyChanged();
 			}
 
@@ -463,7 +463,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				var product = _products[position];
 				var price = product.OnlinePrice ?? product.OldPrice ?? product.OfflinePrice ?? 0;
 
-				view.SetNameAndImageUrl(price, _products[position].Image.Small);
+				view.SetPriceAndImageUrl(price, _products[position].Image.Small);
 				return view;
 			}
 
@@ -504,7 +504,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 					container.AddViewWithMarginsInDp(_price, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 0, 0, 0, 7);
 				}
 
-				public void SetNameAndImageUrl(decimal price, string url)
+				public void SetPriceAndImageUrl(decimal price, string url)
 				{
 					_image.SetImageUrl(url);
 					_price.Text = price.ToString("#,#0.##' \uF888'");
