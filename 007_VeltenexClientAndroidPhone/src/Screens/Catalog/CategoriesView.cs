@@ -209,7 +209,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 		{
 			_categoriesHandle = null;
 			if(response.Error != null) {
-				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 				return;
 			}
 
@@ -235,7 +235,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 		{
 			_popularHandle = null;
 			if(response.Error != null) {
-				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, 0);
+				AlertHelper.ShowAlertOnUiThread(AlertBody, UpdateData, "Закрыть", "Ошибка", null, null, null, AlertHelper.PriorityDefault);
 				return;
 			}
 
@@ -444,10 +444,10 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				get { return _products[position]; }
 			}
 
-			public void SetProducts(IEnumerable<ProductInfo> images)
+			public void SetProducts(IEnumerable<ProductInfo> products)
 			{
 				_products.Clear();
-				_products.AddRange(images);
+				_products.AddRange(products);
 				_dataSetObservable.NotifyChanged();
 			}
 
@@ -463,7 +463,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 				var product = _products[position];
 				var price = product.OnlinePrice ?? product.OldPrice ?? product.OfflinePrice ?? 0;
 
-				view.SetNameAndImageUrl(price, _products[position].Image.Small);
+				view.SetPriceAndImageUrl(price, _products[position].Image.Small);
 				return view;
 			}
 
@@ -496,15 +496,15 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
 					this.AddViewWithMarginsInDp(container, 120, 120, 0, 0, -14, 0);
 					
 					_image = new Controls.WebImageView(Context);
-					container.AddViewWithMarginsAndWeightInDp(_image, -1, -2, 14, 1);
+					container.AddViewWithMarginsAndWeightInDp(_image, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 1);
 
 					_price = new TextView(Context) {Gravity = GravityFlags.Center, Typeface = FontsHelper.RobotoBold};
 					_price.SetTextSize(ComplexUnitType.Dip, 12);
 					
-					container.AddViewWithMarginsInDp(_price, -2, -2, 0, 0, 0, 7);
+					container.AddViewWithMarginsInDp(_price, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 0, 0, 0, 7);
 				}
 
-				public void SetNameAndImageUrl(decimal price, string url)
+				public void SetPriceAndImageUrl(decimal price, string url)
 				{
 					_image.SetImageUrl(url);
 					_price.Text = price.ToString("#,#0.##' \uF888'");

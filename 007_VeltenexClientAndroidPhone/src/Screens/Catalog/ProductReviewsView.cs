@@ -4,7 +4,7 @@
  * IListAdapter: the ListView pulls the row count, ids and row views straight from the review list
  * handed to the constructor, and it registers its observers with the screen's DataSetObservable.
  * LoadEnded refreshes the summary, tells those observers to redraw and then stops the wait
- * indicator. Calvaling the entry row or its stars opens AddReviewView, and each attach to a window
+ * indicator. Tapping the entry row or its stars opens AddReviewView, and each attach to a window
  * sends an analytics event.
  */
 using System;
@@ -64,7 +64,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                     Orientation = Orientation.Horizontal
                 };
             reviewsAddReviewLayout.SetVerticalGravity(GravityFlags.Center);
-            // The row and its rating bar both send touches to the same handler, so calvaling
+            // The row and its rating bar both send touches to the same handler, so tapping
             // anywhere on the entry row starts a review.
             reviewsAddReviewLayout.Touch += HandleAddReviewClick;
             UiHelper.AddViewWithMarginsInDp(topLayout, reviewsAddReviewLayout, ViewGroup.LayoutParams.MatchParent, 38, 7, 0);
@@ -77,7 +77,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
             yourReviewLabel.SetTextSize(ComplexUnitType.Sp, 16);
             UiHelper.AddViewWithMarginsAndWeightInDp(reviewsAddReviewLayout, yourReviewLabel, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 7, 1);
 
-            var ratingBar = new RatingBar(Context, null, 2130771983)
+            var ratingBar = new RatingBar(Context, null, Resource.Attribute.ratingButtonStyle)
                 {
                     NumStars = 5
                 };
@@ -283,7 +283,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
         {
             private TextView _comment;
             private TextView _author;
-            private TextView _data;
+            private TextView _date;
             private RatingBar _rating;
             private Review _review;
 
@@ -329,16 +329,16 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                 // name is cut with an ellipsis at the end, so the date stays visible on the right.
                 UiHelper.AddViewInDpWithWeight(headerLayout, _author, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1);
 
-                _data = new TextView(Context)
+                _date = new TextView(Context)
                     {
                         Gravity = GravityFlags.Right | GravityFlags.CenterVertical,
                         Typeface = FontsHelper.RobotoItalic
                     };
-                _data.SetTextSize(ComplexUnitType.Sp, 14);
-                _data.SetSingleLine();
+                _date.SetTextSize(ComplexUnitType.Sp, 14);
+                _date.SetSingleLine();
                 // The date is added last, so it sits at the right end of the header after the
                 // author's weighted space.
-                headerLayout.AddView(_data, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                headerLayout.AddView(_date, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             }
 
             public Review Review
@@ -363,7 +363,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Catalog
                 // The review's rating is cast to float for the five-star bar.
                 _rating.Rating = (float)_review.Rating;
                 // Only the date is shown, formatted by the current culture's short date pattern.
-                _data.Text = _review.PlacedAt.ToShortDateString();
+                _date.Text = _review.PlacedAt.ToShortDateString();
             }
         }
 
