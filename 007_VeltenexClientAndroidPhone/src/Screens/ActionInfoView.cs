@@ -91,7 +91,7 @@ namespace Veltenex.Client.Android.Phone.Screens
             _actionTime.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.ic_action_time, 0, 0, 0);
             _actionTime.CompoundDrawablePadding = UiHelper.DpToPixels(5);
             _actionTime.Visibility = ViewStates.Gone;
-            // -1 and -2 are match_parent and wrap_content, so the bar spans the width and fits its
+            // MatchParent and WrapContent: the bar spans the width and fits its
             // text; it stays hidden until every page has loaded.
             ContentView.AddView(_actionTime, LayoutParams.MatchParent, LayoutParams.WrapContent);
             _productsGrid = new GridView(Context);

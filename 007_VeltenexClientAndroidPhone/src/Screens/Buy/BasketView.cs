@@ -265,7 +265,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             // With clipping turned off, rows scroll through the 14 dp top padding instead of being
             // cut off at it.
             this._listView.SetClipToPadding(false);
-            UiHelper.AddViewInDpWithWeight(this.ContentView, this._listView, -1, -2, 1);
+            UiHelper.AddViewInDpWithWeight(this.ContentView, this._listView, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 
             LinearLayout listFooter = new LinearLayout(this.Context);
 
@@ -288,7 +288,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                     CheckPhone();
             };
 
-            UiHelper.AddViewWithMarginsInDp(listFooter, this._phoneField, -1, -2, 14, 7);
+            UiHelper.AddViewWithMarginsInDp(listFooter, this._phoneField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
 
             this._nameField = new EditTextWithError(Context);
             this._nameField.Typeface = FontsHelper.RobotoRegular;
@@ -301,7 +301,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                     CheckName();
             };
 
-            UiHelper.AddViewWithMarginsInDp(listFooter, this._nameField, -1, -2, 14, 7);
+            UiHelper.AddViewWithMarginsInDp(listFooter, this._nameField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
 
             this._emailField = new EditTextWithError(Context);
             this._emailField.Typeface = FontsHelper.RobotoRegular;
@@ -314,7 +314,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                     CheckMail();
             };
 
-            UiHelper.AddViewWithMarginsInDp(listFooter, this._emailField, -1, -2, 14, 7);
+            UiHelper.AddViewWithMarginsInDp(listFooter, this._emailField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
 
             //Способ получения и оплаты
             LinearLayout deliveryPaymentLayer = new LinearLayout(this.Context);
@@ -331,7 +331,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 
             this._deliveryButton.SetMinHeight(UiHelper.DpToPixels(60));
             this._deliveryButton.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.choices, 0);
-            UiHelper.AddViewWithMarginsInDp(deliveryPaymentLayer, this._deliveryButton, -1, -2, 14, 0);
+            UiHelper.AddViewWithMarginsInDp(deliveryPaymentLayer, this._deliveryButton, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 0);
 
             //Способ оплаты
             _billingButton = new Button(this.Context);
@@ -344,28 +344,28 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             _billingButton.SetBackgroundDrawable(UiHelper.CreateRectDrawable(0, 1));
             UiHelper.SetPaddingInDp(_billingButton, 11, 7);
             _billingButton.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.choices, 0);
-            UiHelper.AddViewWithMarginsInDp(deliveryPaymentLayer, _billingButton, -1, 60, 14, 20);
+            UiHelper.AddViewWithMarginsInDp(deliveryPaymentLayer, _billingButton, ViewGroup.LayoutParams.MatchParent, 60, 14, 20);
 
             this._bottomLayer = new LinearLayout(Context);
             this._bottomLayer.SetBackgroundResource(Resource.Drawable.top_shadow);
             this._bottomLayer.SetMinimumHeight(UiHelper.DpToPixels(61));
-            UiHelper.AddViewInDp(this.ContentView, this._bottomLayer, -1, -2);
+            UiHelper.AddViewInDp(this.ContentView, this._bottomLayer, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
             LinearLayout summaryPriceLayer = new LinearLayout(Context);
             summaryPriceLayer.Orientation = Orientation.Vertical;
-            UiHelper.AddViewInDpWithWeight(this._bottomLayer, summaryPriceLayer, -2, -2, 1);
+            UiHelper.AddViewInDpWithWeight(this._bottomLayer, summaryPriceLayer, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1);
 
             this._countLabel = new TextView(this.Context);
             UiHelper.SetPaddingInDp(this._countLabel, 14, 2, 14, 0);
             this._countLabel.Typeface = FontsHelper.RobotoRegular;
             this._countLabel.SetTextSize(ComplexUnitType.Sp, 14);
-            UiHelper.AddViewInDpWithWeight(summaryPriceLayer, this._countLabel, -1, -2, 1);
+            UiHelper.AddViewInDpWithWeight(summaryPriceLayer, this._countLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 
             this._summaryPriceLabel = new TextView(this.Context);
             UiHelper.SetPaddingInDp(this._summaryPriceLabel, 14, 0, 14, 2);
             this._summaryPriceLabel.Typeface = FontsHelper.RobotoRegular;
             this._summaryPriceLabel.SetTextSize(ComplexUnitType.Sp, 14);
-            summaryPriceLayer.AddView(this._summaryPriceLabel, -1, -2);
+            summaryPriceLayer.AddView(this._summaryPriceLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
             this._orderButton = new Button(this.Context);
             this._orderButton.Text = MakeOrderButtonTitle;
@@ -376,7 +376,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             this._orderButton.SetBackgroundResource(Resource.Drawable.buy_button_background);
             UiHelper.SetPaddingInDp(this._orderButton, 14, 0);
             this._orderButton.Typeface = FontsHelper.RobotoMedium;
-            UiHelper.AddViewWithMarginsInDp(this._bottomLayer, this._orderButton, -2, -1, 14, 7);
+            UiHelper.AddViewWithMarginsInDp(this._bottomLayer, this._orderButton, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, 14, 7);
 
             _noItemsLabel = new TextView(Context);
             UiHelper.SetPaddingInDp(_noItemsLabel, 14);
@@ -385,7 +385,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
             _noItemsLabel.Visibility = ViewStates.Gone;
             _noItemsLabel.Gravity = GravityFlags.CenterHorizontal;
             _noItemsLabel.Text = "Корзина пуста";
-            ContentView.AddView(_noItemsLabel, -1, -2);
+            ContentView.AddView(_noItemsLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
             _listView.Adapter = this;
 
@@ -1689,13 +1689,13 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                 // Название
                 var priceLayer = new LinearLayout(Context);
                 priceLayer.Orientation = Orientation.Vertical;
-                UiHelper.AddViewWithMarginsAndWeightInDp(this, priceLayer, -2, -2, 0, 3, 1);
+                UiHelper.AddViewWithMarginsAndWeightInDp(this, priceLayer, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 0, 3, 1);
 
                 this._productNameLabel = new TextView(this.Context);
                 this._productNameLabel.Typeface = FontsHelper.RobotoRegular;
                 this._productNameLabel.SetTextSize(ComplexUnitType.Sp, 14);
                 this._productNameLabel.SetLines(2);
-                UiHelper.AddViewInDpWithWeight(priceLayer, this._productNameLabel, -1, -2, 1);
+                UiHelper.AddViewInDpWithWeight(priceLayer, this._productNameLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1);
 
                 this._countButton = new ButtonWithError(this.Context);
                 this._countButton.Typeface = FontsHelper.RobotoMedium;
@@ -1714,7 +1714,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
                 this._itemPriceLabel = new TextView(Context);
                 this._itemPriceLabel.Typeface = FontsHelper.RobotoBold;
                 this._itemPriceLabel.SetTextSize(ComplexUnitType.Sp, 14);
-                priceLayer.AddView(this._itemPriceLabel, -2, -2);
+                priceLayer.AddView(this._itemPriceLabel, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             }
 
             void HandleCountClick(object sender, EventArgs e)

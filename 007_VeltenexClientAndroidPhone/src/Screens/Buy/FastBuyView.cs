@@ -59,7 +59,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_productView.Product = _product;
 			_productView.CountClick += HandleCountClick;
 
-			ContentView.AddViewWithMarginsInDp(_productView, -1, -2, 0, 14, 0, 13);
+			ContentView.AddViewWithMarginsInDp(_productView, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 0, 14, 0, 13);
 
 			_phoneField = new EditPhone(Context);
 			_phoneField.Typeface = FontsHelper.RobotoRegular;
@@ -68,7 +68,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 				if (!e.HasFocus)
 					CheckPhone ();
 			};
-			ContentView.AddViewWithMarginsInDp(_phoneField, -1, -2, 14, 7);
+			ContentView.AddViewWithMarginsInDp(_phoneField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
 
 			_nameField = new EditTextWithError(Context);
 			_nameField.Typeface = FontsHelper.RobotoRegular;
@@ -80,7 +80,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 				if (!e.HasFocus)
 					CheckName();
 			};
-			ContentView.AddViewWithMarginsInDp (_nameField, -1, -2, 14, 7);
+			ContentView.AddViewWithMarginsInDp (_nameField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
 
 			_emailField = new EditTextWithError(Context);
 			_emailField.Typeface = FontsHelper.RobotoRegular;
@@ -92,37 +92,37 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 				if (!e.HasFocus)
 					CheckMail();
 			};
-			ContentView.AddViewWithMarginsInDp(_emailField, -1, -2, 14, 7);
+			ContentView.AddViewWithMarginsInDp(_emailField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
 
 			var priceStack = new LinearLayout (Context);
-			ContentView.AddViewWithMarginsInDp (priceStack, -2, -2, 7, GravityFlags.CenterHorizontal);
+			ContentView.AddViewWithMarginsInDp (priceStack, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 7, GravityFlags.CenterHorizontal);
 
 			var priceTitle = new TextView(Context);
 			priceTitle.Text = PriceTitle;
 			priceTitle.Typeface = FontsHelper.RobotoRegular;
 			priceTitle.SetTextColor(UiHelper.RgbColor(0x505050));
 			priceTitle.SetTextSize(ComplexUnitType.Dip, 12);
-			priceStack.AddViewInDpWithWeight (priceTitle, -2, -1, 1);
+			priceStack.AddViewInDpWithWeight (priceTitle, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, 1);
 
 			_priceLabel = new TextView(Context);
 			_priceLabel.Typeface = FontsHelper.RobotoBold;
 			_priceLabel.SetTextColor(UiHelper.RgbColor(0x505050));
 			_priceLabel.SetTextSize(ComplexUnitType.Dip, 12);
 			_priceLabel.SetPaddingInDp (14, 0);
-			priceStack.AddViewInDpWithWeight (_priceLabel, -2, -1, 1);
+			priceStack.AddViewInDpWithWeight (_priceLabel, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, 1);
 
 			_messageLabel = new TextView(Context);
 			_messageLabel.Gravity = GravityFlags.Center;
 			_messageLabel.Typeface = FontsHelper.RobotoRegular;
 			_messageLabel.SetTextColor(UiHelper.RgbColor(0x505050));
 			_messageLabel.SetTextSize(ComplexUnitType.Dip, 12);
-			ContentView.AddViewWithMarginsInDp(_messageLabel, -1, -2, 14, 7);
+			ContentView.AddViewWithMarginsInDp(_messageLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 14, 7);
 
 			var confirmButton = new Button(Context);
 			confirmButton.Text = ConfirmButtonTitle;
 			confirmButton.Click += HandleConfirmClick;
 			confirmButton.Typeface = FontsHelper.RobotoRegular;
-			ContentView.AddViewWithMarginsInDp(confirmButton, -1, -2, 28, 7);
+			ContentView.AddViewWithMarginsInDp(confirmButton, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 28, 7);
 
 			_messageLabel.TextFormatted = Html.FromHtml(InformationTemplate);
 

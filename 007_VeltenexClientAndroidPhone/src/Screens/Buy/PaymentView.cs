@@ -39,19 +39,19 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 
 			_paymentMethods = paymentMethods;
 			var offsetView = new View (Context);
-			ContentView.AddViewWithMarginsInDp (offsetView, -1, 14, 7);
+			ContentView.AddViewWithMarginsInDp (offsetView, ViewGroup.LayoutParams.MatchParent, 14, 7);
 
 			_cashPaymentButton = new Button(Context);
 			_cashPaymentButton.Text = CashPaymentButtonTitle;
 			_cashPaymentButton.Typeface = FontsHelper.RobotoRegular;
 			_cashPaymentButton.Click += OnCashPaymentClicked;
-			ContentView.AddViewWithMarginsInDp(_cashPaymentButton, -1, 42, 28, 7);
+			ContentView.AddViewWithMarginsInDp(_cashPaymentButton, ViewGroup.LayoutParams.MatchParent, 42, 28, 7);
 
 			_cardPaymentButton = new Button(Context);
 			_cardPaymentButton.Text = CardPaymentButtonTitle;
 			_cardPaymentButton.Typeface = FontsHelper.RobotoRegular;
 			_cardPaymentButton.Click += OnCardPaymentClicked;
-			ContentView.AddViewWithMarginsInDp(_cardPaymentButton, -1, 42, 28, 7);
+			ContentView.AddViewWithMarginsInDp(_cardPaymentButton, ViewGroup.LayoutParams.MatchParent, 42, 28, 7);
 
 			_cashPaymentButton.Enabled = paymentMethods.HasFlag (BillingType.Store) || paymentMethods.HasFlag(BillingType.CashOnDelivery);
 			_cardPaymentButton.Enabled = paymentMethods.HasFlag (BillingType.GiftCard);
@@ -79,7 +79,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Buy
 			_cardField.Typeface = FontsHelper.RobotoRegular;
 			_cardField.SetTextSize(ComplexUnitType.Dip, 15);
 			_cardField.SetTextColor(UiHelper.RgbColor(0x646464));
-			stack.AddViewWithMarginsInDp (_cardField, -1, -2, 7);
+			stack.AddViewWithMarginsInDp (_cardField, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 7);
 
 			AlertHelper.ShowAlert(null, OnСardNumberAccepted, CardNumberAlertAcceptButtonTitle, CardNumberAlertTitle, null, CardNumberAlertCancelButtonTitle, stack);
 		}

@@ -47,26 +47,26 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 				var container = new LinearLayout(Context);
 				container.Orientation = Orientation.Vertical;
 
-				UiHelper.AddViewWithMarginsAndWeightInDp(this, container, -2, -2, 0, 3, 1f);
+				UiHelper.AddViewWithMarginsAndWeightInDp(this, container, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 0, 3, 1f);
 
 				_productNameLabel = new TextView(Context);
 				_productNameLabel.Typeface = FontsHelper.RobotoRegular;
 				_productNameLabel.SetTextSize(ComplexUnitType.Sp, 14);
-				UiHelper.AddViewInDpWithWeight(container, _productNameLabel, -1, -2, 1f);
+				UiHelper.AddViewInDpWithWeight(container, _productNameLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1f);
 
 				var priceCountContainer = new LinearLayout(Context);
-				container.AddView(priceCountContainer, -2, -2);
+				container.AddView(priceCountContainer, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
 				_itemPriceLabel = new TextView(Context);
 				_itemPriceLabel.Typeface = FontsHelper.RobotoBold;
 				_itemPriceLabel.SetTextSize(ComplexUnitType.Sp, 14);
-				priceCountContainer.AddView(_itemPriceLabel, -2, -2);
+				priceCountContainer.AddView(_itemPriceLabel, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
 				_countLabel = new TextView(Context);
 				_countLabel.Typeface = FontsHelper.RobotoRegular;
 				_countLabel.SetTextSize(ComplexUnitType.Sp, 14);
 				UiHelper.SetPaddingInDp(_countLabel, 14, 0);
-				priceCountContainer.AddView(_countLabel, -2, -2);
+				priceCountContainer.AddView(_countLabel, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 			}
 
 			public OrderDetailsItem Product
@@ -189,7 +189,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			statusContainer.SetBackgroundDrawable(UiHelper.CreateRectDrawable(0, 1));
 			UiHelper.SetPaddingInDp(statusContainer, 14, 0);
 			statusContainer.SetVerticalGravity(GravityFlags.CenterVertical);
-			UiHelper.AddViewWithMarginsInDp(ContentView, statusContainer, -1, 30, 14, 14, 14, 0);
+			UiHelper.AddViewWithMarginsInDp(ContentView, statusContainer, ViewGroup.LayoutParams.MatchParent, 30, 14, 14, 14, 0);
 
 			_statusTitle = new TextView(Context);
 			_statusTitle.Text = OrderFromData;
@@ -200,12 +200,12 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			_statusDate = new TextView(Context);
 			_statusDate.Typeface = FontsHelper.RobotoRegular;
 			_statusDate.SetTextSize(ComplexUnitType.Sp, 11);
-			UiHelper.AddViewInDpWithWeight(statusContainer, _statusDate, -2, -2, 1f);
+			UiHelper.AddViewInDpWithWeight(statusContainer, _statusDate, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 1f);
 
 			_statusInfo = new TextView(Context);
 			_statusInfo.Typeface = FontsHelper.RobotoRegular;
 			_statusInfo.SetTextSize(ComplexUnitType.Sp, 11);
-			statusContainer.AddView(_statusInfo, -2, -2);
+			statusContainer.AddView(_statusInfo, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
 			_qrButton = new TextView(Context);
 			_qrButton.Text = "Штрих-код для самовывоза";
@@ -216,12 +216,12 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			_qrButton.Gravity = GravityFlags.CenterVertical;
 			_qrButton.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.ImageRightArrow, 0);
 			_qrButton.Click += HandleQrButtonClick;
-			UiHelper.AddViewWithMarginsInDp(ContentView, _qrButton, -1, 30, 14, 0);
+			UiHelper.AddViewWithMarginsInDp(ContentView, _qrButton, ViewGroup.LayoutParams.MatchParent, 30, 14, 0);
 
 			_productsLayout = new LinearLayout(Context);
 			_productsLayout.Orientation = Orientation.Vertical;
 			UiHelper.SetPaddingInDp(_productsLayout, 14);
-			ContentView.AddView(_productsLayout, -1, -2);
+			ContentView.AddView(_productsLayout, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
 			_youOrderTitle = new TextView(Context);
 			_youOrderTitle.Text = UserOrderTitle;
@@ -245,7 +245,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			_productCost.Typeface = FontsHelper.RobotoBold;
 			_productCost.SetTextSize(ComplexUnitType.Sp, 14);
 			_productCost.Gravity = GravityFlags.Right;
-			UiHelper.AddViewInDpWithWeight(productCostContainer, _productCost, -2, -1, 1f);
+			UiHelper.AddViewInDpWithWeight(productCostContainer, _productCost, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, 1f);
 
 			var shippingContainer = new LinearLayout(Context);
 			shippingContainer.Orientation = Orientation.Horizontal;
@@ -262,7 +262,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			_shippingCost.Typeface = FontsHelper.RobotoBold;
 			_shippingCost.SetTextSize(ComplexUnitType.Sp, 14);
 			_shippingCost.Gravity = GravityFlags.Right;
-			UiHelper.AddViewInDpWithWeight(shippingContainer, _shippingCost, -2, -1, 1f);
+			UiHelper.AddViewInDpWithWeight(shippingContainer, _shippingCost, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, 1f);
 
 			_shippingInfo = new TextView(Context);
 			_shippingInfo.Typeface = FontsHelper.RobotoLight;
@@ -272,7 +272,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 
             var line = new global::Android.Views.View(Context);
             line.SetBackgroundColor(UiHelper.RgbColor(0x282828));
-            UiHelper.AddViewWithMarginsInDp(ContentView, line, -1, 1, 28, 7);
+            UiHelper.AddViewWithMarginsInDp(ContentView, line, ViewGroup.LayoutParams.MatchParent, 1, 28, 7);
 
 			var totalCostContainer = new LinearLayout(Context);
 			totalCostContainer.Orientation = Orientation.Horizontal;
@@ -289,7 +289,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			_summaryCost.Typeface = FontsHelper.RobotoBold;
 			_summaryCost.SetTextSize(ComplexUnitType.Sp, 14);
 			_summaryCost.Gravity = GravityFlags.Right;
-			UiHelper.AddViewInDpWithWeight(totalCostContainer, _summaryCost, -2, -1, 1f);
+			UiHelper.AddViewInDpWithWeight(totalCostContainer, _summaryCost, ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent, 1f);
 
 			_billingType = new TextView(Context);
 			_billingType.Typeface = FontsHelper.RobotoLight;
@@ -303,7 +303,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			_retryButton.Typeface = FontsHelper.RobotoRegular;
 			_retryButton.Click += OnRetryClicked;
 			_retryButton.Enabled = false;
-			UiHelper.AddViewWithMarginsInDp(ContentView, _retryButton, -1, -2, 28, 14);
+			UiHelper.AddViewWithMarginsInDp(ContentView, _retryButton, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 28, 14);
 
 			var cancelOrderLabel = new TextView(Context);
 			cancelOrderLabel.Text = CancelOrderLabel;
@@ -311,7 +311,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			cancelOrderLabel.SetTextSize(ComplexUnitType.Sp, 14);
 			cancelOrderLabel.Gravity = GravityFlags.Center;
 			cancelOrderLabel.AutoLinkMask = MatchOptions.PhoneNumbers;
-			UiHelper.AddViewWithMarginsInDp(ContentView, cancelOrderLabel, -1, -2, 28, 0, 28, 14);
+			UiHelper.AddViewWithMarginsInDp(ContentView, cancelOrderLabel, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 28, 0, 28, 14);
 		}
 
 		void HandleQrButtonClick(object sender, EventArgs e)
@@ -453,7 +453,7 @@ namespace Veltenex.Client.Android.Phone.Screens.Orders
 			{
 				var cell = new ProructCell(Context, HandleLoadProductDetails);
 				cell.Product = stub;
-				_productsLayout.AddView(cell, -1, -2);
+				_productsLayout.AddView(cell, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 			}
 		}
 
