@@ -84,11 +84,11 @@ namespace Veltenex.Stubs.Shop
 			return brand == null ? null : new ProductProperty { Id = brand.Id, Title = brand.Title, Url = Url + "brand/" + brand.Id };
 		}
 
-		/// <summary>Today's product of the day: the seed's list taken in turn by date, skipping what the region lacks.</summary>
+		/// <summary>Today's product of the day: the seed's list taken in turn by day from its first on the day the server started, skipping what the region lacks.</summary>
 		SeedProduct ProductOfTheDay(SeedRegion r)
 		{
 			var ids = _seed.ProductsOfTheDay;
-			return Enumerable.Range(0, ids.Count).Select(i => _products[ids[(Today.DayOfYear + i) % ids.Count]])
+			return Enumerable.Range(0, ids.Count).Select(i => _products[ids[((Today - _startDay).Days + i) % ids.Count]])
 				.FirstOrDefault(p => Stock(p, r) > 0);
 		}
 
